@@ -1,0 +1,13 @@
+using UnityEngine;
+using System.Collections;
+
+[System.Serializable]
+public class HideInBaseOrTown : MonoBehaviour
+{
+    public virtual IEnumerator Start()
+    {
+        // Checked one frame after start; the object is only deactivated, not destroyed.
+        yield return null;
+        if (Player.IsInBaseOrTown()) gameObject.SetActive(false);
+    }
+}
