@@ -1,0 +1,202 @@
+// The start: this program plays the engine's part. It creates the first scene's start object (the
+// one holding ApplicationSetup), then reads commands from standard input, one a line:
+//   new PATH Component [Component...]   a scene object carrying the game's components
+//   set PATH Component.field VALUE      an inspector value (number, text, true/false, enum name,
+//                                       x,y,z for a vector, @PATH or @PATH:Component for an object)
+//   send PATH Message [arg]             what a button does: SendMessage to that object
+//   click PATH                          the mouse goes down and up over that object's collider
+//   frames N / wait SECONDS             run frames
+//   screen                              the loaded level and the text of each active TextMesh
+//   quit                                (also at the end of the input)
+// Objects made with new wake together at the next command that is not new or set, as a scene's
+// objects do once the scene is read.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+static class Program
+{
+	static readonly List<GameObject> pending = new List<GameObject>();
+
+	static void Main()
+	{
+		Application.LoadLevel("start");
+		new GameObject("ApplicationSetup").AddComponent<ApplicationSetup>();
+		string line;
+		while ((line = Console.ReadLine()) != null && !Application.quitRequested)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (w[0] != "new" && w[0] != "set") WakePending();
+			try
+			{
+				if (!Run(w, line)) break;
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("error: " + e.Message);
+			}
+		}
+		WakePending();
+		Application.Quit();
+		PlayerPrefs.Save();
+	}
+
+	static bool Run(string[] w, string line)
+	{
+		switch (w[0])
+		{
+			case "new":
+				GameObject go = Make(w[1]);
+				go.SetActive(false);
+				foreach (string c in w.Skip(2))
+				{
+					Type t = Engine.FindType(c);
+					if (t == null) Console.WriteLine("error: no component " + c);
+					else go.AddComponent(t);
+				}
+				pending.Add(go);
+				break;
+			case "set":
+				Set(Find(w[1]), w[2], string.Join(" ", w.Skip(3)));
+				break;
+			case "send":
+				GameObject target = Find(w[1]);
+				if (w.Length > 3) target.SendMessage(w[2], Parse(string.Join(" ", w.Skip(3))));
+				else target.SendMessage(w[2]);
+				break;
+			case "click":
+				Click(Find(w[1]));
+				break;
+			case "frames":
+				Engine.RunFrames(int.Parse(w[1]));
+				break;
+			case "wait":
+				Engine.Wait(float.Parse(w[1], CultureInfo.InvariantCulture));
+				break;
+			case "screen":
+				Screen();
+				break;
+			case "quit":
+				return false;
+			default:
+				Console.WriteLine("error: unknown command " + w[0]);
+				break;
+		}
+		return true;
+	}
+
+	static void WakePending()
+	{
+		foreach (GameObject go in pending) if (go) go.SetActive(true);
+		pending.Clear();
+	}
+
+	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
+
+	// An object of the scene by its path, inactive ones included.
+	static GameObject Find(string path)
+	{
+		string[] parts = path.Split(new[] { '/' }, 2);
+		foreach (GameObject root in Engine.RootObjects())
+		{
+			if (root.name != parts[0]) continue;
+			Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+			if (t != null) return t.gameObject;
+		}
+		throw new ArgumentException("no object " + path);
+	}
+
+	static GameObject Make(string path)
+	{
+		int slash = path.LastIndexOf('/');
+		GameObject go = new GameObject(path.Substring(slash + 1));
+		if (slash >= 0)
+		{
+			string parentPath = path.Substring(0, slash);
+			GameObject parent;
+			try { parent = Find(parentPath); }
+			catch (ArgumentException) { parent = Make(parentPath); }
+			go.transform.parent = parent.transform;
+		}
+		return go;
+	}
+
+	static void Set(GameObject go, string member, string value)
+	{
+		int dot = member.IndexOf('.');
+		object target = member.Substring(0, dot) == "GameObject" ? go : (object)go.GetComponent(member.Substring(0, dot));
+		if (target == null) throw new ArgumentException("no component " + member.Substring(0, dot) + " on " + go.name);
+		string name = member.Substring(dot + 1);
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		FieldInfo f = target.GetType().GetField(name, flags);
+		PropertyInfo p = f == null ? target.GetType().GetProperty(name, flags) : null;
+		if (f == null && p == null) throw new ArgumentException("no field " + member);
+		Type type = f != null ? f.FieldType : p.PropertyType;
+		object v = Convert(value, type);
+		if (f != null) f.SetValue(target, v); else p.SetValue(target, v);
+	}
+
+	static object Convert(string value, Type type)
+	{
+		if (value.StartsWith("@"))
+		{
+			string[] ref_ = value.Substring(1).Split(':');
+			GameObject go = Find(ref_[0]);
+			if (ref_.Length > 1) return go.GetComponent(ref_[1]);
+			if (type == typeof(GameObject) || type == typeof(Object)) return go;
+			return go.GetComponent(type);
+		}
+		if (type == typeof(string)) return value;
+		if (type.IsEnum) return Enum.Parse(type, value);
+		if (type == typeof(Vector3) || type == typeof(Vector2))
+		{
+			float[] n = value.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+			Vector3 v = new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
+			return type == typeof(Vector3) ? v : (object)(Vector2)v;
+		}
+		return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+	}
+
+	static object Parse(string value)
+	{
+		if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return i;
+		if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;
+		if (bool.TryParse(value, out bool b)) return b;
+		return value;
+	}
+
+	// The mouse goes down over the object's collider in the frontmost camera that sees it, then up.
+	static void Click(GameObject go)
+	{
+		Collider c = go.GetComponent<Collider>();
+		if (c == null) throw new ArgumentException(go.name + " has no collider");
+		foreach (Camera cam in Camera.allCameras)
+		{
+			if ((cam.cullingMask & (1 << go.layer)) == 0) continue;
+			Vector3 p = cam.WorldToScreenPoint(c.bounds.center);
+			if (p.z <= 0f) continue;
+			if (!Physics.Raycast(cam.ScreenPointToRay(p), out RaycastHit hit) || hit.collider != c) continue;
+			Input.SetMousePosition(new Vector3(p.x, p.y, 0f));
+			Input.SetMouseButton(0, true);
+			Engine.RunFrame();
+			Input.SetMouseButton(0, false);
+			Engine.RunFrame();
+			return;
+		}
+		Console.WriteLine("error: no camera sees " + go.name);
+	}
+
+	static void Screen()
+	{
+		Console.WriteLine("level: " + Application.loadedLevelName);
+		foreach (TextMesh t in (TextMesh[])Object.FindObjectsOfType(typeof(TextMesh)))
+			if (t.renderer == null || t.renderer.enabled)
+				Console.WriteLine(PathOf(t.transform) + ": " + t.text);
+	}
+}
