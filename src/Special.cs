@@ -38,6 +38,10 @@ public class Special
 	}
 	public virtual string GetSaveString()
 	{
+		if (values == null)
+		{
+			Init();
+		}
 		string text = string.Empty;
 		for (int i = 0; i < 15; i++)
 		{

@@ -38,10 +38,10 @@ public class Window_PickupCargo : MonoBehaviour
 		instance.text.text = "x"+count;
 		// The icon stays visible for 3 seconds after the last pickup.
 		instance.time = (int)(Time.time+3);
-		if (MUI_data.Get(eCheck.sound)) //sound
+		if (MUI_data.Get(eCheck.Sound)) //sound
 		{
 			// Volume is scaled from the volume read in Awake so repeated calls do not compound.
-			instance.audio.volume = instance.baseVolume * MUI_data.GetFloat(eSlider.sound); //volume
+			instance.audio.volume = instance.baseVolume * MUI_data.GetFloat(eSlider.SoundVolume); //volume
 			instance.audio.Play();
 		}
 	}

@@ -244,3 +244,11 @@ namespace UnityEngine
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 }
+
+namespace UnityEngine
+{
+	public static class SystemInfo
+	{
+		public static string deviceUniqueIdentifier { get { return Environment.MachineName + "-" + Environment.UserName; } }
+	}
+}

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +17,15 @@ public abstract class GameTest : IDisposable
 	}
 
 	public virtual void Dispose() { Engine.Reset(); }
+
+	// A class's statics start again as in a new process: cleared, then initialised.
+	protected static void ResetStatics(Type type)
+	{
+		foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			if (!f.IsLiteral && !f.IsInitOnly)
+				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		type.TypeInitializer?.Invoke(null, null);
+	}
 
 	// A scene object carrying the given component, awake as in a loaded scene.
 	protected static T Make<T>(string name = null) where T : Component
