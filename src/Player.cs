@@ -519,7 +519,8 @@ public static class Player
 	/// minus one), 7 area, 8 home party, 9 experience, 10 skill points, 11 rubies, 12 subTask, 13 net
 	/// name, 14 cloud user id, 15 rubies received, 16 special, 17 skills, 18 pirate flags, 19
 	/// reputation, 20 conquered towns, 21 uncovered towns, 22 job, 23 manifest count, then the
-	/// manifests, then the extra bases tag, their count and areas.
+	/// manifests, then the extra bases tag, their count and areas, then tagged sections: a tag and
+	/// one field each (see Section).
 	/// </summary>
 	public static string GetSaveString()
 	{
@@ -538,6 +539,15 @@ public static class Player
 		f.Add(extraBasesRewards.Count.ToString());
 		f.AddRange(extraBasesRewards.Select(a => a.ToString()));
 		return string.Join(";", f);
+	}
+
+	/// <summary>
+	/// The field that follows a tag in a save (one field a tagged section), or null.
+	/// </summary>
+	private static string Section(string[] f, string tag)
+	{
+		int i = Array.IndexOf(f, tag);
+		return i >= 0 && i + 1 < f.Length ? f[i + 1] : null;
 	}
 
 	/// <summary>
