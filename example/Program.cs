@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -132,35 +131,12 @@ static class Program
 		int dot = member.IndexOf('.');
 		object target = member.Substring(0, dot) == "GameObject" ? go : (object)go.GetComponent(member.Substring(0, dot));
 		if (target == null) throw new ArgumentException("no component " + member.Substring(0, dot) + " on " + go.name);
-		string name = member.Substring(dot + 1);
-		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		FieldInfo f = target.GetType().GetField(name, flags);
-		PropertyInfo p = f == null ? target.GetType().GetProperty(name, flags) : null;
-		if (f == null && p == null) throw new ArgumentException("no field " + member);
-		Type type = f != null ? f.FieldType : p.PropertyType;
-		object v = Convert(value, type);
-		if (f != null) f.SetValue(target, v); else p.SetValue(target, v);
-	}
-
-	static object Convert(string value, Type type)
-	{
-		if (value.StartsWith("@"))
+		Inspector.Set(target, member.Substring(dot + 1), value, (path, type) =>
 		{
-			string[] ref_ = value.Substring(1).Split(':');
-			GameObject go = Find(ref_[0]);
-			if (ref_.Length > 1) return go.GetComponent(ref_[1]);
-			if (type == typeof(GameObject) || type == typeof(Object)) return go;
-			return go.GetComponent(type);
-		}
-		if (type == typeof(string)) return value;
-		if (type.IsEnum) return Enum.Parse(type, value);
-		if (type == typeof(Vector3) || type == typeof(Vector2))
-		{
-			float[] n = value.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-			Vector3 v = new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
-			return type == typeof(Vector3) ? v : (object)(Vector2)v;
-		}
-		return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+			string[] p = path.Split(':');
+			GameObject found = Find(p[0]);
+			return p.Length > 1 ? found.GetComponent(p[1]) : (Object)found;
+		});
 	}
 
 	static object Parse(string value)

@@ -3,7 +3,9 @@
 // the asset's type, and for a GameObject (a prefab) tab-separated groups of the components it
 // carries: "Comp Comp" for the root, "Child/Sub:Comp Comp" for a named child. A TextAsset is read
 // from the file of that path under Resources/; other art is a blank placeholder of its type. A
-// path that is not listed answers null, as in Unity.
+// path that is not listed answers null, as in Unity. A prefab's group may also set its components'
+// fields, as the inspector does: "Comp.field=value" (see Inspector; "@path" is another asset,
+// "@~" this prefab's root and "@~/Child/Path" one of its parts).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,23 +75,32 @@ namespace UnityEngine
 			if (typeName == "GameObject")
 			{
 				GameObject go = new GameObject(name, true);
-				for (int i = 2; i < e.Length; i++)
-				{
-					string group = e[i].Trim();
-					GameObject target = go;
-					int colon = group.IndexOf(':');
-					if (colon >= 0)
+				// Components first, then the field values, which may point at any part of the prefab.
+				for (int pass = 0; pass < 2; pass++)
+					for (int i = 2; i < e.Length; i++)
 					{
-						target = Child(go, group.Substring(0, colon));
-						group = group.Substring(colon + 1);
+						string group = e[i].Trim();
+						GameObject target = go;
+						int colon = group.IndexOf(':');
+						if (colon >= 0 && group.Substring(0, colon).IndexOfAny(new[] { ' ', '=' }) < 0)
+						{
+							target = Child(go, group.Substring(0, colon));
+							group = group.Substring(colon + 1);
+						}
+						foreach (string item in group.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+						{
+							int eq = item.IndexOf('=');
+							if (pass == 1 && eq > 0)
+							{
+								string[] member = item.Substring(0, eq).Split('.');
+								Inspector.Set(target.GetComponent(member[0]), member[1], item.Substring(eq + 1), (n, t) => n.StartsWith("~") ? Find(go, n.Substring(1), t) : Load(n));
+							}
+							if (pass == 1 || eq > 0) continue;
+							Type t = Engine.FindType(item);
+							if (t == null) { Debug.LogError("Resources.txt: no component " + item + " for " + path); continue; }
+							if (target.GetComponent(t) == null || t == typeof(Transform)) target.AddComponent(t);
+						}
 					}
-					foreach (string comp in group.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
-					{
-						Type t = Engine.FindType(comp);
-						if (t == null) { Debug.LogError("Resources.txt: no component " + comp + " for " + path); continue; }
-						if (target.GetComponent(t) == null || t == typeof(Transform)) target.AddComponent(t);
-					}
-				}
 				return go;
 			}
 			if (typeName == "TextAsset")
@@ -105,6 +116,13 @@ namespace UnityEngine
 			Object asset = (Object)Activator.CreateInstance(type, true);
 			asset.name = name;
 			return asset;
+		}
+
+		// "~" is the prefab's root, "~/Child/Path" one of its parts.
+		static Object Find(GameObject root, string path, Type type)
+		{
+			Transform t = path.Length > 1 ? root.transform.Find(path.Substring(1)) : root.transform;
+			return t == null ? null : typeof(Component).IsAssignableFrom(type) ? (Object)t.GetComponent(type) : t.gameObject;
 		}
 
 		static GameObject Child(GameObject root, string path)
