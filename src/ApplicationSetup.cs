@@ -12,5 +12,6 @@ public class ApplicationSetup : MonoBehaviour
 		else
 			Application.targetFrameRate = 30;
 		Screen.sleepTimeout		= SleepTimeout.NeverSleep;
+		MultiplayerConfig.StartupIninitialize();
 	}
 }

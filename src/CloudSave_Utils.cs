@@ -1,4 +1,5 @@
 using System.Text;
+using UnityEngine;
 
 /// <summary>
 /// Helpers of the cloud save.
@@ -13,5 +14,24 @@ public static class CloudSave_Utils
 		for (int i = 0; i < length; i++)
 			s.Append(letters[UnityEngine.Random.Range(0, letters.Length)]);
 		return s.ToString();
+	}
+
+	/// <summary>
+	/// A request to a cloud route of the game server (GameConfig "WebServer").
+	/// </summary>
+	public static WWW Post(string route, WWWForm form)
+	{
+		return new WWW(GameConfig.GetConfigValue("WebServer") + "cloud/" + route, form);
+	}
+
+	/// <summary>
+	/// What the server answered after its "OK" line, or null when the request failed.
+	/// </summary>
+	public static string Reply(WWW www)
+	{
+		if (www.error == null && www.text.StartsWith("OK\n"))
+			return www.text.Substring(3);
+		Debug.Log("Cloud: " + (www.error != null ? www.error : www.text));
+		return null;
 	}
 }

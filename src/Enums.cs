@@ -333,7 +333,10 @@ public enum eSlider
 
 public enum eColorSetupMaterial
 {
-	_none_
+	_none_,
+	day,
+	night,
+	storm
 }
 
 public enum eSoundDef
@@ -474,7 +477,10 @@ public enum WWWReplyResult
 	SendInviteToClan_PlayerAlreadyInOtherClan,
 	SendInviteToClan_ReachedMaximumNumberOfMembers,
 	InviteToClanReply_ReachedMaximumNumberOfMembers,
-	InviteToClanReply_ClanNotFound
+	InviteToClanReply_ClanNotFound,
+	Error,
+	SetClan_TagAlreadyUsed,
+	SetClan_NameAlreadyUsed
 }
 
 public enum MultiplayerWWWErrorCode

@@ -125,7 +125,7 @@ public class  FloatingCrate : MonoBehaviour {
 					msg = Trl.GetFormat("tSurvivorFound", ""+gold);
 					Player.AddGold(gold);
 				}
-				Mission_UI.MessageBox(msg );				
+				Mission_UI.MessageBox(msg, false, null);				
 			} else {
 				var cargo3 = Cargo.GetRandomCivilCargo();
 				// Two or three units, clamped to free hold space; the message still reports the
@@ -138,7 +138,7 @@ public class  FloatingCrate : MonoBehaviour {
 				string msg3 = Trl.GetFormat("tCargoFound", ""+amount, Cargo.GetName(cargo3));
 				if (freeSpace<1)
 					msg3+= "\n\n" + Trl.Get("tButWeHaveNoSpace");
-				Mission_UI.MessageBox(msg3);
+				Mission_UI.MessageBox(msg3, false, null);
 			}
 			SoundManager.Play(eSoundFX.item_found);
 			// Destroying the crate also removes the detached circle via OnDestroy.

@@ -1,9 +1,21 @@
+using System;
+using UnityEngine;
+
 /// <summary>
 /// The game's ad controller: it decides when ads may show. No ad network is linked into this build,
-/// so no ad is ever shown.
+/// so no ad is ever shown: the ads that would show are counted, a reward video plays nothing and is
+/// never watched to its end unless a test says so (TestOnlyWatchNextRewardVideo), and the offer
+/// wall pays nothing.
 /// </summary>
 public static class GameAdsController
 {
+	public enum eVideoAdRewardType
+	{
+		freeGold,
+		freeFullRepair,
+		missionFullRepair
+	}
+
 	[System.NonSerialized]
 	private static bool removedAds;
 
@@ -32,4 +44,92 @@ public static class GameAdsController
 	{
 		return removedAds;
 	}
+
+	/// <summary>
+	/// The full-screen ad of a trip to sea.
+	/// </summary>
+	public static void ShowTripFullScreen()
+	{
+		ShowFullScreen(false);
+	}
+
+	// Screens that hide the banner, open now; the banner shows while none is (and ads are not removed).
+	[System.NonSerialized]
+	public static int bannerOffCount;
+
+	public static void OnEnterBannerOff()
+	{
+		bannerOffCount++;
+	}
+
+	public static void OnLeaveBannerOff()
+	{
+		bannerOffCount--;
+	}
+
+	/// <summary>
+	/// The ad network always has a reward video ready (here it plays nothing).
+	/// </summary>
+	public static bool IsAvailableRewardVideoAd()
+	{
+		return true;
+	}
+
+	/// <summary>
+	/// A reward of this type may be given again once the config's wait,
+	/// "WatchRewardVideoAdWaitMinutes_&lt;type&gt;", has passed since the last one.
+	/// </summary>
+	public static bool IsWatchVideoRewardPossible(eVideoAdRewardType t)
+	{
+		string key = "VideoRewardLastWatchTime_" + t;
+		if (!PlayerPrefs.HasKey(key))
+			return true;
+		DateTime last = new DateTime(long.Parse(PlayerPrefs.GetString(key)));
+		return DateTime.Now >= last.AddMinutes(GameConfig.GetConfigValueAsFloat("WatchRewardVideoAdWaitMinutes_" + t));
+	}
+
+	public static void SetVideoRewardLastWatchTime(eVideoAdRewardType t)
+	{
+		PlayerPrefs.SetString("VideoRewardLastWatchTime_" + t, DateTime.Now.Ticks.ToString());
+	}
+
+	[System.NonSerialized]
+	private static bool watchNextRewardVideo;
+
+	/// <summary>
+	/// Plays a reward video; the callback gives the reward once the video was watched to its end.
+	/// </summary>
+	public static void ShowRewardVideoAd(Action watchedCallback, eVideoAdRewardType t)
+	{
+		DevConsole.Log("Ads: reward video " + t);
+		if (watchNextRewardVideo)
+		{
+			watchNextRewardVideo = false;
+			watchedCallback();
+		}
+	}
+
+	/// <summary>
+	/// For tests only: the next reward video is watched to its end.
+	/// </summary>
+	public static void TestOnlyWatchNextRewardVideo()
+	{
+		watchNextRewardVideo = true;
+	}
+
+	/// <summary>
+	/// The ad network's offer wall is always ready (here it shows no offer, so it pays nothing).
+	/// </summary>
+	public static bool IsIronSourceOfferWallAvailable()
+	{
+		return true;
+	}
+
+	public static void ShowIronSkyOfferWall()
+	{
+		offerWallsShown++;
+	}
+
+	[System.NonSerialized]
+	public static int offerWallsShown;
 }

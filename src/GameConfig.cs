@@ -73,4 +73,25 @@ public static class GameConfig
 		string v = GetConfigValue(key).ToLowerInvariant();
 		return v == "1" || v == "true";
 	}
+
+	/// <summary>
+	/// The game's version, "major.minor" (config "ApplicationVersion").
+	/// </summary>
+	public static string GetApplicationVersion()
+	{
+		return GetConfigValue("ApplicationVersion");
+	}
+
+	/// <summary>
+	/// A version as a short: the major number in the high byte, the minor in the low ("1.2" gives
+	/// 0x0102).
+	/// </summary>
+	public static short GetVersionNumberShort(string version)
+	{
+		string[] v = version.Split('.');
+		int major, minor;
+		int.TryParse(v[0], out major);
+		int.TryParse(v.Length > 1 ? v[1] : "0", out minor);
+		return (short)(major << 8 | minor & 0xFF);
+	}
 }

@@ -21,10 +21,14 @@ public class Job
 		return active;
 	}
 
+	/// <summary>
+	/// Ends the job; a side quest's active quest ends with it.
+	/// </summary>
 	public virtual void Clear()
 	{
 		active = false;
 		area = area2 = startArea = -1;
+		SideQuestsManager.ActiveQuestJob_Clear();
 	}
 
 	public virtual void Set(eJob jobType, int targetArea, eParty jobParty, int shipType)
@@ -38,10 +42,14 @@ public class Job
 		ship = shipType;
 	}
 
+	/// <summary>
+	/// The side quest just taken; it is saved at once with the job.
+	/// </summary>
 	public virtual void ActivateSideQuest(int targetArea, int secondArea)
 	{
 		Set(eJob.sideQuest, targetArea, eParty.player, 0);
 		area2 = secondArea;
+		Player.RaiseChangesCounter();
 	}
 
 	public virtual eJob GetJobType()
@@ -62,6 +70,27 @@ public class Job
 	public virtual int GetStartArea()
 	{
 		return startArea;
+	}
+
+	/// <summary>
+	/// A side quest played on a mission location: a ship to sink, capture or rescue, or a treasure.
+	/// </summary>
+	public virtual bool IsJobOnMission()
+	{
+		return type == eJob.sideQuest && SideQuestsManager.ActiveQuestJob_IsOnMission();
+	}
+
+	public virtual bool IsJobAttackTown()
+	{
+		return type == eJob.sideQuest && SideQuestsManager.ActiveQuestJob_IsMissionAttackTown();
+	}
+
+	/// <summary>
+	/// The line the map adds under the name of the job's target location.
+	/// </summary>
+	public virtual string GetLocationText()
+	{
+		return type == eJob.sideQuest ? "\n" + SideQuestsManager.ActiveQuestJob_LocationText() : string.Empty;
 	}
 
 	public virtual string GetSaveString()

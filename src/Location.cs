@@ -608,6 +608,8 @@ public class Location : MonoBehaviour
 			Map.instance.buttonNoMapPort.SetActive( !SideQuestsManager.IsSelectingExtraBaseAsReward() );
 		
 		Player.SetNextLocation( this );
+		if ( type == eLoc.town )
+			TaskManager.SolveTownsTask();
 		
 		if ( ( Player.CanSailTo( area, party ) || 
 			( Player.job != null && Player.job.GetArea() == area && Player.job.GetJobType() == eJob.sideQuest ) ||

@@ -72,7 +72,7 @@ public class Location_MULTI : MonoBehaviour
 	{
 		// Index 11 is never filled. Town icons start at 12 and are offset by party, so eParty
 		// values above 5 would index past the end of the array.
-		icon = new Material[17];
+		icon = new Material[18];
 		icon[0] = Resources.Load("Area/UI_mapicon_mission_cargo") as Material;
 		icon[1] = Resources.Load("Area/UI_mapicon_mission") as Material;
 		icon[2] = Resources.Load("Area/UI_mapicon_mission_fight") as Material;

@@ -102,6 +102,8 @@ public class Map : MonoBehaviour
 	public virtual void Start()
 	{
 		defaultScrollScale = scroll.transform.localScale;
+		// The sea level starts with its map: the area and mission where the player is.
+		Player.StartLevel();
 	}
 	
 	public virtual void Update()
@@ -990,7 +992,7 @@ public class Map : MonoBehaviour
 			if(ml)
 			{
 				Vector3 voffs = OpenWorldGenerator.GetPlayerMapOffset();
-				pmofft = ml.Pos() + voffs;
+				pmofft = ml.Pos() - voffs * GetScrollScale();
 				pmofft.z = 0;
 			}
 		}

@@ -328,8 +328,7 @@ public class Mission
 		}
 		else if (baseArea == 10)
 		{
-			// The array holds six entries, but only four are filled, so the last two stay 0.
-			ships = new int[6];
+			ships = new int[4];
 			ships[0] = 1151;
 			ships[1] = 1151;
 			ships[2] = 1051;
@@ -716,7 +715,7 @@ public class Mission
 							manifest.hold.FillMilitary();
 						}
 					}
-					else if (type == eMission.fight || type == eMission.meetPirates)
+					else if (type == eMission.fight || type == eMission.meetPirates || type == eMission.meetPatrol)
 					{
 						manifest.ship.gameObject.SendMessage("SetBehaviour", eAI.attackWeaker);
 						manifest.ship.SetColor(GetMilitaryColor(party));
@@ -911,15 +910,10 @@ public class Mission
 		area = int.Parse(parts[1]);
 		party = (eParty)int.Parse(parts[2]);
 		int count = int.Parse(parts[3]);
-		// With a count of zero the ships array is left as it was and is not reset to null, so a
-		// mission that is reused keeps its earlier ships unless ClearShips was called first.
-		if (count > 0)
+		ships = new int[count];
+		for (int i = 0; i < count; i++)
 		{
-			ships = new int[count];
-			for (int i = 0; i < count; i++)
-			{
-				ships[i] = int.Parse(parts[4 + i]);
-			}
+			ships[i] = int.Parse(parts[4 + i]);
 		}
 	}
 

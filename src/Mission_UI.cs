@@ -100,7 +100,7 @@ public class Mission_UI : MonoBehaviour {
     /// Adapts an Action&lt;bool&gt; to the Boo callback used by message boxes. args[0] must be a
     /// bool.
     /// </summary>
-    class BoolCallable : Boo.Lang.ICallable
+    public class BoolCallable : Boo.Lang.ICallable
     {
         readonly Action<bool> handler;
 

@@ -36,7 +36,7 @@ public class MultiplayerGlobalChatScreenKeyboard : ChatScreenKeyboard
         return globalChat.GetChatLinesForTeamOnly();
     }
 
-    public override void UpdatePlayersCount()
+    public virtual void UpdatePlayersCount()
     {
         playersCount.text = Trl.GetFormat(
             "tNetPlayersOnChatCountFormat",

@@ -216,7 +216,7 @@ public class MultiplayerSession : MonoBehaviour
                 StartGame(gameConfig);
             }
         }
-        if (currSessionState == SessionState.waitingForSessionsListFromMaster) {
+        if (currSessionState == SessionState.waitingForSessionsListFromMaster && !isCurrQuickStartGameMode) {
             // Shows the list as soon as one session has arrived or the request has finished, even
             // if it finished empty.
             if (listHostsFromMaster != null || !isGettingHostsFromMaster) { //if we receive any session and/or receive not full list then show screen
@@ -310,6 +310,7 @@ public class MultiplayerSession : MonoBehaviour
         Networking.Instance.destroyedSession += Event_destroyedSession;
         Networking.Instance.customLog += Event_customLog;
         Networking.Instance.joinSessionCompleted += Event_joinSessionCompleted;
+        Networking.Instance.playerJoined += Event_playerJoined;
         Networking.Instance.failedRegisterSessionInMasterServer += Event_failedRegisterSessionInMasterServer;
         Networking.Instance.masterServerInvalidProtocolVersion += Event_masterServerInvalidProtocolVersion;
         Networking.Instance.receivedMasterServerSession += Event_receivedMasterServerSession;
@@ -325,8 +326,6 @@ public class MultiplayerSession : MonoBehaviour
         Networking.Instance.destroyedSession -= Event_destroyedSession;
         Networking.Instance.customLog -= Event_customLog;
         Networking.Instance.joinSessionCompleted -= Event_joinSessionCompleted;
-        // playerJoined is unsubscribed here but never subscribed in RegisterEvents; removing a
-        // handler that was never added has no effect.
         Networking.Instance.playerJoined -= Event_playerJoined;
         Networking.Instance.failedRegisterSessionInMasterServer -= Event_failedRegisterSessionInMasterServer;
         Networking.Instance.masterServerInvalidProtocolVersion -= Event_masterServerInvalidProtocolVersion;
@@ -489,12 +488,10 @@ public class MultiplayerSession : MonoBehaviour
         listHostsFromMaster.Add(session);
         if (isCurrQuickStartGameMode && currSessionState == SessionState.waitingForSessionsListFromMaster) {
             // In quick start every received session is listed, but it is only joined at once if it
-            // passes the filter. The head of the list is joined, which is the first session
-            // received.
+            // passes the filter.
             if (gameConfig == null || FilterSession(session, GetSessionCustomParams(gameConfig, isCurrQuickStartGameMode))) {
-                NetSessionInfo sess = listHostsFromMaster[0];
-                listHostsFromMaster.RemoveAt(0);
-                JoinToSession(sess);
+                listHostsFromMaster.Remove(session);
+                JoinToSession(session);
             }
         }
     }
@@ -506,7 +503,7 @@ public class MultiplayerSession : MonoBehaviour
         isGettingHostsFromMaster = false;
         if (!isCurrQuickStartGameMode) {
             if (timeout && currSessionState == SessionState.waitingForSessionsListFromMaster) {
-                SwitchToInfoScreen(UIState.failedInfo, Trl.Get("tNetErrorFailedClientConnectToMasterServer"));
+                SwitchToInfoScreen(UIState.failedInfo, Trl.Get("tNetErrorFailedClientConnectToMasterServer"), SessionState.nothing);
             }
         }
         // A quick search that ends with nothing joined falls back to hosting.

@@ -460,7 +460,7 @@ public class MultiplayerStartGameScreen : MonoBehaviour
 
 	public virtual void OnSelectCargoShop()
 	{
-		session.OnSelectCargoShop();
+		session.OnSelectCargoShop(false);
 	}
 
 	public virtual bool IsShipSelected(int id, int localIndex)

@@ -70,7 +70,7 @@ public class MultiplayerTournamentsScreen : MultiplayerLeaderboardsScreen
 	/// Toggles between the leaderboard view and the prizes and rules view; blocked while a request
 	/// is pending so the view matches the data shown.
 	/// </summary>
-	public override void OnShowMoreInfo()
+	public virtual void OnShowMoreInfo()
 	{
 		if (request)
 			return;
@@ -109,7 +109,7 @@ public class MultiplayerTournamentsScreen : MultiplayerLeaderboardsScreen
 	/// Three states: info received, request answered with no tournament, and nothing received yet
 	/// (labels shown without values).
 	/// </summary>
-	public override void UpdateTournamentInfo()
+	public virtual void UpdateTournamentInfo()
 	{
 		bool hasInfo = currTournamentInfo != null && currTournamentInfo.leaderboard != null;
 		delimeterLine.SetActive(hasInfo && !showMoreInfo);
@@ -209,7 +209,7 @@ public class MultiplayerTournamentsScreen : MultiplayerLeaderboardsScreen
 	/// Turns one prize string into a display line, for example "1-3|rubins=50" gives "1-3. " plus
 	/// the rubies label and 50. Malformed headers give an empty string.
 	/// </summary>
-	public override string ParsePrizesInfo(string prize)
+	public virtual string ParsePrizesInfo(string prize)
 	{
 		// place_min-place_max|*;objecttag=intparam;objecttag=intparam1-intparam2;...
 		string[] data = prize.Split(new char[] { (System.Char)("|"[0]) });
@@ -288,7 +288,7 @@ public class MultiplayerTournamentsScreen : MultiplayerLeaderboardsScreen
 	/// <summary>
 	/// Clears the pending request first so navigation is unblocked before the view refreshes.
 	/// </summary>
-	public override void CallbackGetTournamentInfo(int type, TournamentInfo info)
+	public virtual void CallbackGetTournamentInfo(int type, TournamentInfo info)
 	{
 		request = null;
 		currTournamentInfo = info;
@@ -300,7 +300,7 @@ public class MultiplayerTournamentsScreen : MultiplayerLeaderboardsScreen
 	/// <summary>
 	/// On error the screen shows the "no tournament" text for the type that was requested.
 	/// </summary>
-	public override void CallbackGetTournamentInfoError(MultiplayerWWWErrorCode e)
+	public virtual void CallbackGetTournamentInfoError(MultiplayerWWWErrorCode e)
 	{
 		request = null;
 		currTournamentInfo = null;

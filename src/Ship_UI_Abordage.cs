@@ -300,7 +300,7 @@ using Boo.Lang.Runtime;
                 this.name2.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get("tOtherShip"), ": "), this.StatusText(manifest));
                 this.bkg2.material = this.matEnemy;
             }
-            this.name1.gameObject.SendMessage("TextChanged");
+            this.name2.gameObject.SendMessage("TextChanged");
         }
 
         public virtual string CrewText(Manifest m)

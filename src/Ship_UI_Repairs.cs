@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using RVIL = RepeatVideoImpossibleLevel;
 
 
 [System.Serializable]
@@ -98,8 +97,6 @@ public class Ship_UI_Repairs: MonoBehaviour
 		if(repair_hull || repair_sails || repair_guns)
 		{
 			int repairGold = CalcGoldForFullRepair();
-			// Worked out here and kept in a field because DoFullRepair refunds this same amount
-			// before charging unit by unit.
 			discount = Discount(repairGold);
 			if(discount < 1)
 				fullRepairPrice.text = Trl.Get("tFullRepairPrice") + ": " + repairGold;
@@ -241,8 +238,9 @@ public class Ship_UI_Repairs: MonoBehaviour
 		// returns false (full or unaffordable), and the counter bounds the loop.
 		int tries = 10000;
 		// The discount is paid back first, then each unit is charged at full price, so the net
-		// cost equals the shown price minus the discount.
-		if(!forFree) Player.AddGold(discount);
+		// cost equals the shown price minus the discount; only when that pays for the full repair.
+		int price = CalcGoldForFullRepair();
+		if(!forFree && Player.GetGold() + Discount(price) >= price) Player.AddGold(Discount(price));
 		while(tries > 0)
 		{
 			if(repair_hull) repair_hull = RepairHull(false, forFree);
@@ -270,7 +268,7 @@ public class Ship_UI_Repairs: MonoBehaviour
 	
 	public virtual void OnFreeRepairForVideoAd ()
 	{
-		Mission_UI.MessageBoxNoTranslate(Trl.Get("tFreeRepairForVideoQuestion"), true, OnResultFreeRepairForVideoAd, false, false);
+		Mission_UI.MessageBoxNoTranslate(Trl.Get("tFreeRepairForVideoQuestion"), true, new Mission_UI.BoolCallable(OnResultFreeRepairForVideoAd), false, false);
 		SoundManager.Play(eSoundFX.check_out);
 	}
 	

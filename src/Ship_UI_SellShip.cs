@@ -49,7 +49,7 @@ public class Ship_UI_SellShip: MonoBehaviour
 		// this check.
 		if(!confirm && m != null && ShipData.IsPremium(m, true))
 		{ // need confirmation
-			Mission_UI.MessageBoxNoTranslate(Trl.Get("tDestroyPremiumShipWarning"), true, ConfirmSellCallback, false, false);
+			Mission_UI.MessageBoxNoTranslate(Trl.Get("tDestroyPremiumShipWarning"), true, new Mission_UI.BoolCallable(ConfirmSellCallback), false, false);
 			return;
 		}
 		

@@ -253,7 +253,7 @@ public class SideQuestsManager : MonoBehaviour
 	}
 	public static string GetSaveString()
 	{
-		if(solvedQuests.Count == 0 && replayedQuestsCount.Count == 0)
+		if(solvedQuests.Count == 0 && replayedQuestsCount.Count == 0 && activeQuest == null)
 			return "0";
 		
 		string save = string.Empty;
@@ -269,8 +269,33 @@ public class SideQuestsManager : MonoBehaviour
 				save = save + ",";
 			save = save + "r" + i.Key + "," + i.Value + ",0";
 		}	
+		// The active quest goes with the saved job.
+		if(activeQuest != null)
+			save = save + (save.Length > 0 ? "," : "") + "a," + activeQuest.uid + ",0";
 			
 		return save;
+	}
+	/// <summary>
+	/// Reads back GetSaveString's progress (null from an older save), after Player cleared it.
+	/// </summary>
+	public static void LoadFromString(string save)
+	{
+		Init();
+		string[] f = save != null ? save.Split(',') : new string[0];
+		for(int i = 0; i + 2 < f.Length; i += 3)
+		{
+			if(f[i] == "a")
+				activeQuest = project.FindItemByUID(int.Parse(f[i + 1]));
+			else if(f[i].StartsWith("r"))
+				replayedQuestsCount[int.Parse(f[i].Substring(1))] = int.Parse(f[i + 1]);
+			else
+			{
+				SaveQuestInfo q = new SaveQuestInfo();
+				q.questUID = int.Parse(f[i + 1]);
+				q.finishedDay = int.Parse(f[i + 2]);
+				solvedQuests[int.Parse(f[i])] = q;
+			}
+		}
 	}
 	
 	/// <summary>
@@ -767,8 +792,9 @@ public class SideQuestsManager : MonoBehaviour
 		if(!ret && currWindowQuest.HaveValue(id_RefusedDialog) && currWindowQuest.StringValue(id_RefusedDialog).Length > 0)
 			hasRefusedDialogQuest = currWindowQuest;
 		
-		// Start gold is deducted on accept before any type-specific step.
-		if(ret && currWindowQuest.HaveValue(id_StartTakeGold))
+		// Start gold is deducted on accept before any type-specific step; closing another town's
+		// recall takes no quest.
+		if(ret && currWindowQuestType != ShowWindowQuestType.otherTownRecall && currWindowQuest.HaveValue(id_StartTakeGold))
 			Player.AddGold(-currWindowQuest.IntValue(id_StartTakeGold));
 
 		if(currWindowQuest != null)

@@ -9,6 +9,8 @@ public class Window_Overview : MonoBehaviour
 	public TextMesh text4;
 	
 	public TextMesh[] prod;
+	// What each prod column counts: the goods and the gold that buildings produce.
+	private static eCargo[] prodCargo = { eCargo.wood, eCargo.sailCloth, eCargo.cotton, eCargo.rum, eCargo.ball, eCargo.tGold };
 
 	public void OnEnable()
 	{
@@ -43,9 +45,7 @@ public class Window_Overview : MonoBehaviour
 			Location loc = Map.GetLocation(id);
 			if (loc)
 			{
-				// Comparing against s rather than id, so the current-base marker only matches the
-				// first maxBaseArea+1 bases.
-				if (Player.area == s)
+				if (Player.area == id)
 					text.text += "* "+loc.lName+"\n";
 				else
 					text.text += loc.lName+"\n";
@@ -54,7 +54,7 @@ public class Window_Overview : MonoBehaviour
 				int shipCounter = 0;
 				for (int j = 0; j<6; j++) counter1[j] = 0;
 				for (int j = 0; j<list.Length; j++)
-				if (list[j].area == id)
+				if (list[j] != null && list[j].area == id)
 				{
 					if (list[j].IsShip())
 					{
@@ -67,7 +67,7 @@ public class Window_Overview : MonoBehaviour
 						totalBuildings++;
 						// Only buildings add production; ships are counted but never produce.
 						for (int k = 0; k<6; k++)
-							counter1[k] += BData.ProdAmountOfType(list[j], k);
+							counter1[k] += BData.ProdAmountOfType(list[j], (int)prodCargo[k]);
 					}
 				}
 				for (int j = 0; j<6; j++)

@@ -218,12 +218,12 @@ public class Window_ShipPlans : MonoBehaviour
 		if(Player.GetGold() >= currConstructionOfficeCost)
 		{
 			txt = Trl.GetFormat("tShipPlansStartConstructionQuestion", currConstructionOfficeCost.ToString(),i.ToString());
-			Mission_UI.MessageBoxNoTranslate(txt, true, OnAddConstructionOfficeInfoResult, false, false);
+			Mission_UI.MessageBoxNoTranslate(txt, true, new Mission_UI.BoolCallable(OnAddConstructionOfficeInfoResult), false, false);
 		}
 		else
 		{
 			txt = Trl.GetFormat("tShipPlansStartConstructionNoMoney", currConstructionOfficeCost.ToString(),i.ToString());
-			Mission_UI.MessageBoxNoTranslate(txt, false, OnCloseConstructionOfficeInfo, false, false);
+			Mission_UI.MessageBoxNoTranslate(txt, false, new Mission_UI.BoolCallable(OnCloseConstructionOfficeInfo), false, false);
 		}
 	}
 
@@ -260,7 +260,7 @@ public class Window_ShipPlans : MonoBehaviour
 			
 		gameObject.SetActive(false);
 		string txt = Trl.GetFormat("tShipPlansInDevelopmentFormat", txt2,daysToEnd.ToString());
-		Mission_UI.MessageBoxNoTranslate(txt, false, OnCloseConstructionOfficeInfo, false, false);
+		Mission_UI.MessageBoxNoTranslate(txt, false, new Mission_UI.BoolCallable(OnCloseConstructionOfficeInfo), false, false);
 	}
 
 	//Main

@@ -132,7 +132,7 @@ public class Ship_UI_Recycle : MonoBehaviour
 	{
 		if (!confirm && m != null && ShipData.IsPremium(m, true))
 		{
-			Mission_UI.MessageBoxNoTranslate(Trl.Get("tDestroyPremiumShipWarning"), true, ConfirmRecycleCallback, false, false);
+			Mission_UI.MessageBoxNoTranslate(Trl.Get("tDestroyPremiumShipWarning"), true, new Mission_UI.BoolCallable(ConfirmRecycleCallback), false, false);
 			return;
 		}
 		// Cargo is added before the ship is removed; with no warehouse the ship is still removed

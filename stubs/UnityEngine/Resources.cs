@@ -101,6 +101,11 @@ namespace UnityEngine
 							if (target.GetComponent(t) == null || t == typeof(Transform)) target.AddComponent(t);
 						}
 					}
+				// As in a saved prefab, a serialized array left unset is empty, not null.
+				foreach (MonoBehaviour b in go.GetComponentsInChildren<MonoBehaviour>(true))
+					foreach (System.Reflection.FieldInfo f in b.GetType().GetFields())
+						if (f.FieldType.IsArray && !f.IsStatic && !f.IsNotSerialized && f.GetValue(b) == null)
+							f.SetValue(b, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 				return go;
 			}
 			if (typeName == "TextAsset")

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -24,7 +25,15 @@ public abstract class GameTest : IDisposable
 		foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 			if (!f.IsLiteral && !f.IsInitOnly)
 				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-		type.TypeInitializer?.Invoke(null, null);
+		if (type.TypeInitializer == null)
+			return;
+		// Invoking a static constructor through reflection does nothing once it has run: call it
+		// from IL instead.
+		DynamicMethod init = new DynamicMethod("init", null, Type.EmptyTypes, type, true);
+		ILGenerator il = init.GetILGenerator();
+		il.Emit(OpCodes.Call, type.TypeInitializer);
+		il.Emit(OpCodes.Ret);
+		init.Invoke(null, null);
 	}
 
 	// A scene object carrying the given component, awake as in a loaded scene.

@@ -1,0 +1,23 @@
+using System;
+
+namespace CompilerGenerated
+{
+	/// <summary>
+	/// A callback taking a bool, such as a message box's answer, callable as Boo.Lang.ICallable.
+	/// </summary>
+	public sealed class og : Boo.Lang.ICallable
+	{
+		private readonly Action<bool> handler;
+
+		public og(Action<bool> handler)
+		{
+			this.handler = handler;
+		}
+
+		public object Call(object[] args)
+		{
+			handler((bool)args[0]);
+			return null;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+// Starts the game server stand-in: dotnet run --project stubs/GameServer [webPort [masterPort [chatPort…]]]
+using System;
+using System.Linq;
+using System.Threading;
+
+static class Program
+{
+	static void Main(string[] args)
+	{
+		int[] p = args.Select(int.Parse).ToArray();
+		GameServer.Start(p.Length > 0 ? p[0] : GameServer.defaultWebPort, p.Length > 1 ? p[1] : GameServer.defaultMasterPort, p.Skip(2).ToArray());
+		Console.WriteLine("Game server on 127.0.0.1: web " + GameServer.webPort + ", sessions " + GameServer.masterPort + ", chat " + string.Join(",", GameServer.chatPorts));
+		Thread.Sleep(Timeout.Infinite);
+	}
+}
