@@ -8,7 +8,8 @@ public class UiFrameTests : GameTest
 	class Counter : Boo.Lang.ICallable
 	{
 		public int calls;
-		public object Call(object[] args) { calls++; return null; }
+		public object last;
+		public object Call(object[] args) { calls++; last = args.Length > 0 ? args[0] : null; return null; }
 	}
 
 	// An object whose inspector values are set before it wakes, as a scene's objects are.
@@ -392,5 +393,301 @@ public class UiFrameTests : GameTest
 		MUI_data.Set(eCheck.Script, false);
 		Engine.Wait(3f);
 		Assert.Equal(0.7f, MUI_data.GetFloat(eSlider.ScriptQuality), 3);
+	}
+
+	static GameObject Child(string name, GameObject parent)
+	{
+		GameObject c = new GameObject(name);
+		c.transform.parent = parent.transform;
+		return c;
+	}
+
+	static string Text(GameObject o, string path) { return o.transform.Find(path).GetComponent<TextMesh>().text; }
+
+	static bool Shown(GameObject o, string path) { return o.transform.Find(path).gameObject.activeSelf; }
+
+	static void Click(GameObject o, string path) { o.transform.Find(path).SendMessage("Click"); }
+
+	static void Press(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Engine.RunFrame();
+		Input.SetKey(key, false);
+	}
+
+	static void NoErrors() { Assert.DoesNotContain(Debug.lines, l => l.Key == LogType.Exception || l.Key == LogType.Error); }
+
+	// A Mission_UI of this file's scenes is gone with them.
+	public override void Dispose()
+	{
+		base.Dispose();
+		ResetStatics(typeof(Mission_UI));
+	}
+
+	// The sea scene on a mission: camera, helm, HUD and Mission_UI with its windows, the message box
+	// (each of its buttons closes it, gives the HUD back and answers Mission_UI) and the info banner.
+	static Mission_UI MakeMissionUI()
+	{
+		Player.NewGame();
+		Player.area = 200;
+		Make<CameraMovement>("Camera");
+		Make<ShipControl>();
+		GameObject hud = Make<IngameUI>("HUD").gameObject;
+		GameObject go = new GameObject("Mission_UI");
+		go.SetActive(false);
+		Mission_UI ui = go.AddComponent<Mission_UI>();
+		foreach (string f in new[] { "mapButton", "VictoryWindow", "DefeatWindow", "MultiplayerFinishMissionWindow", "MultiplayerLostShipsWindow",
+			"MultiplayerWarningWindow", "timeLimitItem", "racingInfoItem", "racingScoreWindow", "racingScoreBkg" })
+			typeof(Mission_UI).GetField(f).SetValue(ui, Child(f, go));
+		GameObject box = ui.MessageBoxWindow = Child("MessageBox", go);
+		Child("Text", box).AddComponent<TextMesh>();
+		Child("Text_LeftAligned", box).AddComponent<TextMesh>();
+		Child("Bkg", box).AddComponent<MUI_setup_Bkg>();
+		foreach (string n in "Close Yes No Close2 Yes2 No2 Yes3 No3".Split(' '))
+		{
+			GameObject b = Child("Button" + n, box);
+			MUI_click_ShowHideObjects close = b.AddComponent<MUI_click_ShowHideObjects>();
+			(close.hide, close.show) = (new[] { box }, new[] { hud });
+			MUI_Button answer = b.AddComponent<MUI_Button>();
+			(answer.target, answer.function) = (go, "OnClickMessageBox" + n.TrimEnd('2', '3'));
+			Child("Text", b).AddComponent<TextMesh>();
+		}
+		ui.IngameMessageWindow = Child("IngameMessage", go);
+		Child("Text", Child("Anchor Upper_Center", ui.IngameMessageWindow)).AddComponent<TextMesh>();
+		box.SetActive(false);
+		ui.IngameMessageWindow.SetActive(false);
+		ui.windowsToHide = new[] { hud };
+		ui.chatLines = new TextMesh[0];
+		GameObject shop = new GameObject("IAPShop");
+		shop.SetActive(false);
+		ui.iapShopScript = shop.AddComponent<GameIAPShop>();
+		go.SetActive(true);
+		Engine.RunFrame();
+		return ui;
+	}
+
+	[Fact]
+	public void AYesNoMessageBoxAnswersWhatThePlayerClickedOnce()
+	{
+		Mission_UI ui = MakeMissionUI();
+		GameObject box = ui.MessageBoxWindow, hud = IngameUI.GetWindow();
+		Counter answer = new Counter();
+		Mission_UI.MessageBox("tDeleteSaveWarningInfo1", true, answer);
+		Assert.True(box.activeSelf);
+		Assert.False(hud.activeSelf);
+		Assert.Equal(Trl.Get("tDeleteSaveWarningInfo1"), Text(box, "Text"));
+		Assert.True(Shown(box, "ButtonYes") && Shown(box, "ButtonNo"));
+		Assert.False(Shown(box, "ButtonClose") || Shown(box, "ButtonYes2") || Shown(box, "ButtonYes3"));
+
+		Click(box, "ButtonNo");
+		Assert.False(box.activeSelf);
+		Assert.True(hud.activeSelf);
+		Assert.Equal(1, answer.calls);
+		Assert.Equal(false, answer.last);
+		// A late second click answers nothing more.
+		ui.SendMessage("OnClickMessageBoxYes");
+		Assert.Equal(1, answer.calls);
+
+		Mission_UI.MessageBox("tDeleteSaveWarningInfo1", true, answer);
+		Click(box, "ButtonYes");
+		Assert.Equal(2, answer.calls);
+		Assert.Equal(true, answer.last);
+		NoErrors();
+	}
+
+	[Fact]
+	public void AnUntranslatedMessageBoxClosesOnItsCloseButton()
+	{
+		Mission_UI ui = MakeMissionUI();
+		GameObject box = ui.MessageBoxWindow, hud = IngameUI.GetWindow();
+		Mission_UI.MessageBoxNoTranslate("Land ho!", false, null);
+		Assert.Equal("Land ho!", Text(box, "Text"));
+		Assert.Equal(Trl.Get("tClose"), Text(box, "ButtonClose/Text"));
+		Assert.False(Shown(box, "ButtonYes") || Shown(box, "ButtonClose2"));
+		Click(box, "ButtonClose");
+		Assert.False(box.activeSelf);
+
+		// Over the HUD: the second button set; Close answers as Yes does.
+		Counter answer = new Counter();
+		Mission_UI.MessageBoxNoTranslate("Over the HUD", false, answer, false, false);
+		Assert.True(hud.activeSelf);
+		Assert.False(Shown(box, "ButtonClose"));
+		Click(box, "ButtonClose2");
+		Assert.False(box.activeSelf);
+		Assert.Equal(true, answer.last);
+
+		// A box that waits for an empty screen shows once the open window is gone.
+		IngameUI.Hide();
+		Mission_UI.MessageBoxNoTranslate("Later", false, null, true, true);
+		Engine.Wait(1f);
+		Assert.False(box.activeSelf);
+		IngameUI.Show();
+		Engine.Wait(0.25f);
+		Assert.True(box.activeSelf);
+		Assert.Equal("Later", Text(box, "Text"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void TheInfoBannerHidesAfterItsTimeOrWhenSkipped()
+	{
+		Mission_UI ui = MakeMissionUI();
+		GameObject banner = ui.IngameMessageWindow;
+		Mission_UI.MessageInfo("Enemy sighted", 3f, false);
+		Assert.True(banner.activeSelf);
+		Assert.Equal("Enemy sighted", Text(banner, "Anchor Upper_Center/Text"));
+		ui.SendMessage("OnClickInfoMessage");
+		Engine.Wait(2.9f);
+		Assert.True(banner.activeSelf);
+		Engine.Wait(0.2f);
+		Assert.False(banner.activeSelf);
+
+		// Without a time it stays until skipped or cleared.
+		Mission_UI.MessageInfo("Skip me", 0f, true);
+		Engine.Wait(60f);
+		Assert.True(banner.activeSelf);
+		ui.SendMessage("OnClickInfoMessage");
+		Assert.False(banner.activeSelf);
+		Mission_UI.MessageInfo("Stays", 0f, false);
+		Mission_UI.MessageInfo("", 0f, false);
+		Assert.False(banner.activeSelf);
+		NoErrors();
+	}
+
+	[Fact]
+	public void ATimedHintShowsItsMessageBoxOnlyUpToItsLevel()
+	{
+		Mission_UI ui = MakeMissionUI();
+		GameObject box = ui.MessageBoxWindow;
+		Action hint = () => MakeAsleep<ShowMessaageBox>("Hint", h => { h.text = "tFreeCameraHelpKbd"; h.maxLevel = 2; h.delay = 5f; });
+		hint();
+		Engine.Wait(4.9f);
+		Assert.False(box.activeSelf);
+		Engine.Wait(0.2f);
+		Assert.True(box.activeSelf);
+		Assert.Equal(Trl.Get("tFreeCameraHelpKbd"), Text(box, "Text"));
+		Click(box, "ButtonClose");
+
+		Player.AddExperience(Player.ExpPerLevel(3));
+		hint();
+		Engine.Wait(6f);
+		Assert.False(box.activeSelf);
+		NoErrors();
+	}
+
+	[Fact]
+	public void AProgressFadeShowsAHintThenTheTripAdThenLoadsItsLevel()
+	{
+		Player.NewGame();
+		Application.LoadLevel("sea");
+		MUI_Fade fade = MakeFade();
+		MUI_click_LoadScene_Progress_Fade button = MakeAsleep<MUI_click_LoadScene_Progress_Fade>("ToPort", b => { b.sceneName = "ShipsBook"; b.fadeTime = 1f; });
+		Player.canShowAdsInCurrentTrip = true;
+		int ads = GameAdsController.fullScreenAdsShown, hint = MUI_Fade.hint;
+		Engine.RunFrame();
+
+		button.SendMessage("Click");
+		Assert.True(fade.text.gameObject.activeSelf);
+		Assert.Equal(ShowHint.GetHintText(hint + 1), fade.text.text);
+		Engine.Wait(0.9f);
+		Assert.Equal("sea", Application.loadedLevelName);
+		Assert.Equal(ads, GameAdsController.fullScreenAdsShown);
+		Engine.Wait(0.11f);
+		Assert.Equal("ShipsBook", Application.loadedLevelName);
+		Assert.Equal(ads + 1, GameAdsController.fullScreenAdsShown);
+	}
+
+	[Fact]
+	public void AnAsyncProgressFadeOffTripGoesToTheLoadingLevelWithoutAnAdOrHint()
+	{
+		Player.NewGame();
+		Application.LoadLevel("sea");
+		MUI_Fade fade = MakeFade();
+		MUI_click_LoadScene_Progress_Fade button = MakeAsleep<MUI_click_LoadScene_Progress_Fade>("ToPort",
+			b => { b.sceneName = "ShipsBook"; b.async = true; b.showLoadingText = false; });
+		int ads = GameAdsController.fullScreenAdsShown;
+		button.SendMessage("Click");
+		Assert.False(fade.text.gameObject.activeSelf);
+		Engine.Wait(1f);
+		Assert.Equal(LoadingLevel.levelLoading, Application.loadedLevelName);
+		Assert.Equal(ads, GameAdsController.fullScreenAdsShown);
+	}
+
+	// The HUD's speed button (its icon shows the speed) with the pause button beside it, at sea.
+	static TimeManager MakeSpeedButton()
+	{
+		ResetStatics(typeof(LockGameInput));
+		Player.NewGame();
+		Player.area = 200;
+		MakeMessage();
+		GameObject pause = new GameObject("PauseButton", typeof(MeshRenderer));
+		GameObject go = new GameObject("SpeedButton");
+		go.SetActive(false);
+		go.AddComponent<MeshRenderer>();
+		TimeManager tm = go.AddComponent<TimeManager>();
+		(tm.x1, tm.x2, tm.pauseOn, tm.pauseOff, tm.pauseButton) = (new Material(), new Material(), new Material(), new Material(), pause);
+		go.AddComponent<MUI_Button>().function = "ChangeTime";
+		go.SetActive(true);
+		Engine.RunFrame();
+		return tm;
+	}
+
+	[Fact]
+	public void TheSpeedButtonAndKeySwitchBetweenOneAndThreeTimes()
+	{
+		TimeManager tm = MakeSpeedButton();
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Same(tm.x1, tm.renderer.sharedMaterial);
+
+		tm.SendMessage("Click");
+		Assert.Equal(3f, Time.timeScale);
+		Assert.Same(tm.x2, tm.renderer.sharedMaterial);
+		TextMesh message = GameObject.Find("HUD/Message/Text").GetComponent<TextMesh>();
+		Assert.Equal(Trl.GetFormat("tTimeX", "3"), message.text);
+		// A second of frames is three of game time.
+		float time = Time.time;
+		Engine.RunFrames(50);
+		Assert.Equal(time + 3f, Time.time, 2);
+
+		Press(KeyCode.T);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Same(tm.x1, tm.renderer.sharedMaterial);
+		Assert.Equal(Trl.GetFormat("tTimeX", "1"), message.text);
+		NoErrors();
+	}
+
+	[Fact]
+	public void PauseKeepsTheSpeedToResumeAndThePauseWindowHoldsAgainstTheKeys()
+	{
+		TimeManager tm = MakeSpeedButton();
+		GameObject pauseButton = tm.pauseButton;
+		tm.SendMessage("Click");
+		Press(KeyCode.P);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Same(tm.pauseOn, pauseButton.renderer.sharedMaterial);
+		Assert.Same(tm.x2, tm.renderer.sharedMaterial);
+		Press(KeyCode.P);
+		Assert.Equal(3f, Time.timeScale);
+		Assert.Same(tm.pauseOff, pauseButton.renderer.sharedMaterial);
+
+		// The pause window locks the keys while it is open.
+		GameObject window = new GameObject("PauseWindow");
+		window.AddComponent<LockGameInput>();
+		window.AddComponent<Pause>().SendMessage("PauseOn");
+		Press(KeyCode.T);
+		Press(KeyCode.P);
+		Assert.Equal(0f, Time.timeScale);
+		window.SendMessage("PauseOff");
+		window.SetActive(false);
+		Press(KeyCode.T);
+		Assert.Equal(3f, Time.timeScale);
+
+		// In a match the keys do nothing and a new speed button goes.
+		Make<MultiplayerGame>();
+		Press(KeyCode.T);
+		Press(KeyCode.P);
+		Assert.Equal(3f, Time.timeScale);
+		Assert.False(MakeSpeedButton());
+		NoErrors();
 	}
 }
