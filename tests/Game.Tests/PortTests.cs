@@ -10,6 +10,7 @@ public class PortTests : GameTest
 	{
 		Map.locations = null;
 		base.Dispose();
+		ResetStatics(typeof(Mission_UI));
 	}
 
 	// A new game, and the scene's parties with their flags.
@@ -41,16 +42,23 @@ public class PortTests : GameTest
 	static Ship Town(eLocSize size = eLocSize.big)
 	{
 		NewGame();
-		GameObject go = new GameObject("Town");
-		go.SetActive(false);
-		Location town = go.AddComponent<Location>();
-		town.type = eLoc.town;
-		town.area = 101;
+		Location town = Place(eLoc.town, 101);
 		town.size = size;
-		Map.locations = new[] { town };
 		Player.SetNextLocation(town);
 		Player.StartTrip();
 		return Afloat();
+	}
+
+	// The map's only place.
+	static Location Place(eLoc type, int area)
+	{
+		GameObject go = new GameObject("Place");
+		go.SetActive(false);
+		Location l = go.AddComponent<Location>();
+		l.type = type;
+		l.area = area;
+		Map.locations = new[] { l };
+		return l;
 	}
 
 	static void Build(eBuilding b, int level)
@@ -62,7 +70,8 @@ public class PortTests : GameTest
 	}
 
 	// An object of the scene with a renderer and a collider, set up while inactive: each text,
-	// object (a button) and renderer of its inspector gets one of its own, then setup adds the rest.
+	// object (a button) and renderer of its inspector gets one of its own, each list is empty,
+	// then setup adds the rest.
 	static T Open<T>(Action<T> setup = null) where T : MonoBehaviour
 	{
 		GameObject go = new GameObject(typeof(T).Name);
@@ -72,7 +81,8 @@ public class PortTests : GameTest
 		T w = go.AddComponent<T>();
 		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
 			f.SetValue(w, f.FieldType == typeof(TextMesh) ? Text() : f.FieldType == typeof(GameObject) ? Button()
-				: f.FieldType == typeof(Renderer) ? Child(null, f.Name).AddComponent<MeshRenderer>() : f.GetValue(w));
+				: f.FieldType == typeof(Renderer) ? Child(null, f.Name).AddComponent<MeshRenderer>()
+				: f.FieldType.IsArray ? f.GetValue(w) ?? Array.CreateInstance(f.FieldType.GetElementType(), 0) : f.GetValue(w));
 		setup?.Invoke(w);
 		go.SetActive(true);
 		return w;
@@ -492,6 +502,120 @@ public class PortTests : GameTest
 		dice.transform.rotation = Quaternion.Euler(0, 0, 90);
 		Assert.True(dice.IsReady());
 		Assert.Equal(5, dice.Result());
+		NoErrors();
+	}
+
+	// Mission_UI as the port scene holds it, with its message box: each button answers up to it
+	// and closes the box.
+	static GameObject MessageBox()
+	{
+		Make<CameraMovement>("Camera");
+		GameObject box = new GameObject("MessageBox");
+		foreach (string name in "Close Yes No Close2 Yes2 No2 Yes3 No3".Split(' '))
+		{
+			GameObject b = Button("OnClickMessageBox" + name.TrimEnd('2', '3'), box.transform);
+			b.name = "Button" + name;
+			b.AddComponent<MUI_click_ShowHideObjects>().hide = new[] { box };
+			Text(b.transform);
+		}
+		foreach (string name in new[] { "Text", "Text_LeftAligned" })
+			Child(box.transform, name).AddComponent<TextMesh>().gameObject.AddComponent<MeshRenderer>();
+		Child(box.transform, "Bkg").AddComponent<MUI_setup_Bkg>();
+		Open<Mission_UI>(w => { w.MessageBoxWindow = box; box.transform.parent = w.transform; });
+		return box;
+	}
+
+	// The box's text, answered with its shown button of that name.
+	static string Answer(GameObject box, string answer)
+	{
+		string text = box.transform.Find("Text").GetComponent<TextMesh>().text;
+		box.transform.Cast<Transform>().Single(b => b.name.StartsWith("Button" + answer) && b.gameObject.activeSelf).SendMessage("Click");
+		Assert.False(box.activeSelf);
+		return text;
+	}
+
+	[Fact]
+	public void APremiumShipIsSoldOrScrappedOnlyOnYes()
+	{
+		Port(0, eShipType.manOfWar, eShipType.steamer);
+		Manifest[] fleet = Player.GetShipsManifestsInArea(0);
+		GameObject box = MessageBox();
+		ShipControl.SelectShip(fleet[1].ship);
+		Ship_UI_SellShip sell = Open<Ship_UI_SellShip>(w => w.buttonClose = Close(w.gameObject));
+		sell.SendMessage("OnSellShip");
+		Assert.Equal(Trl.Get("tDestroyPremiumShipWarning"), Answer(box, "No"));
+		Assert.Contains(fleet[1], Player.GetShipsManifestsInArea(0));
+		sell.SendMessage("OnSellShip");
+		Answer(box, "Yes");
+		Assert.Equal(Player.startGold + 12000, Player.GetGold());
+		Assert.DoesNotContain(fleet[1], Player.GetShipsManifestsInArea(0));
+		Assert.False(sell.gameObject.activeSelf);
+
+		ShipControl.SelectShip(fleet[2].ship);
+		Ship_UI_Recycle scrap = Open<Ship_UI_Recycle>(w => w.buttonClose = Close(w.gameObject));
+		scrap.SendMessage("OnRecycle");
+		Assert.Equal(Trl.Get("tDestroyPremiumShipWarning"), Answer(box, "Yes"));
+		Assert.Equal(new[] { fleet[0] }, Player.GetShipsManifestsInArea(0));
+		NoErrors();
+	}
+
+	[Fact]
+	public void TheConstructionOfficeAsksItsPriceAndDaysAndTellsWhereAndWhen()
+	{
+		Port(0);
+		Build(eBuilding.ConstructionOffice, 1);
+		Player.AddShipPlans((int)eShipType.xebec, 40);
+		Player.SetGold(3401);
+		Place(eLoc.@base, 0).lName = "Home Bay";
+		GameObject box = MessageBox();
+		Window_ShipPlans plans = Plans();
+		// 4200 * 1.5 for the unknown 60%, less the office's 10%; 3 * 5 * 60% days, less 10%, at 6% a day.
+		Rows(plans.scroller)[0].SendMessage("Click");
+		Assert.Equal("Completing these plans costs 3402 gold and takes 10 days. You have not enough gold.", Answer(box, "Close"));
+		Assert.True(plans.gameObject.activeSelf);
+		Assert.Equal(3401, Player.GetGold());
+
+		Player.SetGold(4000);
+		Engine.RunFrame();
+		Rows(plans.scroller)[0].SendMessage("Click");
+		Assert.Equal("The Construction Office can complete these plans for 3402 gold in 10 days. Start?", Answer(box, "Yes"));
+		Assert.Equal(598, Player.GetGold());
+		Assert.True(plans.gameObject.activeSelf);
+
+		Player.day = 2;
+		Engine.RunFrame();
+		Rows(plans.scroller).Single().SendMessage("Click");
+		Assert.Equal("The plans are being completed in Home Bay. Ready in 8 days.", Answer(box, "Close"));
+		Assert.True(plans.gameObject.activeSelf);
+		NoErrors();
+	}
+
+	[Fact]
+	public void AVideoPaysForAFullRepairInTheShipyardOnceInAWhile()
+	{
+		ResetStatics(typeof(GameAdsController));
+		Manifest m = Port(0).manifest;
+		m.hull = 30;
+		m.sail = 20;
+		GameObject box = MessageBox();
+		Ship_UI_Repairs r = Open<Ship_UI_Repairs>();
+		GameConditionResult offer = new GameConditionResult();
+		r.SendMessage("GameCondition_CanShowFreeRepairForVideo", offer);
+		Assert.True(offer.result);
+		r.SendMessage("OnFreeRepairForVideoAd");
+		Assert.Equal(Trl.Get("tFreeRepairForVideoQuestion"), Answer(box, "No"));
+		Assert.Equal(30, m.hull);
+
+		GameAdsController.TestOnlyWatchNextRewardVideo();
+		r.SendMessage("OnFreeRepairForVideoAd");
+		Answer(box, "Yes");
+		Assert.Equal(new[] { 40, 30, Player.startGold }, new[] { m.hull, m.sail, Player.GetGold() });
+		// Its wait starts again: none is offered for a damaged ship now.
+		m.hull = 30;
+		r.SendMessage("UpdateStatus");
+		offer.result = false;
+		r.SendMessage("GameCondition_CanShowFreeRepairForVideo", offer);
+		Assert.False(offer.result);
 		NoErrors();
 	}
 }

@@ -239,6 +239,8 @@ public class ShipsTests : GameTest
 	public void BoardingMovesCargoCrewAndGunsAndTakesTheShip()
 	{
 		Ship ship = PutToSea();
+		Mission_UI mui = MakeMissionUI();
+		MapOfTowns();
 		Ship prize = Spawn(eShipType.sloop, eParty.pirate1, new Vector3(25, 0, 0));
 		Manifest p = prize.manifest;
 		p.hold.Add(eCargo.rum, 10);
@@ -250,7 +252,11 @@ public class ShipsTests : GameTest
 		Assert.True(Ship_UI_Abordage.buttonVisible);
 		Assert.True(ui.floatingCargoButton.activeSelf);
 
+		// The pirate captain's cabin holds a treasure map.
+		Luck(30);
 		ui.SendMessage("Abordage");
+		Assert.Equal(Trl.Get("tFoundTreasureMapInPirateShip"), Message(mui));
+		Assert.Equal(new[] { 1, 101 }, new[] { Player.currTreasureIslandId, Player.currTreasureIslandTownId });
 		Assert.True(ui.abordageScreen.activeSelf);
 		Assert.False(ui.mainScreen.activeSelf);
 		Assert.Equal(Trl.Get("tBoarding"), ui.title.text);
@@ -285,8 +291,9 @@ public class ShipsTests : GameTest
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<CargoHold.Button>());
 		NoErrors();
 
-		// The prize and the goods are in the saved fleet.
+		// The prize, the goods and the map are saved.
 		Player.Load();
+		Assert.Equal(1, Player.currTreasureIslandId);
 		Manifest[] fleet = Player.GetShipsManifestsInArea(0);
 		Assert.Equal(2, fleet.Length);
 		Assert.Contains(fleet, x => x.GetCrew() == 6 && x.GetTotalGunsCount() == 6 && x.hold.GetCount(eCargo.rum) == 1);
@@ -303,6 +310,7 @@ public class ShipsTests : GameTest
 	{
 		Ship ship = PutToSea();
 		Make<IngameUI>();
+		Mission_UI ui = MakeMissionUI();
 		Manifest m = ship.manifest;
 		m.crew = 10;
 		GameObject wreck = Afloat("Area/OpenWorldWreck", new Vector3(100, 0, 0));
@@ -318,8 +326,9 @@ public class ShipsTests : GameTest
 		Assert.InRange(Player.GetGold() - Player.startGold, 22 + 3, 76 + 24);
 		Assert.InRange(m.hold.count.Sum() - 12, 2, 3);
 		Assert.False(wreck.GetComponent<Wreck>().circle.activeSelf);
-		// Mission_UI is not building yet: here its message box, shown after each find, has no window.
-		NoErrors("at Mission_UI.MessageBox");
+		// Each find is told in the message box; the last one stays up.
+		Assert.NotNull(Message(ui));
+		NoErrors();
 	}
 
 	[Fact]
@@ -432,5 +441,216 @@ public class ShipsTests : GameTest
 		Engine.RunFrame();
 		Assert.False(m.ship);
 		NoErrors();
+	}
+
+	public override void Dispose()
+	{
+		ResetStatics(typeof(Map));
+		base.Dispose();
+	}
+
+	// The sea scene's Mission_UI, its windows and its message box's parts; the shop stays closed.
+	static Mission_UI MakeMissionUI()
+	{
+		GameObject go = new GameObject("Mission_UI");
+		go.SetActive(false);
+		Mission_UI ui = go.AddComponent<Mission_UI>();
+		foreach (FieldInfo f in typeof(Mission_UI).GetFields().Where(f => f.FieldType == typeof(GameObject)))
+			f.SetValue(ui, Child(go, f.Name));
+		ui.chatLines = new TextMesh[0];
+		ui.windowsToHide = new GameObject[0];
+		GameObject shop = Child(go, "Shop");
+		shop.SetActive(false);
+		ui.iapShopScript = shop.AddComponent<GameIAPShop>();
+		foreach (string b in "Close Yes No Close2 Yes2 No2 Yes3 No3".Split(' '))
+			Child(Child(ui.MessageBoxWindow, "Button" + b), "Text").AddComponent<TextMesh>();
+		foreach (string t in new[] { "Text", "Text_LeftAligned" })
+			Child(ui.MessageBoxWindow, t).AddComponent<TextMesh>().gameObject.AddComponent<MeshRenderer>();
+		Child(ui.MessageBoxWindow, "Bkg").AddComponent<MUI_setup_Bkg>();
+		ui.MessageBoxWindow.SetActive(false);
+		go.SetActive(true);
+		return ui;
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// The message box's text, null while it is closed.
+	static string Message(Mission_UI ui)
+	{
+		return ui.MessageBoxWindow.activeSelf ? ui.MessageBoxWindow.transform.Find("Text").GetComponent<TextMesh>().text : null;
+	}
+
+	static Window_RepairKit OpenRepairKit()
+	{
+		GameObject go = new GameObject("Window_RepairKit");
+		go.SetActive(false);
+		Window_RepairKit w = go.AddComponent<Window_RepairKit>();
+		w.text = Enumerable.Range(0, 8).Select(i => Child(go, "Text" + i).AddComponent<TextMesh>()).ToArray();
+		go.SetActive(true);
+		return w;
+	}
+
+	static int[] State(Manifest m)
+	{
+		return new[] { m.GetHull(), m.GetHullLeft(), m.GetSail(), m.GetSailBack(), m.GetTotalGunsCount() };
+	}
+
+	[Fact]
+	public void TheRepairKitWindowRepairsWithTheSkillsCargoAndKitsItNeeds()
+	{
+		Ship ship = PutToSea();
+		Manifest m = ship.manifest;
+		m.hull = 30;
+		m.hullLeft = 36;
+		m.sail = 20;
+		ship.RemoveOneCannon();
+		m.hold.Add(eCargo.wood, 2);
+		m.hold.Add(eCargo.sailCloth, 1);
+		m.hold.Add(eCargo.cannon, 2);
+		Window_RepairKit w = OpenRepairKit();
+		Assert.Equal(Trl.Get("tRepairsWoodNo"), w.text[1].text);
+		// Without the skills the cargo stays in the hold.
+		foreach (string b in new[] { "RepairHull", "RepairSail", "MountCannon" })
+			w.SendMessage(b);
+		Assert.Equal(new[] { 30, 36, 20, 30, 7 }, State(m));
+		foreach (int skill in new[] { 19, 20, 21 })
+			Player.upgrade.Add(skill);
+		// A wood or sailcloth gives five points to the worse side or sail, a cannon fills a gap.
+		foreach (string b in new[] { "RepairHull", "RepairSail", "RepairSail", "MountCannon", "MountCannon" })
+			w.SendMessage(b);
+		Assert.Equal(new[] { 35, 36, 25, 30, 8 }, State(m));
+		Assert.Equal(new[] { "1", Trl.Get("tRepairsWood"), "0" }, w.text.Take(3).Select(t => t.text));
+		m.hull = m.hullLeft = 40;
+		w.SendMessage("RepairHull");
+		Assert.Equal(1, m.hold.GetCount(eCargo.wood));
+
+		// A kit restores her whole, and is kept while she is sound.
+		Player.special.AddRepairKit(2);
+		m.hull = 20;
+		m.sailBack = 10;
+		ship.RemoveOneCannon();
+		w.SendMessage("RepairNow");
+		Assert.Equal(new[] { 40, 40, 30, 30, 8 }, State(m));
+		w.SendMessage("RepairNow");
+		Assert.Equal("1", w.text[6].text);
+		Assert.Equal(Trl.Get("tRepairsRapairKit"), w.text[7].text);
+		NoErrors();
+	}
+
+	[Fact]
+	public void WithoutAKitTheFreeRepairIsGivenOnlyForAWatchedVideo()
+	{
+		Ship ship = PutToSea();
+		Mission_UI ui = MakeMissionUI();
+		ship.manifest.hull = 20;
+		Window_RepairKit w = OpenRepairKit();
+		Assert.Equal(Trl.Get("tRepairsFreeRepairKidForVideoAd"), w.text[7].text);
+		// Declined, or the video left before its end: no repair.
+		w.SendMessage("RepairNow");
+		Assert.Equal(Trl.Get("tFreeRepairForVideoQuestion"), Message(ui));
+		ui.SendMessage("OnClickMessageBoxNo");
+		w.SendMessage("RepairNow");
+		ui.SendMessage("OnClickMessageBoxYes");
+		Assert.Equal(20, ship.manifest.GetHull());
+		w.SendMessage("RepairNow");
+		GameAdsController.TestOnlyWatchNextRewardVideo();
+		ui.SendMessage("OnClickMessageBoxYes");
+		Assert.Equal(40, ship.manifest.GetHull());
+		// The next free repair waits for the config's time.
+		Assert.Equal(Trl.Get("tRepairsRapairKitNo"), w.text[7].text);
+		ship.manifest.hull = 20;
+		ui.MessageBoxWindow.SetActive(false);
+		w.SendMessage("RepairNow");
+		Assert.Null(Message(ui));
+		NoErrors();
+	}
+
+	// The sea scene's map, hidden: a town and, 50 miles off, a treasure island.
+	static void MapOfTowns()
+	{
+		GameObject go = new GameObject("Map");
+		go.SetActive(false);
+		Map.instance = go.AddComponent<Map>();
+		Map.instance.scroll = Child(go, "Scroll").AddComponent<MUI_Scroll>();
+		Location town = Child(Child(go, "MapPart"), "Town").AddComponent<Location>();
+		town.type = eLoc.town;
+		town.area = 101;
+		town.transform.position = new Vector3(3, 0, 0);
+		Location island = Child(go, "Island").AddComponent<Location>();
+		island.type = eLoc.treasureIsland;
+		island.area = 1;
+		island.transform.position = new Vector3(2, 0, 0);
+		Map.locations = new[] { town };
+		Map.treasureIslands = new[] { island };
+	}
+
+	// The roll of a hundred after the given other rolls falls under the chance.
+	static void Luck(int chance, int after = 0)
+	{
+		int seed = 0;
+		do UnityEngine.Random.seed = ++seed; while (Enumerable.Range(0, after + 1).Select(i => UnityEngine.Random.Range(0, 100)).Last() >= chance);
+		UnityEngine.Random.seed = seed;
+	}
+
+	[Fact]
+	public void ARescuedSailorBringsATreasureMapAndIsRescuedOnce()
+	{
+		Ship ship = PutToSea();
+		Make<IngameUI>();
+		Mission_UI ui = MakeMissionUI();
+		MapOfTowns();
+		ship.manifest.crew = 10;
+		Afloat("FloatingSailor", new Vector3(0, 0, 50));
+		Engine.Wait(1);
+		Luck(25, 1);
+		Engine.Wait(5);
+		int gold = Player.GetGold() - Player.startGold;
+		Assert.Equal(Trl.GetFormat("tSurvivorFound_WidthTreasureMap", gold), Message(ui));
+		Assert.Equal(new[] { 1, 101 }, new[] { Player.currTreasureIslandId, Player.currTreasureIslandTownId });
+		Engine.Wait(6);
+		Assert.Equal(11, ship.manifest.GetCrew());
+		Assert.Equal(Player.startGold + gold, Player.GetGold());
+
+		// A crate found with a full hold is told, and lost.
+		CargoHold hold = ship.manifest.hold;
+		hold.Add(eCargo.wood, hold.GetFreeSpaceFor(eCargo.wood));
+		int[] count = hold.count.ToArray();
+		Afloat("FloatingCrate", new Vector3(0, 0, 50));
+		Engine.Wait(6);
+		Assert.EndsWith("\n\n" + Trl.Get("tButWeHaveNoSpace"), Message(ui));
+		Assert.Equal(count, hold.count);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType<FloatingCrate>());
+		NoErrors();
+	}
+
+	[Fact]
+	public void BoardingTheSlaveShipFreesHerCaptivesAndTakesHer()
+	{
+		Ship ship = PutToSea();
+		Mission_UI mui = MakeMissionUI();
+		ship.manifest.crew = 8;
+		Manifest m = new Manifest();
+		m.Init(eManifest.ship, ShipData.GetSlaveShip());
+		m.SpawnShip(new Vector3(25, 0, 0), 0);
+		m.ship.SetParty(eParty.spain);
+		m.ship.SetSlaveShip(true);
+		m.crew = 1;
+		Ship_UI_Abordage ui = MakeBoardingWindow();
+		Engine.Wait(6);
+		Assert.True(Ship_UI_Abordage.buttonVisible);
+		ui.SendMessage("Abordage");
+		Assert.Equal(Trl.Get("tAbordageSlaveShip"), Message(mui));
+		Assert.False(ui.abordageScreen.activeSelf);
+		Assert.Equal(new[] { 20, ShipData.GetCrew(m) }, new[] { ship.manifest.GetCrew(), m.GetCrew() });
+		Assert.False(m.ship.IsSlaveShip());
+		Assert.Contains(m.ship, ShipControl.GetShips());
+		NoErrors();
+		Player.Load();
+		Assert.Equal(2, Player.GetShipsManifestsInArea(0).Length);
 	}
 }
