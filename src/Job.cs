@@ -49,6 +49,9 @@ public class Job
 	{
 		Set(eJob.sideQuest, targetArea, eParty.player, 0);
 		area2 = secondArea;
+		// A quest fought on a mission location gets its mission there (renewed on each level start).
+		if (IsJobOnMission() && !SideQuestsManager.ActiveQuestJob_IsMissionFindTreasure())
+			Player.GenerateSideQuestMission(targetArea);
 		Player.RaiseChangesCounter();
 	}
 

@@ -167,6 +167,9 @@ public class SideQuestsManager : MonoBehaviour
 		
 		FillEnabledQuestsIcons();
 
+		// The level starts where the player arrived: a quest ended by arriving here ends now.
+		ActiveQuestJob_Check();
+
 		// On scene start, a side-quest job that is on a mission, other than treasure finding, gets
 		// its mission regenerated for the job's area.
 		if(!RuntimeServices.EqualityOperator(activeQuest, null) && Player.job.Has() && Player.job.GetJobType() == eJob.sideQuest

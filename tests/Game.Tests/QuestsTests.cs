@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -67,9 +68,19 @@ public class QuestsTests : GameTest
 		w.buttonClose = Button(go, "Close", go, "OnClose");
 		w.buttonCloseSingle = Button(go, "CloseSingle", go, "OnClose");
 		w.buttonResign = Button(go, "Resign", go, "OnResign");
-		w.buttonNextLine = Button(go, "NextLine", go, "Next");
+		// The next-line button hides itself, then steps the dialog.
+		w.buttonNextLine = Part(go, "NextLine", typeof(MUI_click_ShowHideObjects));
+		w.buttonNextLine.GetComponent<MUI_click_ShowHideObjects>().hide = new[] { w.buttonNextLine };
+		MUI_Button next = w.buttonNextLine.AddComponent<MUI_Button>();
+		next.target = go;
+		next.function = "Next";
 		w.buttonNextLine.SetActive(false);
-		w.customChoiceButtons = new GameObject[0];
+		w.customChoiceButtons = Enumerable.Range(0, 2).Select(i => Button(go, "Choice" + i, go, "OnCustomChoice")).ToArray();
+		for (int i = 0; i < 2; i++)
+		{
+			w.customChoiceButtons[i].GetComponent<MUI_Button>().param = i;
+			Text(w.customChoiceButtons[i], "Label");
+		}
 		return w;
 	}
 
@@ -86,6 +97,7 @@ public class QuestsTests : GameTest
 		go.SetActive(false);
 		Location l = go.AddComponent<Location>();
 		l.area = area;
+		l.lName = "Port " + area;
 		return l;
 	}
 
@@ -122,7 +134,7 @@ public class QuestsTests : GameTest
 		Player.task = 19;
 		manager.FillEnabledQuestsIcons();
 		Assert.Equal("icon_small_captain", IconOf(manager.questIngameIcons[0]));
-		Assert.DoesNotContain(Debug.lines, l => l.Key == LogType.Exception || l.Key == LogType.Error);
+		NoErrors();
 	}
 
 	[Fact]
@@ -156,7 +168,7 @@ public class QuestsTests : GameTest
 		Assert.False(window.gameObject.activeSelf);
 		Engine.Wait(1.2f);
 		Assert.Equal(LoadingLevel.levelGame, Application.loadedLevelName);
-		Assert.DoesNotContain(Debug.lines, l => l.Key == LogType.Exception || l.Key == LogType.Error);
+		NoErrors();
 	}
 
 	[Fact]
@@ -196,7 +208,7 @@ public class QuestsTests : GameTest
 		Engine.RunFrames(2);
 		Assert.False(replay.activeSelf);
 		Assert.Equal("icon_small_captain", IconOf(manager.questIngameIcons[0]));
-		Assert.DoesNotContain(Debug.lines, l => l.Key == LogType.Exception || l.Key == LogType.Error);
+		NoErrors();
 	}
 
 	[Fact]
@@ -227,7 +239,7 @@ public class QuestsTests : GameTest
 		Player.Load();
 		Assert.Equal("0", SideQuestsManager.GetSaveString());
 		Assert.Equal(Player.startGold, Player.GetGold());
-		Assert.DoesNotContain(Debug.lines, l => l.Key == LogType.Exception || l.Key == LogType.Error);
+		NoErrors();
 	}
 
 	[Fact]
@@ -270,6 +282,291 @@ public class QuestsTests : GameTest
 		scroll.GetComponentsInChildren<MUI_Button>().First(b => b.name.StartsWith("Hide") && b.gameObject.activeInHierarchy).SendMessage("Click");
 		Engine.RunFrame();
 		Assert.Equal(new[] { "Sailing", "Trading", "Buying and selling..." }, lines().Take(3).Select(t => t.text));
-		Assert.DoesNotContain(Debug.lines, l => l.Key == LogType.Exception || l.Key == LogType.Error);
+		NoErrors();
+	}
+
+	// The sea level as it holds the quests: Mission_UI with its windows and the quest dialog, the
+	// HUD, the quest icon, and these places on the sea map.
+	static SideQuestsManager Scene(params Location[] map)
+	{
+		Map.locations = map;
+		GameObject go = new GameObject("Mission_UI");
+		go.SetActive(false);
+		Mission_UI ui = go.AddComponent<Mission_UI>();
+		foreach (FieldInfo f in typeof(Mission_UI).GetFields())
+			if (f.FieldType == typeof(GameObject))
+				f.SetValue(ui, Part(go, f.Name));
+			else if (f.FieldType == typeof(TextMesh))
+				f.SetValue(ui, Part(go, f.Name, typeof(TextMesh)).GetComponent<TextMesh>());
+			else if (f.FieldType.IsArray)
+				f.SetValue(ui, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+		GameObject shop = Part(go, "Shop");
+		shop.SetActive(false);
+		ui.iapShopScript = shop.AddComponent<GameIAPShop>();
+		ui.windowQuest = MakeQuestWindow();
+		go.SetActive(true);
+		Make<IngameUI>();
+		return MakeManager(1);
+	}
+
+	static Location MissionArea(int area)
+	{
+		Location l = Town(area);
+		l.type = eLoc.mission;
+		l.transform.parent = new GameObject("Missions").transform;
+		return l;
+	}
+
+	// The battle's part of the level: camera, parties and helm (see ShipsTests), then the level
+	// starts with its mission as Map.Start starts it.
+	static void Battle()
+	{
+		Weather.SetWindDirection(Vector3.forward);
+		Make<CameraMovement>("Camera");
+		Make<Party>().flag = Enumerable.Range(0, 51).Select(i => new Material()).ToArray();
+		Make<ShipControl>().status = new GameObject("Status").AddComponent<TextMesh>();
+		Player.StartLevel();
+		Engine.RunFrames(3);
+	}
+
+	static Window_Quest Dialog { get { return Mission_UI.Instance().windowQuest; } }
+
+	static string Shown()
+	{
+		return Dialog.gameObject.activeSelf ? (Dialog.icon.activeSelf ? Dialog.dialogText : Dialog.dialogTextFullWidth).text : null;
+	}
+
+	static string[] Buttons()
+	{
+		return Dialog.GetComponentsInChildren<MUI_Button>().Where(b => b.gameObject.activeSelf).Select(b => b.name).ToArray();
+	}
+
+	// Chosen on the map (Map.SetSail): the fleet sails there and the sea level loads.
+	static void Sail(int area)
+	{
+		Player.SetNextLocation(Map.GetLocation(area));
+		Player.StartTrip();
+		Application.LoadLevel("sea");
+	}
+
+	static void NoErrors(string except = null)
+	{
+		Assert.DoesNotContain(Debug.lines, l => (l.Key == LogType.Exception || l.Key == LogType.Error) && (except == null || !l.Value.Contains(except)));
+	}
+
+	[Fact]
+	public void AQuestIsTakenInItsDialogAndTheLetterDeliveredOnArrival()
+	{
+		SideQuestsManager.LoadFromString("1,55,0");
+		GameObject icon = Scene(Town(102)).questIngameIcons[0];
+		Engine.RunFrames(2);
+		int gold = Player.GetGold();
+		icon.SendMessage("Click");
+		Assert.Equal("Carry my letter to the governor of Port 102. The courier's deposit is 50 gold. Your reward: 300 gold.", Shown());
+		Assert.Equal("The Governor", Dialog.characterName.text);
+		Assert.Equal("icon_governor", Dialog.icon.renderer.sharedMaterial.name);
+		Assert.Equal(new[] { "Yes", "No" }, Buttons());
+		Assert.False(IngameUI.IsVisible());
+
+		// Refused: the refusal is told, nothing is charged, the quest stays on offer.
+		Dialog.buttonNo.SendMessage("Click");
+		Assert.Equal("Then I shall find another courier.", Shown());
+		Dialog.buttonCloseSingle.SendMessage("Click");
+		Assert.Null(Shown());
+		Assert.True(IngameUI.IsVisible());
+		Assert.Equal(gold, Player.GetGold());
+		Assert.False(Player.job.Has());
+
+		// Accepted: the deposit is paid, the job given and briefed, with a Resign button.
+		icon.SendMessage("Click");
+		Dialog.buttonYes.SendMessage("Click");
+		Assert.Equal(gold - 50, Player.GetGold());
+		Assert.Equal(eJob.sideQuest, Player.job.GetJobType());
+		Assert.Equal(102, Player.job.GetArea());
+		Assert.Equal("Sail straight to Port 102 and call at no other port, or the letter is void.", Shown());
+		Assert.Equal(new[] { "Close", "Resign" }, Buttons());
+		Dialog.buttonClose.SendMessage("Click");
+		Assert.True(Player.job.Has());
+
+		// At Port 102 the letter is delivered: the reward is paid and the progress saved.
+		Sail(102);
+		gold = Player.GetGold();
+		Scene(Town(102));
+		Engine.RunFrames(2);
+		Assert.Equal("The letter arrived safely. Your reward: 300 gold.", Shown());
+		Assert.Equal(gold + 300, Player.GetGold());
+		Assert.False(Player.job.Has());
+		Assert.Contains(";QUESTS;1,56,0;", PlayerPrefs.GetString(Player.saveKey));
+		NoErrors();
+	}
+
+	[Fact]
+	public void TheCargoBroughtToTheTownSolvesTheTransportQuest()
+	{
+		SideQuestsManager.LoadFromString("1,56,0");
+		Player.day = 1;
+		Player.area = 102;
+		Manifest ship = Player.GetShipsManifestsInArea(0)[0];
+		ship.area = 102;
+		GameObject icon = Scene(Town(103)).questIngameIcons[0];
+		Engine.RunFrames(2);
+		icon.SendMessage("Click");
+		Assert.Equal("Port 103 needs 20 " + Cargo.GetName(eCargo.wood) + " to mend its piers. Leave 100 gold as a pledge and bring it there. Your reward: 500 gold, 2 rubies.", Shown());
+		Dialog.buttonYes.SendMessage("Click");
+		Assert.Null(Shown());
+		Assert.Equal(103, Player.job.GetArea());
+
+		ship.hold.Add(eCargo.wood, 25);
+		Sail(103);
+		int gold = Player.GetGold();
+		Scene(Town(103));
+		Engine.RunFrames(2);
+		Assert.Equal("The piers will be mended. Your reward: 500 gold, 2 rubies.", Shown());
+		Assert.Equal(gold + 500, Player.GetGold());
+		Assert.Equal(2, Player.GetRubyCount());
+		Assert.Equal(5, Player.CountCargoInAllShips(eCargo.wood));
+		Assert.False(Player.job.Has());
+		NoErrors();
+	}
+
+	[Fact]
+	public void AQuestIsLostAtAnotherPortOrWithoutItsCargoOrWhenResigned()
+	{
+		// Resigned from its briefing, the quest is dropped and offered again; the deposit stays paid.
+		SideQuestsManager.LoadFromString("1,55,0,a,56,0");
+		Player.job.ActivateSideQuest(102, -1);
+		GameObject icon = Scene(Town(102), Town(104)).questIngameIcons[0];
+		Engine.RunFrames(2);
+		icon.SendMessage("Click");
+		Dialog.buttonResign.SendMessage("Click");
+		Assert.False(Player.job.Has());
+		Assert.Equal("1,55,0", SideQuestsManager.GetSaveString());
+		Assert.True(icon.activeSelf);
+
+		// The letter is void at another port.
+		icon.SendMessage("Click");
+		Dialog.buttonYes.SendMessage("Click");
+		Dialog.buttonClose.SendMessage("Click");
+		Sail(104);
+		Scene(Town(103));
+		Engine.RunFrames(2);
+		Assert.Equal("You called at another port. The letter is void.", Shown());
+		Assert.False(Player.job.Has());
+		Assert.Equal("1,55,0", SideQuestsManager.GetSaveString());
+
+		// The timber is lost when the hold lacks it.
+		SideQuestsManager.LoadFromString("1,56,0,a,57,0");
+		Player.job.ActivateSideQuest(103, -1);
+		int gold = Player.GetGold();
+		Sail(103);
+		Scene(Town(103));
+		Engine.RunFrames(2);
+		Assert.Equal("You did not bring the 20 " + Cargo.GetName(eCargo.wood) + ". The job is lost.", Shown());
+		Assert.Equal(gold, Player.GetGold());
+		Assert.False(Player.job.Has());
+		NoErrors();
+	}
+
+	[Fact]
+	public void ADialogQuestPaysAtOnceAndTheNextIsOffered()
+	{
+		SideQuestsManager manager = Scene(Town(0), Town(102));
+		Engine.RunFrames(2);
+		manager.questIngameIcons[0].SendMessage("Click");
+		// The governor and his mate speak in turn; the answer waits for the last line.
+		Assert.Equal("Welcome to Port 0, captain. The colony needs able sailors, and I hear you are one.", Shown());
+		Assert.Equal(new[] { "NextLine" }, Buttons());
+		Dialog.buttonNextLine.SendMessage("Click");
+		Assert.Equal("The Governor pays well, captain. Shall we hear him out?", Shown());
+		Assert.Equal("First Mate", Dialog.characterName.text);
+		Assert.Equal("icon_mate", Dialog.icon.renderer.sharedMaterial.name);
+		Dialog.buttonNextLine.SendMessage("Click");
+		Assert.Equal("Take this purse as a sign of goodwill: 200 gold, 1 skill points.", Shown());
+		Assert.Equal(new[] { "Yes", "No" }, Buttons());
+
+		Dialog.buttonYes.SendMessage("Click");
+		Assert.Null(Shown());
+		Assert.Equal(Player.startGold + 200, Player.GetGold());
+		Assert.Equal(1, Player.GetSkillPoints());
+		Assert.False(Player.job.Has());
+		Assert.Equal(new[] { 56 }, manager.GetEnabledQuests().Select(q => q.uid));
+		// Window_Quest.Next also sends "Next" to the dialog's text, which no class receives.
+		NoErrors("SendMessage Next has no receiver");
+	}
+
+	[Fact]
+	public void ACustomChoiceIsAnsweredAndPaid()
+	{
+		SideQuestsManager.LoadFromString("1,59,0,2,63,0");
+		SideQuestsManager manager = Scene();
+		Engine.RunFrames(2);
+		manager.questIngameIcons[0].SendMessage("Click");
+		Assert.Equal("Two captains ask for my ships. Whom shall I help?", Shown());
+		Assert.Equal(new[] { "Choice0", "Choice1" }, Buttons());
+		Assert.Equal(new[] { "The merchant", "The navy" }, Dialog.customChoiceButtons.Select(b => b.GetComponentInChildren<TextMesh>().text));
+
+		Dialog.customChoiceButtons[1].SendMessage("Click");
+		Assert.Equal("The navy thanks you. Your reward: 2 skill points.", Shown());
+		Assert.Equal(new[] { "CloseSingle" }, Buttons());
+		Assert.Equal(2, Player.GetSkillPoints());
+		Assert.Equal("1,59,0,2,64,0", SideQuestsManager.GetSaveString());
+		NoErrors();
+	}
+
+	[Fact]
+	public void SinkingTheRaidersInTheQuestsBattleSolvesItWithAShipAndCrew()
+	{
+		ResetStatics(typeof(ShipControl));
+		Player.task = 19;
+		SideQuestsManager.LoadFromString("1,58,0");
+		GameObject icon = Scene(MissionArea(250)).questIngameIcons[0];
+		Engine.RunFrames(2);
+		icon.SendMessage("Click");
+		string reward = "a " + ShipData.GetTypeName(3);
+		Assert.Equal("Pirate raiders prey on our waters. Sink them. Your reward: " + reward + ".", Shown());
+		Dialog.buttonYes.SendMessage("Click");
+		Assert.Equal(250, Player.job.GetArea());
+
+		Sail(250);
+		Player.GetShipsManifestsInArea(250)[0].crew = 5;
+		Scene(MissionArea(250));
+		Battle();
+		Ship[] enemies = UnityEngine.Object.FindObjectsOfType<Ship>().Where(s => s.party == eParty.pirate).ToArray();
+		Assert.NotEmpty(enemies);
+		foreach (Ship s in enemies)
+			s.HitHull(10000, eParty.player);
+		Engine.Wait(2);
+		Assert.Equal("The raiders are sunk. Your reward: " + reward + ".", Shown());
+		Assert.False(Player.job.Has());
+		Assert.Equal(15, ShipControl.GetShip().manifest.GetCrew());
+		Assert.Contains(Player.GetShipsManifestsInArea(250), m => m.typeID == 3);
+		NoErrors();
+	}
+
+	[Fact]
+	public void LosingTheShipToRescueFailsTheQuestAndTheBattleIsFoughtAgain()
+	{
+		ResetStatics(typeof(ShipControl));
+		Player.task = 19;
+		SideQuestsManager.LoadFromString("2,60,0,a,61,0");
+		Scene(MissionArea(250));
+		Player.job.ActivateSideQuest(250, -1);
+		Sail(250);
+		Scene(MissionArea(250));
+		Battle();
+		Ship rescued = UnityEngine.Object.FindObjectsOfType<Ship>().Single(s => s.party == eParty.british);
+		Assert.Equal("Lucky Star", rescued.manifest.myName);
+		rescued.HitHull(10000, eParty.pirate);
+		Engine.Wait(2);
+		Assert.Equal("The merchant ship was lost.", Shown());
+		Assert.False(Player.job.Has());
+
+		// Closing it loads the game saved on arrival: the quest is on again and its level reloads.
+		Dialog.buttonCloseSingle.SendMessage("Click");
+		Engine.Wait(1.2f);
+		Assert.Equal(LoadingLevel.levelGame, Application.loadedLevelName);
+		Assert.True(Player.job.Has());
+		Assert.Equal("2,60,0,a,61,0", SideQuestsManager.GetSaveString());
+		NoErrors();
 	}
 }
