@@ -13,13 +13,20 @@ public class MUI_Button : MonoBehaviour
 	public string function = "";
 	public int param;
 
+	// The shop's buttons send an item's sku instead ("SetParam").
+	protected string paramText;
 	protected bool disabled;
 	protected bool down;
 	protected float blinkEnd;
 
 	public virtual void Click()
 	{
-		if (!disabled && function.Length > 0) Send(param);
+		if (!disabled && function.Length > 0) Send(paramText ?? (object)param);
+	}
+
+	public virtual void SetParam(string p)
+	{
+		paramText = p;
 	}
 
 	protected virtual void Send(object value)

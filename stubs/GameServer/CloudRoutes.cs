@@ -17,6 +17,8 @@ public static class CloudRoutes
 
 	static readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
 
+	public static void Reset() { lock (accounts) accounts.Clear(); }
+
 	// The reply body for a cloud request, or null when the path is not a cloud route.
 	public static string Handle(string path, Dictionary<string, string> fields)
 	{

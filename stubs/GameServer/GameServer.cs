@@ -37,6 +37,7 @@ public static class GameServer
 		webPort = web;
 		masterPort = master;
 		chatPorts = chat.Length > 0 ? chat : new int[] { defaultChatPort };
+		CloudRoutes.Reset();
 		WebRoutes.Reset();
 		SessionServer.Reset();
 		ChatServer.Reset();

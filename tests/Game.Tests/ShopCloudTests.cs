@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the cloud save against the game server stand-in, and the reward videos. The shop's jobs
-// and Mission_UI's (reward video for gold, delete the save) wait for GameIAPShop and Mission_UI.
+// Issue 9: the premium shop over the billing stand-in, the reward videos, the cloud save against the
+// game server stand-in and the deletion of the save.
 public class ShopCloudTests : GameTest
 {
 	// Runs the cloud's coroutines, as the cloud screens that start them would; it outlives the
@@ -20,6 +21,8 @@ public class ShopCloudTests : GameTest
 	{
 		ResetStatics(typeof(GameAdsController));
 		ResetStatics(typeof(CloudSave_UserSession));
+		ResetStatics(typeof(GameIAPShop));
+		ResetStatics(typeof(Mission_UI));
 		Player.NewGame();
 	}
 
@@ -28,6 +31,7 @@ public class ShopCloudTests : GameTest
 		GameServer.Stop();
 		ResetStatics(typeof(GameConfig));
 		ResetStatics(typeof(CloudSave_UserSession));
+		ResetStatics(typeof(Mission_UI));
 		base.Dispose();
 	}
 
@@ -36,9 +40,14 @@ public class ShopCloudTests : GameTest
 	{
 		int port = new System.Random().Next(20000, 60000);
 		GameServer.Start(port, port + 1, port + 2);
-		GameConfig.HaveConfigValue("WebServer");
+		SetConfig("WebServer", "http://127.0.0.1:" + port + "/");
+	}
+
+	static void SetConfig(string key, string value)
+	{
+		GameConfig.HaveConfigValue(key);
 		var values = (Dictionary<string, List<string>>)typeof(GameConfig).GetField("values", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		values["WebServer"] = new List<string> { "http://127.0.0.1:" + port + "/" };
+		values[key] = new List<string> { value };
 	}
 
 	// The main menu's camera with its cloud status line.
@@ -263,5 +272,296 @@ public class ShopCloudTests : GameTest
 		PlayerPrefs.SetString("VideoRewardLastWatchTime_freeFullRepair", DateTime.Now.AddMinutes(-31).Ticks.ToString());
 		condition.UpdateShow(false);
 		Assert.True(offer.activeSelf);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	static TextMesh Text(GameObject parent, string name)
+	{
+		return Child(parent, name).AddComponent<TextMesh>();
+	}
+
+	// A button that sends its function up to the window's script.
+	static GameObject Button(GameObject parent, string name, string function)
+	{
+		MUI_Button b = Child(parent, name).AddComponent<MUI_Button>();
+		b.function = function;
+		return b.gameObject;
+	}
+
+	static void Click(GameObject parent, string button)
+	{
+		parent.transform.Find(button).SendMessage("Click");
+	}
+
+	// The premium shop's window: the item template (name, icon, buy button with its prices, the
+	// disabled button, the description button), the list, the description and the info window.
+	static GameIAPShop OpenShop()
+	{
+		GameObject root = new GameObject("ShopPremium");
+		root.SetActive(false);
+		GameIAPShop shop = root.AddComponent<GameIAPShop>();
+		shop.gameCallbacks = root.AddComponent<GameIAPShop_Callbacks>();
+		shop.shopScreen = root;
+		shop.anchorCenter = Child(root, "Anchor Center");
+		shop.anchorUpperLeft = Child(root, "Anchor UpperLeft");
+		shop.anchorItems = Child(shop.anchorCenter, "Items");
+		shop.anchorItems.AddComponent<MUI_Scroll>();
+		IAPItemObject p = shop.itemPrefab = new IAPItemObject();
+		p.group = Child(root, "Item");
+		p.name = Text(p.group, "Name");
+		p.itemIcon = Child(p.group, "Icon");
+		p.itemIcon.AddComponent<MeshRenderer>();
+		p.descriptionButton = Button(p.group, "DescriptionButton", "OnShowDescription");
+		p.button = Button(p.group, "Button", "OnClickBuy");
+		p.price = Text(p.button, "Price");
+		p.priceGold = Text(p.button, "PriceGold");
+		p.iconGold = Child(p.button, "IconGold");
+		p.buttondisabled = Child(p.group, "ButtonDisabled");
+		p.priceDisabled = Text(p.buttondisabled, "PriceDisabled");
+		p.priceGoldDisabled = Text(p.buttondisabled, "PriceGoldDisabled");
+		p.iconGoldDisabled = Child(p.buttondisabled, "IconGoldDisabled");
+		p.nextPos = Child(root, "NextPos");
+		p.nextPos.transform.position = Vector3.down * 2;
+		IAPItemDescription d = shop.description = new IAPItemDescription();
+		d.group = Child(root, "Description");
+		d.bkg = Child(d.group, "Bkg");
+		d.name = Text(d.group, "Name");
+		d.descr = Text(d.group, "Text");
+		d.price = Text(d.group, "Price");
+		d.button = Button(d.group, "Buy", "OnClickBuy");
+		d.buttonDisabled = Child(d.group, "BuyDisabled");
+		shop.descriptionShip = new IAPItemDescriptionShip();
+		shop.otherDescriptionItems = new GameObject[0];
+		shop.purchasingInfoWindow = Child(root, "PurchasingInfo");
+		shop.purchasingInfoText = Text(shop.purchasingInfoWindow, "Text");
+		shop.purchasingInfoClose = Button(shop.purchasingInfoWindow, "Close", "OnPurchasingInfoClose");
+		root.SetActive(true);
+		return shop;
+	}
+
+	// The shop's list as the player sees it after a frame (a refilled list drops its old items at the
+	// frame's end): an item by its name, and the price on its button.
+	static GameObject Item(GameIAPShop shop, string name)
+	{
+		Engine.RunFrame();
+		return shop.anchorItems.GetComponentsInChildren<TextMesh>().FirstOrDefault(t => t.name == "Name" && t.text == name)?.transform.parent.gameObject;
+	}
+
+	static string Price(GameObject item, string button)
+	{
+		return item.transform.Find(button).GetComponentInChildren<TextMesh>().text;
+	}
+
+	// The sea scene's Mission_UI with the windows its Awake and Start hide and its message box (text,
+	// background, three button sets), beside the ship control, the camera and the parties' flags.
+	static Mission_UI MakeMissionUI(GameIAPShop shop)
+	{
+		Make<Party>().flag = Enumerable.Range(0, 51).Select(i => new Material()).ToArray();
+		Make<CameraMovement>();
+		Make<ShipControl>();
+		GameObject go = new GameObject("Mission_UI");
+		go.SetActive(false);
+		Mission_UI ui = go.AddComponent<Mission_UI>();
+		foreach (string w in new[] { "mapButton", "VictoryWindow", "DefeatWindow", "MultiplayerFinishMissionWindow", "MultiplayerLostShipsWindow", "MultiplayerWarningWindow", "timeLimitItem", "racingInfoItem", "racingScoreWindow", "racingScoreBkg", "MessageBoxWindow" })
+			typeof(Mission_UI).GetField(w).SetValue(ui, Child(go, w));
+		ui.chatLines = new TextMesh[0];
+		ui.windowsToHide = new GameObject[0];
+		ui.iapShopScript = shop;
+		GameObject box = ui.MessageBoxWindow;
+		Text(box, "Text");
+		Text(box, "Text_LeftAligned");
+		Child(box, "Bkg").AddComponent<MUI_setup_Bkg>();
+		foreach (string set in new[] { "", "2", "3" })
+		{
+			Button(box, "ButtonYes" + set, "OnClickMessageBoxYes");
+			Button(box, "ButtonNo" + set, "OnClickMessageBoxNo");
+			if (set != "3")
+				Text(Button(box, "ButtonClose" + set, "OnClickMessageBoxClose"), "Text");
+		}
+		box.SetActive(false);
+		go.SetActive(true);
+		return ui;
+	}
+
+	static string BoxText(Mission_UI ui)
+	{
+		Assert.True(ui.MessageBoxWindow.activeSelf);
+		return ui.MessageBoxWindow.transform.Find("Text").GetComponent<TextMesh>().text;
+	}
+
+	[Fact]
+	public void TheShopFillsItsItemsOnceTheStoreHasStarted()
+	{
+		GameIAPShop shop = OpenShop();
+		Assert.Equal(Trl.Get("tIAPWaitForInitialization"), shop.purchasingInfoText.text);
+		Assert.False(shop.anchorItems.activeSelf);
+
+		Assert.Equal("$1.99", Price(Item(shop, "Starter Pack"), "Button"));
+		Assert.False(shop.purchasingInfoWindow.activeSelf);
+		Assert.Equal(11, shop.anchorItems.GetComponentsInChildren<TextMesh>().Count(t => t.name == "Name"));
+		Assert.Equal("$4.99", Price(Item(shop, "Man-of-War"), "Button"));
+		Assert.Equal("Free", Price(Item(shop, "Free gold: 500"), "Button"));
+		Assert.Equal("2500", Price(Item(shop, "Repair Kits"), "ButtonDisabled"));
+
+		Click(Item(shop, "Big Pack"), "DescriptionButton");
+		Assert.True(shop.description.group.activeSelf);
+		Assert.Equal("Big Pack", shop.description.name.text);
+		Assert.Equal(Trl.Get("tDescription_sku_pirates_big_pack_1") + "\n" + Trl.Get("tDescription_sku_pirates_big_pack_towns_info"), shop.description.descr.text);
+	}
+
+	[Fact]
+	public void AGoldPriceTakesTheGoldOrGrantsNothing()
+	{
+		Player.AddGold(2500);
+		GameIAPShop shop = OpenShop();
+		Click(Item(shop, "Repair Kits"), "Button");
+		Assert.Equal(Player.startGold, Player.GetGold());
+		Assert.Equal(3, Player.special.GetRepairKitCount());
+		Assert.Equal(Trl.GetFormat("tIAPurchasedInfo", "Repair Kits"), shop.purchasingInfoText.text);
+
+		// Out of reach now: the button is disabled, and a buy that comes anyway is refused.
+		Assert.Equal("2500", Price(Item(shop, "Repair Kits"), "ButtonDisabled"));
+		shop.SendMessage("OnClickBuy", "sku_pirates_repair_kits");
+		Assert.Equal(Player.startGold, Player.GetGold());
+		Player.Load();
+		Assert.Equal(3, Player.special.GetRepairKitCount());
+		Assert.Equal(0, Player.CountPurchasedInApps("sku_pirates_repair_kits"));
+	}
+
+	[Fact]
+	public void AStorePurchaseGrantsNothingUnpaidAndItsItemOncePaid()
+	{
+		GameIAPShop shop = OpenShop();
+		string sku = GameIAPShop_Callbacks.sku_pirates_starter_pack;
+		Click(Item(shop, "Starter Pack"), "Button");
+		Engine.RunFrame();
+		Assert.False(shop.purchasingInfoWindow.activeSelf);
+		Assert.Equal(Player.startGold, Player.GetGold());
+		Assert.Equal(0, Player.special.GetRepairKitCount());
+
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject item = Item(shop, "Starter Pack");
+			if (i == 0)
+				Reign.InAppPurchaseManager.TestOnlyMarkPaid(sku);
+			Click(item, "Button");
+			Engine.RunFrame();
+			Assert.Equal(Player.startGold + 5000, Player.GetGold());
+			Assert.Equal(2, Player.special.GetRepairKitCount());
+			Assert.Equal(1, Player.CountPurchasedInApps(sku));
+		}
+
+		// A bought unlock leaves the shop and stays in the save.
+		GameObject houses = Item(shop, "Premium Buildings");
+		Reign.InAppPurchaseManager.TestOnlyMarkPaid(GameIAPShop_Callbacks.sku_pirates_premium_houses);
+		Click(houses, "Button");
+		Engine.RunFrame();
+		Assert.Equal(Trl.GetFormat("tIAPurchasedInfo", "Premium Buildings"), shop.purchasingInfoText.text);
+		Assert.Null(Item(shop, "Premium Buildings"));
+		Player.Load();
+		Assert.True(Player.special.Has(eSpecial.premiumHouses));
+		Assert.Equal(1, Player.CountPurchasedInApps(GameIAPShop_Callbacks.sku_pirates_premium_houses));
+	}
+
+	[Fact]
+	public void TheFreeBonusItemComesAfterTheFirstPurchaseOnly()
+	{
+		SetConfig("IAPFreeBonusItem", "1 sku_pirates_repair_kits");
+		GameIAPShop shop = OpenShop();
+		Mission_UI ui = MakeMissionUI(shop);
+		int[] bought = { 2, 7 }, withBonus = { 5, 7 };
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject item = Item(shop, "Starter Pack");
+			Reign.InAppPurchaseManager.TestOnlyMarkPaid(GameIAPShop_Callbacks.sku_pirates_starter_pack);
+			Click(item, "Button");
+			Engine.RunFrame();
+			// The bonus waits until the player closes the purchase's info window.
+			Assert.Equal(bought[i], Player.special.GetRepairKitCount());
+			Click(shop.gameObject, "PurchasingInfo/Close");
+			Engine.RunFrame();
+			Assert.Equal(withBonus[i], Player.special.GetRepairKitCount());
+			if (i == 0)
+				Assert.Equal(Trl.GetFormat("tIAPReceivedFreeBonusItem", "Repair Kits"), BoxText(ui));
+		}
+		Assert.True(Player.HaveUsedFreeBonusItem(1));
+	}
+
+	[Fact]
+	public void AVideoWatchedToItsEndGivesGoldThenWaits()
+	{
+		GameIAPShop shop = OpenShop();
+		Click(Item(shop, "Free gold: 500"), "Button");
+		Assert.Equal(Player.startGold, Player.GetGold());
+		GameAdsController.TestOnlyWatchNextRewardVideo();
+		Click(Item(shop, "Free gold: 500"), "Button");
+		Assert.Equal(Player.startGold + 500, Player.GetGold());
+
+		// Mission_UI's offer of gold for a video hides while the reward waits.
+		Mission_UI ui = MakeMissionUI(shop);
+		GameObject offer = Button(ui.gameObject, "RewardForViewAds", "OnClickRewardForViewAds");
+		offer.SetActive(false);
+		ShowGameCondition condition = offer.AddComponent<ShowGameCondition>();
+		condition.target = ui.gameObject;
+		condition.condition = "CanShowRewardForViewAds";
+		offer.SetActive(true);
+		Assert.False(offer.activeSelf);
+		PlayerPrefs.SetString("VideoRewardLastWatchTime_freeGold", DateTime.Now.AddMinutes(-61).Ticks.ToString());
+		condition.UpdateShow(false);
+		Assert.True(offer.activeSelf);
+
+		Click(ui.gameObject, "RewardForViewAds");
+		Assert.Equal(Trl.GetFormat("tMessageRewardForViewAds_video", 500), BoxText(ui));
+		Click(ui.MessageBoxWindow, "ButtonYes");
+		Assert.Equal(Player.startGold + 500, Player.GetGold());
+		condition.UpdateShow(false);
+		Assert.True(offer.activeSelf);
+
+		GameAdsController.TestOnlyWatchNextRewardVideo();
+		Click(ui.gameObject, "RewardForViewAds");
+		Click(ui.MessageBoxWindow, "ButtonYes");
+		Assert.Equal(Player.startGold + 1000, Player.GetGold());
+		Assert.Equal(Trl.GetFormat("tMessageRewardForViewAdsReceived", 500), BoxText(ui));
+		condition.UpdateShow(false);
+		Assert.False(offer.activeSelf);
+	}
+
+	[Fact]
+	public void TheSaveIsDeletedOnlyAfterTwoYes()
+	{
+		Player.AddGold(1000);
+		Player.day = 7;
+		Player.Save();
+		string saved = PlayerPrefs.GetString(Player.saveKey);
+		Mission_UI ui = MakeMissionUI(null);
+		GameObject box = ui.MessageBoxWindow;
+
+		// No at the first question, then Yes and No at the second.
+		ui.SendMessage("OnDeleteSave");
+		Assert.Equal(Trl.Get("tDeleteSaveWarningInfo1"), BoxText(ui));
+		Click(box, "ButtonNo");
+		ui.SendMessage("OnDeleteSave");
+		Click(box, "ButtonYes");
+		Assert.Equal(Trl.Get("tDeleteSaveWarningInfo2"), BoxText(ui));
+		Assert.False(box.transform.Find("ButtonYes").gameObject.activeSelf);
+		Click(box, "ButtonNo3");
+		Engine.RunFrame();
+		Assert.Equal(saved, PlayerPrefs.GetString(Player.saveKey));
+		Assert.Equal(7, Player.day);
+		Assert.NotEqual(LoadingLevel.levelMainMenu, Application.loadedLevelName);
+
+		ui.SendMessage("OnDeleteSave");
+		Click(box, "ButtonYes");
+		Click(box, "ButtonYes3");
+		Assert.Equal(LoadingLevel.levelMainMenu, Application.loadedLevelName);
+		Assert.Equal(Player.startGold, Player.GetGold());
+		Assert.Equal(0, Player.day);
+		Assert.Equal(Player.GetSaveString(), PlayerPrefs.GetString(Player.saveKey));
 	}
 }
