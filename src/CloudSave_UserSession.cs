@@ -72,6 +72,8 @@ public static class CloudSave_UserSession
 		string[] account = reply.Split('\n');
 		logged_account_id = uint.Parse(account[0]);
 		logged_player_name = account[1];
+		logged_clan_id = uint.Parse(account[2]);
+		logged_clan_tag = account[3];
 		yield return game.Sync();
 	}
 

@@ -1,5 +1,6 @@
 // The game server's cloud routes (stand-in for the game's login and cloud-save service): accounts
-// by mail and password, and one save per account, game and save name, kept in memory. Routes:
+// by mail and password, and one save per account, game and save name, kept in memory; an account's
+// name and clan are the multiplayer routes' (WebRoutes). Routes:
 // cloud/register (mail, password, name), cloud/login (mail, password), cloud/upload (mail,
 // password, game, save_name, save), cloud/download (mail, password, game, save_name). A reply is
 // "OK" and a line break followed by the answer, or "ERROR" and a line break followed by the reason.
@@ -11,7 +12,6 @@ public static class CloudRoutes
 	{
 		public uint id;
 		public string password;
-		public string name;
 		public readonly Dictionary<string, string> saves = new Dictionary<string, string>();
 	}
 
@@ -37,15 +37,16 @@ public static class CloudRoutes
 					return "ERROR\nA mail and a password are needed.";
 				if (account != null)
 					return "ERROR\nThis mail has an account already.";
-				account = new Account { id = (uint)accounts.Count + 1, password = password, name = Field(fields, "name") };
+				account = new Account { id = (uint)accounts.Count + 1, password = password };
 				accounts[mail] = account;
+				WebRoutes.Handle("multi/change_name", new Dictionary<string, string> { { "account_id", account.id.ToString() }, { "name", Field(fields, "name") } });
 				return "OK\n" + account.id;
 			}
 			if (account == null || account.password != password)
 				return "ERROR\nWrong mail or password.";
 			string save = Field(fields, "game") + "/" + Field(fields, "save_name");
 			if (route == "cloud/login")
-				return "OK\n" + account.id + "\n" + account.name;
+				return "OK\n" + account.id + "\n" + WebRoutes.Player(account.id);
 			if (route == "cloud/upload")
 			{
 				account.saves[save] = Field(fields, "save");

@@ -187,6 +187,15 @@ public static class WebRoutes
 		return null;
 	}
 
+	/// <summary>
+	/// What the login tells of an account: its name, clan id and clan tag, a line each.
+	/// </summary>
+	public static string Player(uint id)
+	{
+		Account a = Get(id);
+		return string.Join("\n", a.name, a.clan, a.clan != 0 ? clans[a.clan].tag : string.Empty);
+	}
+
 	static uint U(Dictionary<string, string> f, string key)
 	{
 		uint u;
