@@ -468,6 +468,7 @@ public static class Player
 		SideQuestsManager.ClearAllMembers();
 		SideQuestsManager.ActiveQuestJob_Clear();
 		ClearMapState();
+		LoadMultiplayerLobby(null);
 	}
 
 	/// <summary>
