@@ -22,7 +22,7 @@ public class CameraMovement : MonoBehaviour
 	[System.NonSerialized] public static Transform t;
 	[System.NonSerialized] public static Transform town;
 	[System.NonSerialized] public static eBuilding lookAtBuilding = eBuilding.num;
-	// How far the open world has been moved back since the scene started.
+	// How far the open world has been moved since the scene started.
 	[System.NonSerialized] public static Vector3 worldOffset;
 	[System.NonSerialized] private static Vector3 backFromTreasureIslandWorldOffset;
 	[System.NonSerialized] private static bool backFromTreasureIsland;
@@ -108,6 +108,6 @@ public class CameraMovement : MonoBehaviour
 		Vector3 shift = new Vector3(pos.x, 0, pos.z);
 		foreach (Transform root in FindObjectsOfType(typeof(Transform)))
 			if (!root.parent) root.position -= shift;
-		worldOffset += shift;
+		worldOffset -= shift;
 	}
 }

@@ -328,7 +328,7 @@ public static class Player
 
 	public static bool IsInBase()
 	{
-		return !openWorld && area >= 0 && (area < 100 || IsExtraBaseReward(area));
+		return !openWorld && !attackingEnemyBase && area >= 0 && (area < 100 || IsExtraBaseReward(area));
 	}
 
 	public static bool IsInTown()
