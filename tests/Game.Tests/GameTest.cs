@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
@@ -34,6 +35,30 @@ public abstract class GameTest : IDisposable
 		il.Emit(OpCodes.Call, type.TypeInitializer);
 		il.Emit(OpCodes.Ret);
 		init.Invoke(null, null);
+	}
+
+	// A setting as GameConfig's file would give it.
+	protected static void SetConfig(string key, string value)
+	{
+		GameConfig.HaveConfigValue(key);
+		var values = (Dictionary<string, List<string>>)typeof(GameConfig).GetField("values", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		values[key] = new List<string> { value };
+	}
+
+	// The game server stand-in on free ports below the system's range for outgoing connections,
+	// and the game's settings pointing at it; the web port is returned.
+	protected static int StartServer()
+	{
+		for (int tries = 0; ; tries++)
+			try
+			{
+				int web = new System.Random().Next(20000, 32000);
+				GameServer.Start(web, web + 1, web + 2);
+				SetConfig("WebServer", "http://127.0.0.1:" + web + "/");
+				SetConfig("MultiplayerServer", string.Format("127.0.0.1:{0};127.0.0.1:{0};127.0.0.1:{0};127.0.0.1:{1},Main", web + 1, web + 2));
+				return web;
+			}
+			catch (Exception) when (tries < 9) { }
 	}
 
 	// A scene object carrying the given component, awake as in a loaded scene.

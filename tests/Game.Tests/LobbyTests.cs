@@ -22,18 +22,7 @@ public class LobbyTests : GameTest
 		NetConfig.Initialize();
 		Player.NewGame();
 		Player.ClearNetBannedPlayersIDs(false);
-		for (int tries = 0; ; tries++)
-			try
-			{
-				web = new System.Random().Next(20000, 32000);
-				GameServer.Start(web, web + 1, web + 2);
-				break;
-			}
-			catch (Exception) when (tries < 5) { }
-		GameConfig.HaveConfigValue("WebServer");
-		var values = (Dictionary<string, List<string>>)typeof(GameConfig).GetField("values", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-		values["WebServer"] = new List<string> { "http://127.0.0.1:" + web + "/" };
-		values["MultiplayerServer"] = new List<string> { string.Format("127.0.0.1:{0};127.0.0.1:{0};127.0.0.1:{0};127.0.0.1:{1},Main", web + 1, web + 2) };
+		web = StartServer();
 		CloudSave_UserSession.Logout();
 		CloudSave_UserSession.logged_account_id = 101;
 		CloudSave_UserSession.logged_player_name = "Blackbeard";

@@ -35,21 +35,6 @@ public class ShopCloudTests : GameTest
 		base.Dispose();
 	}
 
-	// The game server stand-in on free ports; the game finds it through GameConfig "WebServer".
-	static void StartServer()
-	{
-		int port = new System.Random().Next(20000, 60000);
-		GameServer.Start(port, port + 1, port + 2);
-		SetConfig("WebServer", "http://127.0.0.1:" + port + "/");
-	}
-
-	static void SetConfig(string key, string value)
-	{
-		GameConfig.HaveConfigValue(key);
-		var values = (Dictionary<string, List<string>>)typeof(GameConfig).GetField("values", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-		values[key] = new List<string> { value };
-	}
-
 	// The main menu's camera with its cloud status line.
 	static TextMesh MakeMainMenu()
 	{
