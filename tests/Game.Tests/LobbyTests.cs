@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Text;
 using HomeNet;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,7 @@ public class LobbyTests : GameTest
 	MultiplayerSession s;
 	List<string> log = new List<string>();
 	List<NetSessionInfo> found = new List<NetSessionInfo>();
+	List<string> heard = new List<string>();
 
 	public LobbyTests()
 	{
@@ -110,8 +112,9 @@ public class LobbyTests : GameTest
 
 	Networking Other()
 	{
+		// Another program's: the host's level loads leave it be.
 		Networking net = new GameObject("OtherClient").AddComponent<Networking>();
-		net.joinSessionCompleted += x => log.Add("joined");
+		UnityEngine.Object.DontDestroyOnLoad(net.gameObject);
 		net.playerJoined += (x, id) => log.Add("playerJoined " + id);
 		net.destroyedSession += (x, cause, p) => log.Add("destroyed " + cause + " " + p);
 		net.receivedMasterServerSession += found.Add;
@@ -136,6 +139,18 @@ public class LobbyTests : GameTest
 		return hosted;
 	}
 
+	// The lobby joins the other's game from its list.
+	NetSession JoinListed()
+	{
+		Lobby();
+		NetSession hosted = OtherHosts(Other(), false);
+		s.startScreen.SendMessage("OnJoinSession");
+		Assert.True(Until(() => s.manualSessionsListScreen.lines[0].gameObject.activeInHierarchy));
+		s.manualSessionsListScreen.SendMessage("OnSelectSession", (object)0);
+		Assert.True(Until(() => s.selectShipsScreen.gameObject.activeSelf && log.Contains("playerJoined 1")));
+		return hosted;
+	}
+
 	// Logs in as the account's window does; with a name, to a new account.
 	void LogIn(string mail, string name = null)
 	{
@@ -149,6 +164,115 @@ public class LobbyTests : GameTest
 		Assert.True(Until(() => s.messageBoxScreen.activeSelf));
 		Assert.Equal(text, s.messageBoxText.text);
 		s.messageBoxScreen.SetActive(false);
+	}
+
+	// The lobby hosts a reserved game for four; the others join it, hearing its data as "id message".
+	MultiplayerManualLaunchSessionScreen Host()
+	{
+		Lobby();
+		s.startScreen.SendMessage("OnCreateSession");
+		s.startGameScreen.SendMessage("OnScrollPlayersCount", 1);
+		s.startGameScreen.SendMessage("OnSwitchReservedGame", true);
+		s.startGameScreen.SendMessage("OnStartGame");
+		Assert.True(Until(() => s.GetNetSession() != null && s.GetNetSession().IsConnected()));
+		return s.manualLaunchSessionScreen;
+	}
+
+	NetSession Join(uint id, string name)
+	{
+		Networking net = Other();
+		net.receivedData += (x, from, d) => heard.Add(id + " " + Encoding.UTF8.GetString(d));
+		return net.JoinSession(new NetJoinSessionParams(s.GetNetSession().sessionInfo) { localPlayerName = name, localPlayerAccountUID = id });
+	}
+
+	static void Say(NetSession n, params object[] f)
+	{
+		n.Send(-1, Encoding.UTF8.GetBytes(string.Join("\t", f)));
+	}
+
+	[Fact]
+	public void TheHostMovesTeamsAndStartsOnceAllAreReadyInBothTeams()
+	{
+		MultiplayerManualLaunchSessionScreen m = Host();
+		NetSession red = Join(202, "Redbeard");
+		Assert.True(Until(red.IsConnected));
+		Manifest ship = Player.GetShipsManifestsAvailableForMultiplayer()[0];
+		Action<int> ready = r => Say(red, "P", r, ship.typeID, 0, ship.uid, ship.GetSaveString());
+		ready(0);
+		Assert.True(Until(() => m.playersShipsTexts[1].text == m.playersShipsTexts[0].text));
+		Assert.Equal(new[] { "Blackbeard", "Redbeard", "Ships: Sloop - tier I" }, new[] { m.playersTexts[0].text, m.playersTexts[1].text, m.playersShipsTexts[1].text });
+		// Joined to team B; its button moves him to A.
+		Assert.True(Until(() => heard.Contains("202 T\t1\t1")) && m.playersTeamBButtons[1].activeSelf);
+		m.SendMessage("OnClickTeamB", 1);
+		Assert.True(Until(() => heard.Contains("202 T\t1\t0")) && m.playersTeamAButtons[1].activeSelf);
+		m.readyCheckbox.function = "OnReady";
+		Action hostReady = () => m.readyCheckbox.SendMessage("Click");
+		hostReady();
+		Assert.True(Until(() => heard.Exists(h => h.StartsWith("202 P\t1\t"))));
+		Func<bool> started = () => { m.SendMessage("OnStart"); return Application.loadedLevelName == LoadingLevel.levelGame; };
+		Assert.False(started());
+		ready(1);
+		Assert.True(Until(() => m.playersTexts[1].text == "Redbeard (ready)"));
+		Assert.False(started());
+		// Both in team A; while the host is ready, teams stay.
+		m.SendMessage("OnClickTeamA", 1);
+		Assert.True(m.playersTeamAButtons[1].activeSelf);
+		hostReady();
+		m.SendMessage("OnClickTeamA", 1);
+		hostReady();
+		Assert.True(started());
+		Assert.True(Until(() => heard.Exists(h => h.StartsWith("202 S\t"))));
+	}
+
+	[Fact]
+	public void AKickWithBanRefusesTheRejoin()
+	{
+		MultiplayerManualLaunchSessionScreen m = Host();
+		Join(202, "Redbeard");
+		Assert.True(Until(() => m.playersKillButtons[1].activeSelf) && !m.playersKillButtons[0].activeSelf);
+		m.SendMessage("OnClickKill", 1);
+		Assert.Equal("Remove Redbeard from the game?", m.killPlayerConfirmText.text);
+		m.killPlayerBanCheckBox.SendMessage("Click");
+		m.SendMessage("OnConfirmKillPlayer");
+		Assert.True(Until(() => heard.Contains("202 KICK") && log.Contains("destroyed ClientDisconnectedFromServerHostClosed 0")));
+		Assert.True(Player.IsNetBannedPlayerID(202));
+		Join(202, "Redbeard");
+		Assert.True(Until(() => log.Contains("destroyed ClientDisconnectedFromServerHostClosed 1")));
+	}
+
+	[Fact]
+	public void TheHostsKickShowsTheRemovedMessage()
+	{
+		NetSession hosted = JoinListed();
+		Say(hosted, "KICK");
+		hosted.KickPlayer(1, 0);
+		Assert.True(Until(() => s.infoScreen.infoText.text == "The host removed you from the game." && !Networking.Instance));
+	}
+
+	[Fact]
+	public void SessionChatLinesAreFilteredAndTeamLinesGoToTheTeam()
+	{
+		MultiplayerManualLaunchSessionScreen m = Host();
+		NetSession red = Join(202, "Redbeard");
+		Assert.True(Until(red.IsConnected));
+		Join(303, "Greybeard");
+		Assert.True(Until(() => m.playersTexts[2].text == "Greybeard"));
+		MultiplayerGameChatScreenKeyboard chat = s.sessionChatKeyboard;
+		chat.textColorTeam = Color.red;
+		m.SendMessage("OnShowSessionChat");
+		Say(red, "CHAT", 0, "You shit");
+		Assert.True(Until(() => chat.chatLines[0].text == "Redbeard: You ****"));
+		// Greybeard came to the host's team A: the chat may go to the team alone.
+		Assert.True(chat.buttonSwitchSelectTarget.activeSelf);
+		chat.SendMessage("OnChatTargetTeam");
+		Action<string> type = text => { chat.inputText.text = text; chat.SendMessage("CloseKeyboard"); };
+		type("Tack to port");
+		Assert.True(chat.chatLines[1].text == "Blackbeard: Tack to port" && chat.chatLines[1].color == Color.red);
+		chat.SendMessage("OnChatTargetAll");
+		type("Bloody shit");
+		Assert.True(Until(() => heard.Contains("202 CHAT\t0\tBloody ****") && heard.Contains("303 CHAT\t0\tBloody ****")));
+		Assert.Contains("303 CHAT\t1\tTack to port", heard);
+		Assert.DoesNotContain("202 CHAT\t1\tTack to port", heard);
 	}
 
 	[Fact]
@@ -206,15 +330,10 @@ public class LobbyTests : GameTest
 	[Fact]
 	public void AListedGameIsJoinedAndItsHostsBanHidesIt()
 	{
-		Lobby();
-		NetSession hosted = OtherHosts(Other(), false);
-		s.startScreen.SendMessage("OnJoinSession");
+		NetSession hosted = JoinListed();
 		MultiplayerManualSessionLine line = s.manualSessionsListScreen.lines[0];
-		Assert.True(Until(() => line.gameObject.activeInHierarchy));
 		Assert.Equal(new[] { "Redbeard", "Captains' battle - tier I" }, new[] { line.line1.text, line.line2.text });
 		Assert.StartsWith("Captains: 1/2 - ", line.line3.text);
-		s.manualSessionsListScreen.SendMessage("OnSelectSession", (object)0);
-		Assert.True(Until(() => s.selectShipsScreen.gameObject.activeSelf && log.Contains("playerJoined 1")));
 		Assert.Equal("Blackbeard", hosted.GetPlayers()[1].name);
 
 		hosted.UpdateCustomParams(3, "101");
