@@ -13,5 +13,8 @@ public class ApplicationSetup : MonoBehaviour
 			Application.targetFrameRate = 30;
 		Screen.sleepTimeout		= SleepTimeout.NeverSleep;
 		MultiplayerConfig.StartupIninitialize();
+		// The protected prefs are keyed before the saved game is read.
+		AntiCheat.Initialize();
+		Player.Load();
 	}
 }

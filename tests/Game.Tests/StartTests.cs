@@ -28,11 +28,18 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
-	public void StartUpSetsTheFrameRateAndShowsTheLevel()
+	public void StartUpSetsTheFrameRateLoadsTheGameAndShowsTheLevel()
 	{
-		string shown = RunExample("screen\nquit\n");
+		Player.NewGame();
+		Player.AddGold(677);
+		string save = PlayerPrefs.GetString(Player.saveKey);
+		Player.ClearSavegame(false);
+		PlayerPrefs.SetString(Player.saveKey, save);
+
+		string shown = RunExample("new HUD/Gold TextMesh Gold\nframes 2\nscreen\nquit\n");
 
 		Assert.Equal(100, Application.targetFrameRate);
+		Assert.Contains("HUD/Gold: 777", shown);
 		Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
 		Assert.Contains("level: start", shown);
 	}
