@@ -2,25 +2,29 @@
 // one holding ApplicationSetup), then reads commands from standard input, one a line:
 //   new PATH Component [Component...]   a scene object carrying the game's components
 //   set PATH Component.field VALUE      an inspector value (number, text, true/false, enum name,
-//                                       x,y,z for a vector, @PATH or @PATH:Component for an object)
+//                                       x,y,z for a vector, @PATH or @PATH:Component for an object
+//                                       of the scene or else an asset of Resources.txt, a|b for an
+//                                       array, @FOLDER/ for all its assets); field.member and
+//                                       field[i].member reach inside; GameObject.active false
+//                                       keeps the object hidden
 //   send PATH Message [arg]             what a button does: SendMessage to that object
 //   click PATH                          the mouse goes down and up over that object's collider
+//   key NAME                            a key (a KeyCode name) is down for a frame, then up
 //   frames N / wait SECONDS             run frames
 //   screen                              the loaded level and the text of each active TextMesh
 //   quit                                (also at the end of the input)
 // Objects made with new wake together at the next command that is not new or set, as a scene's
-// objects do once the scene is read.
+// objects do once the scene is read. "Double quotes" hold a path or a text with spaces.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
 static class Program
 {
-	static readonly List<GameObject> pending = new List<GameObject>();
-
 	static void Main()
 	{
 		Application.LoadLevel("start");
@@ -30,8 +34,8 @@ static class Program
 		{
 			line = line.Trim();
 			if (line.Length == 0 || line.StartsWith("#")) continue;
-			string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (w[0] != "new" && w[0] != "set") WakePending();
+			string[] w = Regex.Matches(line, "\"([^\"]*)\"|\\S+").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+			if (w[0] != "new" && w[0] != "set") Engine.Release();
 			try
 			{
 				if (!Run(w, line)) break;
@@ -41,7 +45,7 @@ static class Program
 				Console.WriteLine("error: " + e.Message);
 			}
 		}
-		WakePending();
+		Engine.Release();
 		Application.Quit();
 		PlayerPrefs.Save();
 	}
@@ -52,14 +56,12 @@ static class Program
 		{
 			case "new":
 				GameObject go = Make(w[1]);
-				go.SetActive(false);
 				foreach (string c in w.Skip(2))
 				{
 					Type t = Engine.FindType(c);
 					if (t == null) Console.WriteLine("error: no component " + c);
 					else go.AddComponent(t);
 				}
-				pending.Add(go);
 				break;
 			case "set":
 				Set(Find(w[1]), w[2], string.Join(" ", w.Skip(3)));
@@ -71,6 +73,13 @@ static class Program
 				break;
 			case "click":
 				Click(Find(w[1]));
+				break;
+			case "key":
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
+				Input.SetKey(key, true);
+				Engine.RunFrame();
+				Input.SetKey(key, false);
+				Engine.RunFrame();
 				break;
 			case "frames":
 				Engine.RunFrames(int.Parse(w[1]));
@@ -90,39 +99,39 @@ static class Program
 		return true;
 	}
 
-	static void WakePending()
+	// Of objects of the same name under one parent, the second is NAME#2, the third NAME#3...
+	static string PathOf(Transform t)
 	{
-		foreach (GameObject go in pending) if (go) go.SetActive(true);
-		pending.Clear();
+		IEnumerable<Transform> siblings = t.parent == null ? Engine.RootObjects().Select(go => go.transform) : t.parent.Cast<Transform>();
+		int n = siblings.TakeWhile(s => s != t).Count(s => s.name == t.name);
+		return (t.parent == null ? "" : PathOf(t.parent) + "/") + t.name + (n > 0 ? "#" + (n + 1) : "");
 	}
-
-	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
 	// An object of the scene by its path, inactive ones included.
 	static GameObject Find(string path)
 	{
-		string[] parts = path.Split(new[] { '/' }, 2);
-		foreach (GameObject root in Engine.RootObjects())
+		return FindOrNull(path) ?? throw new ArgumentException("no object " + path);
+	}
+
+	static GameObject FindOrNull(string path)
+	{
+		Transform t = null;
+		foreach (string part in path.Split('/'))
 		{
-			if (root.name != parts[0]) continue;
-			Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-			if (t != null) return t.gameObject;
+			string[] p = part.Split('#');
+			IEnumerable<Transform> children = t == null ? Engine.RootObjects().Select(go => go.transform) : t.Cast<Transform>();
+			t = children.Where(c => c.name == p[0]).Skip(p.Length > 1 ? int.Parse(p[1]) - 1 : 0).FirstOrDefault();
+			if (t == null) return null;
 		}
-		throw new ArgumentException("no object " + path);
+		return t.gameObject;
 	}
 
 	static GameObject Make(string path)
 	{
 		int slash = path.LastIndexOf('/');
 		GameObject go = new GameObject(path.Substring(slash + 1));
-		if (slash >= 0)
-		{
-			string parentPath = path.Substring(0, slash);
-			GameObject parent;
-			try { parent = Find(parentPath); }
-			catch (ArgumentException) { parent = Make(parentPath); }
-			go.transform.parent = parent.transform;
-		}
+		Engine.Hold(go);
+		if (slash >= 0) go.transform.parent = (FindOrNull(path.Substring(0, slash)) ?? Make(path.Substring(0, slash))).transform;
 		return go;
 	}
 
@@ -131,10 +140,12 @@ static class Program
 		int dot = member.IndexOf('.');
 		object target = member.Substring(0, dot) == "GameObject" ? go : (object)go.GetComponent(member.Substring(0, dot));
 		if (target == null) throw new ArgumentException("no component " + member.Substring(0, dot) + " on " + go.name);
+		// An object of the scene, else an asset.
 		Inspector.Set(target, member.Substring(dot + 1), value, (path, type) =>
 		{
 			string[] p = path.Split(':');
-			GameObject found = Find(p[0]);
+			GameObject found = FindOrNull(p[0]);
+			if (found == null) return Resources.Load(path) ?? throw new ArgumentException("no object or asset " + path);
 			return p.Length > 1 ? found.GetComponent(p[1]) : (Object)found;
 		});
 	}

@@ -13,6 +13,7 @@ namespace UnityEngine
 	{
 		static readonly List<GameObject> scene = new List<GameObject>();
 		static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly List<GameObject> held = new List<GameObject>();
 		static string pendingLevel;
 		static AsyncOperation pendingOperation;
 		public static bool inFrame { get; private set; }
@@ -30,6 +31,7 @@ namespace UnityEngine
 			foreach (GameObject go in RootObjects()) DestroyNow(go);
 			scene.Clear();
 			toDestroy.Clear();
+			held.Clear();
 			pendingLevel = null;
 			pendingOperation = null;
 			Coroutines.Clear();
@@ -136,6 +138,22 @@ namespace UnityEngine
 			Physics.Removed(c);
 		}
 
+		// A scene being read: its objects are in place, active as they are set, but none wakes until
+		// Release, which wakes them in order as a loaded scene's; what an Awake or OnEnable switched
+		// off stays off.
+		public static void Hold(GameObject go)
+		{
+			go.activeState = false;
+			held.Add(go);
+		}
+
+		public static void Release()
+		{
+			GameObject[] list = held.ToArray();
+			held.Clear();
+			foreach (GameObject go in list) RefreshActive(go);
+		}
+
 		// A component added to an active object wakes at once.
 		internal static void Added(Component c)
 		{
@@ -176,7 +194,7 @@ namespace UnityEngine
 		// disabling what became inactive.
 		internal static void RefreshActive(GameObject go)
 		{
-			if (go == null || go.template) return;
+			if (go == null || go.template || held.Contains(go)) return;
 			bool now = go.activeInHierarchy;
 			if (now != go.activeState)
 			{

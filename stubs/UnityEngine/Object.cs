@@ -139,6 +139,7 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
 			components.Add(c);
+			Inspector.Defaults(c, 0);
 			Engine.Required(this, type);
 			Engine.Added(c);
 			return c;

@@ -5,7 +5,8 @@
 // from the file of that path under Resources/; other art is a blank placeholder of its type. A
 // path that is not listed answers null, as in Unity. A prefab's group may also set its components'
 // fields, as the inspector does: "Comp.field=value" (see Inspector; "@path" is another asset,
-// "@~" this prefab's root and "@~/Child/Path" one of its parts).
+// "@~" this prefab's root and "@~/Child/Path" one of its parts). Other assets take their values
+// as "member=value" items; a material's colour "_Color1=r,g,b".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -101,11 +102,6 @@ namespace UnityEngine
 							if (target.GetComponent(t) == null || t == typeof(Transform)) target.AddComponent(t);
 						}
 					}
-				// As in a saved prefab, a serialized array left unset is empty, not null.
-				foreach (MonoBehaviour b in go.GetComponentsInChildren<MonoBehaviour>(true))
-					foreach (System.Reflection.FieldInfo f in b.GetType().GetFields())
-						if (f.FieldType.IsArray && !f.IsStatic && !f.IsNotSerialized && f.GetValue(b) == null)
-							f.SetValue(b, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 				return go;
 			}
 			if (typeName == "TextAsset")
@@ -120,6 +116,13 @@ namespace UnityEngine
 			if (type == null) return null;
 			Object asset = (Object)Activator.CreateInstance(type, true);
 			asset.name = name;
+			// "member=value" items set the asset's values; a material's "_Name=r,g,b" is a colour.
+			foreach (string item in e.Skip(2).SelectMany(g => g.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)))
+			{
+				string key = item.Substring(0, item.IndexOf('=')), value = item.Substring(key.Length + 1);
+				if (asset is Material m && key.StartsWith("_")) m.SetColor(key, (Color)Inspector.Parse(value, typeof(Color), null));
+				else Inspector.Set(asset, key, value, (n, t) => Load(n));
+			}
 			return asset;
 		}
 

@@ -70,7 +70,7 @@ public class LobbyTests : GameTest
 		{
 			Type t = f.FieldType, e = t.IsArray ? t.GetElementType() : t;
 			object v = f.GetValue(c);
-			if ((v is UnityEngine.Object o ? o : v != null) || !(e == typeof(GameObject) || e.IsSubclassOf(typeof(Component))) || e.IsInstanceOfType(c))
+			if ((v is UnityEngine.Object o ? o : v is Array a ? a.Length > 0 : v != null) || !(e == typeof(GameObject) || e.IsSubclassOf(typeof(Component))) || e.IsInstanceOfType(c))
 				continue;
 			Component owner = null;
 			for (Transform p = c.transform; p && !owner && e != typeof(GameObject); p = p.parent)
