@@ -40,12 +40,12 @@ public class ChallangeOfTheDay : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The text of the challenge's type with its three params; without a challenge, that of "none".
+	/// The challenge's type and its three params; without a challenge, the text of "none".
 	/// </summary>
 	public virtual string GetWindowChallangeInfo()
 	{
 		if (challange == null)
 			return Trl.Get("tChallangeInfo_" + ChallangeType.none);
-		return Trl.GetFormat("tChallangeInfo_" + challange.type, challange.param1.ToString(), challange.param2.ToString(), challange.param3.ToString());
+		return Trl.GetFormat("tChallangeInfo", ((int)challange.type).ToString(), challange.param1.ToString(), challange.param2.ToString(), challange.param3.ToString());
 	}
 }

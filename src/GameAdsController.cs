@@ -3,9 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// The game's ad controller: it decides when ads may show. No ad network is linked into this build,
-/// so no ad is ever shown: the ads that would show are counted, a reward video plays nothing and is
-/// never watched to its end unless a test says so (TestOnlyWatchNextRewardVideo), and the offer
-/// wall pays nothing.
+/// so no ad is ever shown: the ads that would show are counted, the banner's going off and on is
+/// logged, a reward video plays nothing and counts as watched to its end, and the offer wall pays
+/// nothing.
 /// </summary>
 public static class GameAdsController
 {
@@ -59,12 +59,14 @@ public static class GameAdsController
 
 	public static void OnEnterBannerOff()
 	{
-		bannerOffCount++;
+		if (bannerOffCount++ == 0 && !removedAds)
+			DevConsole.Log("Ads: banner off");
 	}
 
 	public static void OnLeaveBannerOff()
 	{
-		bannerOffCount--;
+		if (--bannerOffCount == 0 && !removedAds)
+			DevConsole.Log("Ads: banner on");
 	}
 
 	/// <summary>
@@ -93,28 +95,13 @@ public static class GameAdsController
 		PlayerPrefs.SetString("VideoRewardLastWatchTime_" + t, DateTime.Now.Ticks.ToString());
 	}
 
-	[System.NonSerialized]
-	private static bool watchNextRewardVideo;
-
 	/// <summary>
 	/// Plays a reward video; the callback gives the reward once the video was watched to its end.
 	/// </summary>
 	public static void ShowRewardVideoAd(Action watchedCallback, eVideoAdRewardType t)
 	{
 		DevConsole.Log("Ads: reward video " + t);
-		if (watchNextRewardVideo)
-		{
-			watchNextRewardVideo = false;
-			watchedCallback();
-		}
-	}
-
-	/// <summary>
-	/// For tests only: the next reward video is watched to its end.
-	/// </summary>
-	public static void TestOnlyWatchNextRewardVideo()
-	{
-		watchNextRewardVideo = true;
+		watchedCallback();
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 // Starts the game server stand-in: dotnet run --project stubs/GameServer [webPort [masterPort [chatPort…]]]
+// with the tournaments and the challenge of the day of Tournaments.txt beside it.
 using System;
 using System.Linq;
 using System.Threading;
@@ -9,6 +10,7 @@ static class Program
 	{
 		int[] p = args.Select(int.Parse).ToArray();
 		GameServer.Start(p.Length > 0 ? p[0] : GameServer.defaultWebPort, p.Length > 1 ? p[1] : GameServer.defaultMasterPort, p.Skip(2).ToArray());
+		WebRoutes.Load();
 		Console.WriteLine("Game server on 127.0.0.1: web " + GameServer.webPort + ", sessions " + GameServer.masterPort + ", chat " + string.Join(",", GameServer.chatPorts));
 		Thread.Sleep(Timeout.Infinite);
 	}

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 
@@ -33,7 +34,7 @@ public static class WebRoutes
 	public static int leaderboardRows = 10;
 	public static readonly List<Tournament> tournaments = new List<Tournament>();
 	// The challenge of the day (id, type, param1, param2, param3), null when there is none, and its
-	// points by account ({points, games}).
+	// points by account ({points, games}): those of the scores sent while it is served.
 	public static int[] challange;
 	public static readonly Dictionary<uint, int[]> challangeScores = new Dictionary<uint, int[]>();
 
@@ -54,6 +55,20 @@ public static class WebRoutes
 		clans.Clear();
 		messages.Clear();
 		scores.Clear();
+	}
+
+	/// <summary>
+	/// The tournaments and the challenge of the day from Tournaments.txt beside the program: lines
+	/// of tab-separated fields, "tournament" id name start end minType maxType prizes… and
+	/// "challange" id type param1 param2 param3; a line starting with '#' is a comment.
+	/// </summary>
+	public static void Load()
+	{
+		foreach (string[] f in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Tournaments.txt")).Where(l => l.Length > 0 && l[0] != '#').Select(l => l.Split('\t')))
+			if (f[0] == "challange")
+				challange = f.Skip(1).Select(int.Parse).ToArray();
+			else
+				tournaments.Add(new Tournament { id = int.Parse(f[1]), name = f[2], start = DateTime.Parse(f[3], CultureInfo.InvariantCulture), end = DateTime.Parse(f[4], CultureInfo.InvariantCulture), minType = int.Parse(f[5]), maxType = int.Parse(f[6]), prizes = f.Skip(7).Concat(new[] { string.Empty, string.Empty, string.Empty }).Take(3).ToArray() });
 	}
 
 	public static string Handle(string path, Dictionary<string, string> f)
@@ -92,6 +107,8 @@ public static class WebRoutes
 			Add(Scores(0), me.id, I(f, "points"), 1);
 			foreach (Tournament t in tournaments.Where(t => t.start <= DateTime.Now && DateTime.Now < t.end && t.minType <= I(f, "type") && I(f, "type") <= t.maxType))
 				Add(t.points, me.id, I(f, "tournament_points"), 1);
+			if (challange != null)
+				Add(challangeScores, me.id, I(f, "points"), 1);
 			return "OK";
 		case "tournament":
 			Tournament tr = PickTournament(I(f, "type"));

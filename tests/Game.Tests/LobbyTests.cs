@@ -409,14 +409,14 @@ public class LobbyTests : GameTest
 	public void TournamentsCurrentPreviousAndNext()
 	{
 		DateTime now = DateTime.Now;
-		WebRoutes.tournaments.Add(new WebRoutes.Tournament { id = 1, name = "Spring Cup", start = now.AddDays(-1), end = now.AddDays(1), minType = 1, maxType = 3, prizes = new[] { "1-1|rubins=50", "2-3|*", "" } });
+		WebRoutes.Load();
 		WebRoutes.tournaments.Add(new WebRoutes.Tournament { id = 2, name = "Winter Race", start = now.AddDays(-9), end = now.AddDays(-5), minType = 6, maxType = 6 });
 		Web("add_score", "account_id", "101", "type", "2", "points", "30", "tournament_points", "7");
 		Lobby();
 		s.startScreen.SendMessage("OnShowTournaments");
 		MultiplayerTournamentsScreen t = s.tournamentsScreen;
-		Assert.True(Until(() => t.tournamentNameText.text == "\"Spring Cup\"" && t.playerNamesValues[0].text == "Blackbeard"));
-		Assert.EndsWith("\nTiers: I - III", t.tournamentInfo.text);
+		Assert.True(Until(() => t.tournamentNameText.text == "\"Summer Cup\"" && t.playerNamesValues[0].text == "Blackbeard"));
+		Assert.EndsWith("\nTiers: I - V", t.tournamentInfo.text);
 		Assert.Equal("7", t.pointsValues[0].text);
 		t.SendMessage("OnShowMoreInfo");
 		Assert.Contains("\nPrizes:\n1. Rubies: 50\n2-3. any premium item\n\n", t.tournamentInfo.text);
@@ -430,8 +430,8 @@ public class LobbyTests : GameTest
 	[Fact]
 	public void ChallengeOfTheDayAndItsLeaderboard()
 	{
-		WebRoutes.challange = new[] { 7, (int)ChallangeType.none, 1, 2, 3 };
-		WebRoutes.challangeScores[202] = new[] { 40, 1 };
+		WebRoutes.Load();
+		Web("add_score", "type", "2", "points", "40");
 		Make<ChallangeOfTheDay>();
 		GameObject window = new GameObject("Window_ChallangeOfTheDay");
 		window.SetActive(false);
@@ -440,10 +440,11 @@ public class LobbyTests : GameTest
 		Wire(info);
 		Wire(board);
 		Engine.RunFrame();
+		Assert.True(Until(() => !GameObject.Find("MultiplayerWWW challange")));
 		window.SetActive(true);
 		Assert.True(Until(() => board.playerNamesValues[0].text == "Redbeard"));
 		Assert.Equal(new[] { "1.", "40", "-", "Blackbeard", "-" }, new[] { board.positionsValues[0].text, board.pointsValues[0].text, board.positionsValues[1].text, board.playerNamesValues[1].text, board.pointsValues[1].text });
-		Assert.Equal("No challenge today.", info.textInfo.text);
+		Assert.Equal("Today's challenge: type 1, parameters 3, 2, 50.", info.textInfo.text);
 		Assert.True(info.leaderboardButton.activeSelf);
 	}
 

@@ -606,7 +606,6 @@ public class PortTests : GameTest
 		Assert.Equal(Trl.Get("tFreeRepairForVideoQuestion"), Answer(box, "No"));
 		Assert.Equal(30, m.hull);
 
-		GameAdsController.TestOnlyWatchNextRewardVideo();
 		r.SendMessage("OnFreeRepairForVideoAd");
 		Answer(box, "Yes");
 		Assert.Equal(new[] { 40, 30, Player.startGold }, new[] { m.hull, m.sail, Player.GetGold() });

@@ -543,22 +543,19 @@ public class ShipsTests : GameTest
 	}
 
 	[Fact]
-	public void WithoutAKitTheFreeRepairIsGivenOnlyForAWatchedVideo()
+	public void WithoutAKitTheFreeRepairIsGivenForAVideo()
 	{
 		Ship ship = PutToSea();
 		Mission_UI ui = MakeMissionUI();
 		ship.manifest.hull = 20;
 		Window_RepairKit w = OpenRepairKit();
 		Assert.Equal(Trl.Get("tRepairsFreeRepairKidForVideoAd"), w.text[7].text);
-		// Declined, or the video left before its end: no repair.
+		// Declined: no repair.
 		w.SendMessage("RepairNow");
 		Assert.Equal(Trl.Get("tFreeRepairForVideoQuestion"), Message(ui));
 		ui.SendMessage("OnClickMessageBoxNo");
-		w.SendMessage("RepairNow");
-		ui.SendMessage("OnClickMessageBoxYes");
 		Assert.Equal(20, ship.manifest.GetHull());
 		w.SendMessage("RepairNow");
-		GameAdsController.TestOnlyWatchNextRewardVideo();
 		ui.SendMessage("OnClickMessageBoxYes");
 		Assert.Equal(40, ship.manifest.GetHull());
 		// The next free repair waits for the config's time.

@@ -217,7 +217,7 @@ public class ShopCloudTests : GameTest
 	}
 
 	[Fact]
-	public void FreeRepairIsGivenOnlyForAWatchedVideo()
+	public void FreeRepairIsGivenForAVideoOnlyOnYes()
 	{
 		Make<ShipControl>();
 		Engine.RunFrame();
@@ -233,13 +233,6 @@ public class ShopCloudTests : GameTest
 		offer.SetActive(true);
 		Assert.True(offer.activeSelf);
 
-		// The player says yes, but the video is not watched to its end.
-		repairs.OnResultFreeRepairForVideoAd(true);
-		Assert.Equal(ShipData.GetHull(m) - 10, m.hull);
-		condition.UpdateShow(false);
-		Assert.True(offer.activeSelf);
-
-		GameAdsController.TestOnlyWatchNextRewardVideo();
 		repairs.OnResultFreeRepairForVideoAd(false);
 		Assert.Equal(ShipData.GetHull(m) - 10, m.hull);
 		repairs.OnResultFreeRepairForVideoAd(true);
@@ -483,9 +476,6 @@ public class ShopCloudTests : GameTest
 	{
 		GameIAPShop shop = OpenShop();
 		Click(Item(shop, "Free gold: 500"), "Button");
-		Assert.Equal(Player.startGold, Player.GetGold());
-		GameAdsController.TestOnlyWatchNextRewardVideo();
-		Click(Item(shop, "Free gold: 500"), "Button");
 		Assert.Equal(Player.startGold + 500, Player.GetGold());
 
 		// Mission_UI's offer of gold for a video hides while the reward waits.
@@ -504,17 +494,26 @@ public class ShopCloudTests : GameTest
 		Click(ui.gameObject, "RewardForViewAds");
 		Assert.Equal(Trl.GetFormat("tMessageRewardForViewAds_video", 500), BoxText(ui));
 		Click(ui.MessageBoxWindow, "ButtonYes");
-		Assert.Equal(Player.startGold + 500, Player.GetGold());
-		condition.UpdateShow(false);
-		Assert.True(offer.activeSelf);
-
-		GameAdsController.TestOnlyWatchNextRewardVideo();
-		Click(ui.gameObject, "RewardForViewAds");
-		Click(ui.MessageBoxWindow, "ButtonYes");
 		Assert.Equal(Player.startGold + 1000, Player.GetGold());
 		Assert.Equal(Trl.GetFormat("tMessageRewardForViewAdsReceived", 500), BoxText(ui));
 		condition.UpdateShow(false);
 		Assert.False(offer.activeSelf);
+	}
+
+	[Fact]
+	public void ScreensThatHideTheBannerLogItOffAndOnUnlessAdsAreRemoved()
+	{
+		Func<string[]> log = () => Debug.lines.Select(l => l.Value).Where(l => l.StartsWith("Ads: banner")).ToArray();
+		GameObject shop = Make<GameAdsBannerOff>("Shop").gameObject;
+		GameObject box = Make<GameAdsBannerOff>("MessageBox").gameObject;
+		box.SetActive(false);
+		Assert.Equal(new[] { "Ads: banner off" }, log());
+		shop.SetActive(false);
+		Assert.Equal(new[] { "Ads: banner off", "Ads: banner on" }, log());
+		Player.special.SetRemovedAds();
+		shop.SetActive(true);
+		shop.SetActive(false);
+		Assert.Equal(2, log().Length);
 	}
 
 	[Fact]
