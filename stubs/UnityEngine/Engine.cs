@@ -52,6 +52,8 @@ namespace UnityEngine
 
 		public static void RunFrame()
 		{
+			// A web request's answer comes in real time: meanwhile a frame lasts as long as in the game.
+			if (WWW.inFlight > 0) System.Threading.Thread.Sleep((int)(Time.frameStep * 1000));
 			Time.Advance();
 			inFrame = true;
 			try

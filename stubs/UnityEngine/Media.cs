@@ -155,9 +155,13 @@ namespace UnityEngine
 		public WWW(string url) : this(url, (byte[])null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		// The requests not yet answered: while there are any, a frame takes its time (Engine.RunFrame).
+		internal static int inFlight;
+
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_Url = url;
+			System.Threading.Interlocked.Increment(ref inFlight);
 			System.Threading.Tasks.Task.Run(async () =>
 			{
 				try
@@ -180,6 +184,7 @@ namespace UnityEngine
 					m_Error = e.InnerException?.Message ?? e.Message;
 				}
 				m_Done = true;
+				System.Threading.Interlocked.Decrement(ref inFlight);
 			});
 		}
 
