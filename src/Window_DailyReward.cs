@@ -13,7 +13,8 @@ public class Window_DailyReward : MonoBehaviour
 	public virtual void Start()
 	{
 		DailyReward.Load();
-		if (DailyReward.rewardGold + DailyReward.rewardSkillPoint + DailyReward.rewardRepairKit == 0)
+		// Only a claim (DailyReward.OnClickDailyReward) loads this level.
+		if (DailyReward.rewardGold + DailyReward.rewardSkillPoint + DailyReward.rewardRepairKit == 0 && Application.loadedLevelName == "DailyReward")
 		{
 			string[] choices = GameConfig.GetConfigValues("DailyReward");
 			string[] v = choices[Random.Range(0, choices.Length)].Split(' ');
