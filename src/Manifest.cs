@@ -19,7 +19,7 @@ public class Manifest
 	public int hullLeft;
 	public int sail;
 	public int sailBack;
-	public EncodedInt crew;
+	public EncodedInt crew = 0;
 	public int[] guns = new int[4];
 	public CargoHold hold = new CargoHold();
 	public Upgrades upgrade = new Upgrades();
@@ -41,6 +41,7 @@ public class Manifest
 		if (t == eManifest.ship)
 		{
 			ShipDataElement d = ShipData.Get(id);
+			myName = NameGenerator.Get();
 			hull = hullLeft = d.hull;
 			sail = sailBack = d.sail;
 			crew = d.crew;

@@ -102,8 +102,6 @@ public class Map : MonoBehaviour
 	public virtual void Start()
 	{
 		defaultScrollScale = scroll.transform.localScale;
-		// The sea level starts with its map: the area and mission where the player is.
-		Player.StartLevel();
 	}
 	
 	public virtual void Update()

@@ -8,7 +8,7 @@ public class New_Task : MonoBehaviour
     
     public virtual void OnEnable()
     {
-        // The marker stays hidden while the task window is open; Update repeats this every frame.
+        // The marker shows until the task window has been opened; Update repeats this every frame.
         renderer.enabled = !TaskManager.windowOpened;
     }
     

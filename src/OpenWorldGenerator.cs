@@ -130,7 +130,9 @@ public class OpenWorldGenerator : MonoBehaviour
     public static Vector3 GetPlayerMapOffset()
     {
         if (!instance) return Vector3.zero;
-        return new Vector3(instance.shoreScenePos.x, instance.shoreScenePos.z, 0) * mapMulUI;
+        // The way back from the ship to the home island: the world's shift less the ship's place.
+        Vector3 p = CameraMovement.worldOffset - (ShipControl.GetShip() ? ShipControl.GetShip().transform.position : Vector3.zero);
+        return new Vector3(p.x, p.z, 0) * mapMulUI;
     }
     public virtual void Update()
     {

@@ -439,6 +439,7 @@ public static class Player
 		AddBuilding(BData.Construct(eBuilding.Warehouse));
 		// New games play by the rules of version 1: a fleet size limit (GetMaxFleetSize).
 		special.SetGameRulesVersion(1);
+		GameDate.Init();
 		Save();
 	}
 
@@ -628,6 +629,7 @@ public static class Player
 			SideQuestsManager.LoadFromString(Section(f, "QUESTS"));
 			LoadMultiplayerLobby(Section(f, "MultiplayerLobby"));
 			LoadMapState(Section(f, "MS"), Section(f, "TR"), Section(f, "IM"));
+			GameDate.Init();
 			return true;
 		}
 		catch (Exception e)

@@ -40,6 +40,9 @@ public class ShipControl : MonoBehaviour
 	public virtual void Start()
 	{
 		Party.SetPlayer(eParty.player);
+		// The sea level (its map is there) starts first: the area where the fleet puts to sea.
+		if (Map.instance)
+			Player.StartLevel();
 		if (!MultiplayerGame.instance)
 			foreach (Manifest m in Player.manifest)
 				if (m != null && m.IsShip() && m.In(Player.area) && !m.ship)

@@ -110,13 +110,13 @@ using Boo.Lang.Runtime;
             Manifest manifest = this.myShip.manifest;
             Manifest manifest2 = this.aShip.manifest;
             // The same spare-versus-shortfall arithmetic as CanCaptureShip, repeated here because
-            // the button can be pressed after crew counts changed. Exactly the shortfall is sent,
-            // so MoveCrew sees the target reach its minimum and takes the ship.
+            // the button can be pressed after crew counts changed. Exactly the shortfall (none when
+            // she is manned) is sent, so MoveCrew sees the target reach its minimum and takes the ship.
             int num = manifest.GetCrew() - ShipData.GetMinCrew(manifest.typeID);
             int num2 = ShipData.GetMinCrew(manifest2.typeID) - manifest2.GetCrew();
             if (num >= num2)
             {
-                this.MoveCrew(manifest, manifest2, num2);
+                this.MoveCrew(manifest, manifest2, Mathf.Max(num2, 0));
             }
             this.captureShipButton.SetActive(false);
             this.noCaptureShipButton.SetActive(false);

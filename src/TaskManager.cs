@@ -33,6 +33,7 @@ public class TaskManager : MonoBehaviour {
 		foreach(GameObject go in inst.windowToOpen) {
 			go.SetActive(true);
 		}
+		windowOpened = true;
 		
 		foreach(GameObject go in inst.objectToHide) {
 			go.SetActive(false);
@@ -257,6 +258,7 @@ public class TaskManager : MonoBehaviour {
 		Player.subTask = 0;
 		windowOpened = false;
 		OpenWindow();
+		Player.RaiseChangesCounter();
 	}
 	
 	public static void SetTask(int i)
@@ -265,6 +267,7 @@ public class TaskManager : MonoBehaviour {
 		Player.subTask = 0;
 		windowOpened = false;
 		OpenWindow();
+		Player.RaiseChangesCounter();
 		SoundManager.Play(eSoundFX.mission_updated);
 	}
 	

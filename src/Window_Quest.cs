@@ -218,8 +218,8 @@ public class Window_Quest : MonoBehaviour
 	{
 		// The active text window gets Next first, which may finish its current text before the
 		// speaker changes.
-		if (dialogTextFullWidth.gameObject.activeSelf) dialogTextFullWidth.gameObject.SendMessage("Next");
-		else dialogText.gameObject.SendMessage("Next");
+		if (dialogTextFullWidth.gameObject.activeSelf) dialogTextFullWidth.gameObject.SendMessage("Next", SendMessageOptions.DontRequireReceiver);
+		else dialogText.gameObject.SendMessage("Next", SendMessageOptions.DontRequireReceiver);
 		
 		//conversation is waiting, show next line
 		if (showNextTextMultiCharacter && currMultiCharacterIndex+1 < multiCharacterTexts.Count)

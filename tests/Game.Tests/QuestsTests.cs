@@ -448,11 +448,20 @@ public class QuestsTests : GameTest
 		Dialog.buttonYes.SendMessage("Click");
 		Dialog.buttonClose.SendMessage("Click");
 		Sail(104);
-		Scene(Town(103));
+		Scene(Town(103), Town(105));
 		Engine.RunFrames(2);
 		Assert.Equal("You called at another port. The letter is void.", Shown());
 		Assert.False(Player.job.Has());
 		Assert.Equal("1,55,0", SideQuestsManager.GetSaveString());
+
+		// So is the timber's pledge.
+		SideQuestsManager.LoadFromString("1,56,0,a,57,0");
+		Player.job.ActivateSideQuest(103, -1);
+		Sail(105);
+		Scene(Town(103));
+		Engine.RunFrames(2);
+		Assert.Equal("You called at another port. The pledge is lost.", Shown());
+		Assert.False(Player.job.Has());
 
 		// The timber is lost when the hold lacks it.
 		SideQuestsManager.LoadFromString("1,56,0,a,57,0");
@@ -490,8 +499,7 @@ public class QuestsTests : GameTest
 		Assert.Equal(1, Player.GetSkillPoints());
 		Assert.False(Player.job.Has());
 		Assert.Equal(new[] { 56 }, manager.GetEnabledQuests().Select(q => q.uid));
-		// Window_Quest.Next also sends "Next" to the dialog's text, which no class receives.
-		NoErrors("SendMessage Next has no receiver");
+		NoErrors();
 	}
 
 	[Fact]

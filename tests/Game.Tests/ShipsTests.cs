@@ -415,6 +415,23 @@ public class ShipsTests : GameTest
 	}
 
 	[Fact]
+	public void AShipStruckWithHerCrewIsTakenAndOurCrewStaysWithinOurShip()
+	{
+		PutToSea();
+		Ship prize = Spawn(eShipType.sloop, eParty.spain, new Vector3(20, 0, 20));
+		// Her hull all but gone, she strikes with 12 of her 20 hands.
+		prize.HitHull(31, eParty.player);
+		Assert.Equal(eParty.whiteFlag, prize.party);
+		Ship_UI_Abordage ui = MakeBoardingWindow();
+		Engine.Wait(6);
+		ui.SendMessage("Abordage");
+		ui.SendMessage("AbordageCaptureShip");
+		Assert.Equal(eParty.player, prize.party);
+		Assert.Equal("20/20", ui.crew1.text);
+		NoErrors();
+	}
+
+	[Fact]
 	public void FloatingCargoIsTakenWholeAndLeavesTheSea()
 	{
 		Ship ship = PutToSea();

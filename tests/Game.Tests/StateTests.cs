@@ -28,6 +28,9 @@ public class StateTests : GameTest
 		Assert.Contains(Player.GetShipsManifestsInArea(0), m => m.myName == "Swift" && m.typeID == (int)eShipType.brig);
 		Assert.Equal(2, Player.GetBuildingsInThisBase().Length);
 		Assert.True(Player.IsExtraBaseReward(120));
+		Assert.All(Player.GetBuildingsInThisBase(), b => Assert.Equal(0, b.GetCrew()));
+		// Day 12 is 1 IV 1768 (day 0 is 19 III).
+		Assert.Equal(new[] { 1, 4, 1768 }, new[] { GameDate.day, GameDate.month, GameDate.year });
 		// The fields the cloud save's preview reads.
 		Assert.Equal("125", save[1]);
 		Assert.Equal("12", save[3]);

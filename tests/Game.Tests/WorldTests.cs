@@ -18,6 +18,7 @@ public class WorldTests : GameTest
 		ResetStatics(typeof(ShipControl));
 		ResetStatics(typeof(TaskManager));
 		ResetStatics(typeof(Map));
+		ResetStatics(typeof(GameDate));
 		Engine.LevelLoaded += BuildSea;
 	}
 
@@ -79,6 +80,7 @@ public class WorldTests : GameTest
 		Open<TaskManager>(t => t.windowToOpen = new[] { tasksWindow = Child("Window", t.gameObject) });
 		tasksWindow.SetActive(false);
 		mapButton = new GameObject("MapButton");
+		Make<ShipControl>().showMapButton = mapButton;
 		map = Open<Map>(m =>
 		{
 			m.textLocation.AddComponent<TextMesh>();
@@ -106,7 +108,6 @@ public class WorldTests : GameTest
 				Loc(part, 201 + i, eLoc.mission, eParty.none, 0.5f + i * 0.5f, 1, "Mission");
 			Loc(part, 0, eLoc.treasureIsland, eParty.none, 2, -1.5f, "Isle");
 		});
-		Make<ShipControl>().showMapButton = mapButton;
 		ui = Open<Mission_UI>(u =>
 		{
 			GameObject shop = Child("Shop", u.gameObject);
@@ -168,6 +169,7 @@ public class WorldTests : GameTest
 	public void TheMapShowsTheLocationsAndAClickDescribesOne()
 	{
 		StartAtSea();
+		Assert.Equal("19 III 1768\n8:00", map.text.text);
 		Player.AddShip((int)eShipType.brig).area = 101;
 		ReopenMap();
 
@@ -226,8 +228,11 @@ public class WorldTests : GameTest
 		Assert.Equal(mission.area, Player.area);
 		Assert.Equal(8 + hours, Player.hour);
 		Assert.Equal(exp, Player.GetExperience());
+		// The fleet puts to sea at the area's start, whichever of the helm and the map starts first.
+		Assert.Equal(0, Vector3.Distance(GameObject.FindWithTag("Start_Player").transform.position, ShipControl.GetShip().transform.position), 0);
 		if (mission.ships != null)
 			Assert.Equal(mission.ships, Enemies().Select(s => s.manifest.typeID).ToArray());
+		Assert.All(Enemies(), s => Assert.NotEmpty(s.manifest.myName));
 
 		Sink(win);
 		Assert.Equal(win, ui.VictoryWindow.activeSelf);
@@ -291,8 +296,12 @@ public class WorldTests : GameTest
 		Ship ship = ShipControl.GetShip();
 		Engine.Wait(150);
 		Assert.NotEmpty(Enemies());
+
+		// Sailed a map unit south, short of the world following, the fleet is off Tortuga.
+		ship.transform.position = new Vector3(0, 0, -0.98f / OpenWorldGenerator.mapMulUI);
+		Engine.Wait(6);
 		Assert.True(dock.button.activeSelf);
-		Assert.Equal("Home", dock.text.text);
+		Assert.Equal("Tortuga", dock.text.text);
 
 		// Sailed two map units east, the fleet is off Havana: the world follows and the port docks.
 		ship.transform.position = new Vector3(2 / OpenWorldGenerator.mapMulUI, 0, 0);
@@ -303,6 +312,32 @@ public class WorldTests : GameTest
 		Engine.Wait(1.2f);
 		Assert.False(Player.openWorld);
 		Assert.Equal(102, Player.area);
+	}
+
+	[Fact]
+	public void TheTreasureMapsIslandIsReachedInTheOpenWorldAndGivesItsTreasure()
+	{
+		StartAtSea();
+		Player.FoundNextTreasureMap_FromQuestReward(102);
+		map.SendMessage("StartOpenWorld");
+		Engine.Wait(1.2f);
+		map.closeButton.SendMessage("Click");
+		Window_OpenWorldLocations dock = Open<Window_OpenWorldLocations>();
+		// The world follows the fleet 500 units short of the island; then she sails there.
+		Transform isle = GameObject.Find("OpenWorldTreasureIsland(Clone)").transform;
+		Ship ship = ShipControl.GetShip();
+		ship.transform.position = isle.position - new Vector3(500, 0, 0);
+		Engine.RunFrame();
+		ship.transform.position = isle.position;
+		Engine.Wait(6);
+		Assert.Equal(Trl.Get("tDockOnTreasureIsland"), dock.text.text);
+		dock.SendMessage("SetSail");
+		Engine.Wait(1.2f);
+		Assert.Equal("TreasureIsland", Application.loadedLevelName);
+		Make<TreasureIsland>();
+		Engine.RunFrame();
+		Assert.Equal(Player.startGold + 250, Player.GetGold());
+		Assert.False(Player.HaveTreasureMap());
 	}
 
 	[Fact]
@@ -423,10 +458,20 @@ public class WorldTests : GameTest
 	public void TutorialTasksMoveOnAsTheirConditionsAreMet()
 	{
 		StartAtSea(1);
+		MeshRenderer marker = Make<MeshRenderer>("NewTask");
+		marker.gameObject.AddComponent<New_Task>();
+		Assert.True(marker.enabled);
 		Engine.Wait(2.6f);
 		Assert.Equal(2, Player.task);
 		Assert.True(tasksWindow.activeSelf);
+		// The task is seen and saved.
+		Assert.False(marker.enabled);
+		Assert.Equal("2", PlayerPrefs.GetString(Player.saveKey).Split(';')[5]);
 		tasksWindow.SetActive(false);
+		// Home from the enemy base, the task jumps to moving cargo.
+		Player.task = 11;
+		Engine.Wait(1);
+		Assert.Equal("14", PlayerPrefs.GetString(Player.saveKey).Split(';')[5]);
 
 		// The task to look at the towns on the map: a click on a town solves it.
 		Player.task = 16;
