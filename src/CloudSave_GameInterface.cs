@@ -48,10 +48,15 @@ public abstract class CloudSave_GameInterface
 
 	protected virtual void ShowStatus(string key)
 	{
+		ShowStatusText(Trl.Get(key));
+	}
+
+	public virtual void ShowStatusText(string status)
+	{
 		GameObject line = GetCloudStatusLineObject();
 		TextMesh text = line ? (TextMesh)line.GetComponent(typeof(TextMesh)) : null;
 		if (text)
-			text.text = Trl.Get(key);
+			text.text = status;
 	}
 
 	/// <summary>
@@ -104,6 +109,20 @@ public abstract class CloudSave_GameInterface
 		{
 			conflict = true;
 			ShowCloudSavesConflictMessageBox();
+		}
+	}
+
+	/// <summary>
+	/// While the player stays logged in, the local save is sent each time it has changed, unless a
+	/// conflict waits for the player.
+	/// </summary>
+	public virtual IEnumerator SendChangedLocalSave()
+	{
+		while (CloudSave_UserSession.IsLoggedIn())
+		{
+			if (!conflict && ExportGameSave() != cloudSave)
+				yield return ExportToCloud();
+			yield return new WaitForSeconds(1f);
 		}
 	}
 

@@ -8,6 +8,10 @@ public static class CloudSave_Utils
 {
 	private const string letters = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
 
+	// Why the last request failed: the server's reason, or the connection's error.
+	[System.NonSerialized]
+	public static string error = string.Empty;
+
 	public static string GenRandomString(int length)
 	{
 		StringBuilder s = new StringBuilder(length);
@@ -25,13 +29,14 @@ public static class CloudSave_Utils
 	}
 
 	/// <summary>
-	/// What the server answered after its "OK" line, or null when the request failed.
+	/// What the server answered after its "OK" line, or null when the request failed (error tells why).
 	/// </summary>
 	public static string Reply(WWW www)
 	{
 		if (www.error == null && www.text.StartsWith("OK\n"))
 			return www.text.Substring(3);
-		Debug.Log("Cloud: " + (www.error != null ? www.error : www.text));
+		error = www.error != null ? www.error : www.text.Substring(www.text.IndexOf('\n') + 1);
+		Debug.Log("Cloud: " + error);
 		return null;
 	}
 }

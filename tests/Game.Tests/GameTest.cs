@@ -61,6 +61,44 @@ public abstract class GameTest : IDisposable
 			catch (Exception) when (tries < 9) { }
 	}
 
+	// The main menu's camera with its cloud status line.
+	protected static TextMesh MakeMainMenu()
+	{
+		Transform t = new GameObject("MUI_Camera").transform;
+		foreach (string name in new[] { "MainScreen", "Anchor Center", "Cloud_Status_Text" })
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = t;
+			t = child.transform;
+		}
+		return t.gameObject.AddComponent<TextMesh>();
+	}
+
+	// The sign-in window with what the player typed.
+	protected static CloudSave_LoginScreen LoginScreen(string mail, string password, string name = "")
+	{
+		CloudSave_LoginScreen w = Make<CloudSave_LoginScreen>();
+		(w.mailInput = Make<MUI_InputText>("Mail")).text = mail;
+		(w.passwordInput = Make<MUI_InputText>("Password")).text = password;
+		(w.nameInput = Make<MUI_InputText>("Name")).text = name;
+		return w;
+	}
+
+	// A button of the window pressed, then frames until the cloud status line tells how it went.
+	protected static string Press(CloudSave_LoginScreen w, string button, object arg = null)
+	{
+		GameObject line = CloudSave_UserSession.game.GetCloudStatusLineObject();
+		TextMesh status = line ? line.GetComponent<TextMesh>() : MakeMainMenu();
+		status.text = "";
+		w.SendMessage(button, arg);
+		for (int i = 0; i < 1000 && status.text == ""; i++)
+		{
+			System.Threading.Thread.Sleep(5);
+			Engine.RunFrame();
+		}
+		return status.text;
+	}
+
 	// A scene object carrying the given component, awake as in a loaded scene.
 	protected static T Make<T>(string name = null) where T : Component
 	{

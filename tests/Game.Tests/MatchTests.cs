@@ -63,11 +63,12 @@ public class MatchTests : GameTest
 	// A match of two: the lobby hosts it and Bob joins, or Bob hosts and the lobby joins (as
 	// MultiplayerSession's CreateSession and JoinToSession do; its screens are not part of this
 	// scene); the match comes from its prefab, and both choose a ship.
-	MultiplayerGame Match(eMultiGameType type, int map, int timeLimit = 0, bool host = true)
+	MultiplayerGame Match(eMultiGameType type, int map, int timeLimit = 0, bool host = true, Action signIn = null)
 	{
 		int port = StartServer();
 		CloudSave_UserSession.logged_account_id = 5;
 		CloudSave_UserSession.logged_player_name = "Alice";
+		signIn?.Invoke();
 		// The map opens the lobby, which sets up HomeNet.
 		Player.StartMulti();
 		MultiplayerConfig.SetupHomeNetConfig();
@@ -209,13 +210,13 @@ public class MatchTests : GameTest
 
 	// The score points of account 5 on the server's leaderboard of all tiers, as the leaderboard
 	// screen reads it once the game's requests are answered.
-	static int Leaderboard()
+	static int Leaderboard(uint account = 5)
 	{
 		Assert.True(Until(() => !UnityEngine.Object.FindObjectOfType(typeof(MultiplayerWWW))));
 		LeaderboardScore[] rows = null;
 		MultiplayerWWW.GetScoreLeaderboard(0, false, (t, r) => rows = r, e => rows = new LeaderboardScore[0]);
 		Assert.True(Until(() => rows != null));
-		return rows.Where(r => r.account_id == 5).Select(r => r.points).FirstOrDefault();
+		return rows.Where(r => r.account_id == account).Select(r => r.points).FirstOrDefault();
 	}
 
 	[Fact]
@@ -284,6 +285,29 @@ public class MatchTests : GameTest
 		Assert.Equal(experience + int.Parse(t[11].text), Player.GetExperience());
 		Assert.Equal(10 * tier, Leaderboard());
 		NoErrors();
+	}
+
+	// Issue 16: the captain signs in at the main menu; the map's multiplayer window lets him in.
+	[Fact]
+	public void ASignedInCaptainEntersAndHisWonMatchsPointsShowOnTheLeaderboard()
+	{
+		MultiplayerGame game = Match(eMultiGameType.eMultiGameTypePvP, 1, signIn: () =>
+		{
+			CloudSave_UserSession.Logout();
+			Press(LoginScreen("alice@sea.test", "pw", "Alice"), "OnRegister");
+			GameObject go = new GameObject("MultiplayerDescription");
+			go.SetActive(false);
+			MultiplayerDescriptionWindow gate = go.AddComponent<MultiplayerDescriptionWindow>();
+			gate.description = Text("Description");
+			gate.buttonClose = Window("Close", go);
+			gate.buttonEnter = Window("Enter", go);
+			gate.buttonCloseNotAvailable = Window("CloseNotAvailable", go);
+			go.SetActive(true);
+			Assert.True(gate.buttonEnter.activeSelf);
+		});
+		Start(game);
+		Sink(game);
+		Assert.Equal(10 * ShipData.GetTierFromTypeID(ship.typeID), Leaderboard(CloudSave_UserSession.logged_account_id));
 	}
 
 	[Fact]

@@ -15,7 +15,7 @@ public class ShopCloudTests : GameTest
 	// return to the main menu that an import makes.
 	class CloudScreen : MonoBehaviour { }
 
-	readonly string mail = Guid.NewGuid().ToString("N") + "@sea.test";
+	readonly string mail = Guid.NewGuid().ToString("N").Substring(20) + "@sea.test";
 
 	public ShopCloudTests()
 	{
@@ -33,19 +33,6 @@ public class ShopCloudTests : GameTest
 		ResetStatics(typeof(CloudSave_UserSession));
 		ResetStatics(typeof(Mission_UI));
 		base.Dispose();
-	}
-
-	// The main menu's camera with its cloud status line.
-	static TextMesh MakeMainMenu()
-	{
-		Transform t = new GameObject("MUI_Camera").transform;
-		foreach (string name in new[] { "MainScreen", "Anchor Center", "Cloud_Status_Text" })
-		{
-			GameObject child = new GameObject(name);
-			child.transform.parent = t;
-			t = child.transform;
-		}
-		return t.gameObject.AddComponent<TextMesh>();
 	}
 
 	static void Run(IEnumerator routine)
@@ -132,7 +119,7 @@ public class ShopCloudTests : GameTest
 		Assert.True(question.activeSelf);
 		Assert.Equal(Player.startGold, Player.GetGold());
 
-		Run(CloudSave_UserSession.game.ResolveConflict(true));
+		Assert.Equal(Trl.Get("tCloudStatusLoaded"), Press(LoginScreen("", ""), "OnResolveConflict", 1));
 		Assert.Equal(Player.startGold + 700, Player.GetGold());
 		Assert.Equal(CloudSave_UserSession.logged_account_id, Player.GetSaveCloudUserId());
 	}
@@ -160,6 +147,46 @@ public class ShopCloudTests : GameTest
 		Run(CloudSave_UserSession.game.ExportToCloud());
 		Assert.Equal(Trl.Get("tCloudStatusError"), status.text);
 		Assert.Equal(Player.startGold + 20, Player.GetGold());
+	}
+
+	// Issue 16: the sign-in window.
+	[Fact]
+	public void ANewAccountTakesTheChangedGameAndItsLaterChanges()
+	{
+		StartServer();
+		Player.AddGold(300);
+		Assert.Equal(Trl.Get("tCloudStatusSaved"), Press(LoginScreen(mail, "pw", "Anne"), "OnRegister"));
+		Assert.Equal((Player.startGold + 300).ToString(), CloudSaveOf(mail, "pw")[1]);
+		Assert.Equal("Anne", CloudSave_UserSession.logged_player_name);
+
+		Player.AddGold(50);
+		Run(Frames(200));
+		Assert.Equal((Player.startGold + 350).ToString(), CloudSaveOf(mail, "pw")[1]);
+		Assert.Equal("This mail has an account already.", Press(LoginScreen(mail, "pw2", "Bess"), "OnRegister"));
+		Assert.False(CloudSave_UserSession.IsLoggedIn());
+	}
+
+	[Fact]
+	public void SigningInRefusesAWrongPasswordThenLoadsTheAccountsGame()
+	{
+		StartServer();
+		Player.AddGold(300);
+		Run(CloudSave_UserSession.Register(mail, "pw", "Anne"));
+		CloudSave_UserSession.Logout();
+		Player.ClearSavegame(true);
+
+		CloudSave_LoginScreen w = LoginScreen(mail, "wrong");
+		Assert.Equal("Wrong mail or password.", Press(w, "OnLogin"));
+		Assert.Equal(Player.startGold, Player.GetGold());
+		w.passwordInput.text = "pw";
+		Assert.Equal(Trl.Get("tCloudStatusLoaded"), Press(w, "OnLogin"));
+		Assert.Equal(Player.startGold + 300, Player.GetGold());
+	}
+
+	static IEnumerator Frames(int n)
+	{
+		for (int i = 0; i < n; i++)
+			yield return null;
 	}
 
 	static string With(string save, params object[] fieldsAndValues)
