@@ -29,7 +29,8 @@ public static class CloudSave_Utils
 	}
 
 	/// <summary>
-	/// What the server answered after its "OK" line, or null when the request failed (error tells why).
+	/// What the server answered after its "OK" line, or null when the request failed (error tells
+	/// why).
 	/// </summary>
 	public static string Reply(WWW www)
 	{
