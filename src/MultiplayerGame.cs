@@ -88,7 +88,10 @@ public class MultiplayerGame : MonoBehaviour
 		if (!started)
 			return;
 		if (!finished)
+		{
 			RestoreLocalShip();
+			Player.LowerMultiplayerFairnessRating();
+		}
 		Ship.SetImmune(false);
 		AntiCheat.OnEndMultiplayer();
 	}
@@ -572,9 +575,10 @@ public class MultiplayerGame : MonoBehaviour
 		foreach (KeyValuePair<int, Ship> s in ships)
 			if (s.Value && GetShipOwner(s.Key) == LocalPlayerNum())
 			{
+				// A sinking ship stays sunk for the others, though FinishMatch gave her manifest back.
 				Manifest m = s.Value.manifest;
 				Send(-1, "SHIP", s.Key, s.Value.transform.position.x, s.Value.transform.position.z, s.Value.transform.eulerAngles.y, (int)s.Value.sailState,
-					m.GetHull(), m.GetHullLeft(), m.GetSail(), m.GetSailBack(), m.GetCrew(), s.Value.party == eParty.whiteFlag ? 1 : 0);
+					s.Value.IsAlive() ? m.GetHull() : 0, m.GetHullLeft(), m.GetSail(), m.GetSailBack(), m.GetCrew(), s.Value.party == eParty.whiteFlag ? 1 : 0);
 			}
 	}
 

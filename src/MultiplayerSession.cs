@@ -491,6 +491,8 @@ public class MultiplayerSession : MonoBehaviour
             // passes the filter.
             if (gameConfig == null || FilterSession(session, GetSessionCustomParams(gameConfig, isCurrQuickStartGameMode))) {
                 listHostsFromMaster.Remove(session);
+                // The filter leaves the map open: the host's is played.
+                gameConfig.map = GetSessionConfigFromCustomParams(session.customParams[1]).map;
                 JoinToSession(session);
             }
         }
@@ -1626,9 +1628,9 @@ public class MultiplayerSession : MonoBehaviour
 
     public virtual void StepShowPlayerMessages()
     {
-        // Messages appear only on the idle start screen, one per frame call, so they never cover a
-        // session flow.
-        if (playerMessages.Count == 0 || currUIState != UIState.startScreen || currSessionState != SessionState.nothing) {
+        // Messages appear only on the idle start screen, one at a time once no box is open, so they
+        // never cover a session flow or each other.
+        if (playerMessages.Count == 0 || currUIState != UIState.startScreen || currSessionState != SessionState.nothing || messageBoxScreen.activeSelf || infoBoxScreen.activeSelf) {
             return;
         }
         

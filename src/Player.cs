@@ -1026,6 +1026,16 @@ public static class Player
 		}
 	}
 
+	/// <summary>
+	/// Leaving a started match lowers the rating by one.
+	/// </summary>
+	public static void LowerMultiplayerFairnessRating()
+	{
+		StepMultiplayerFairnessRating();
+		netFairnessRating = GetMultiplayerFairnessRating() - 1;
+		Save();
+	}
+
 	public static void AddNetBannedPlayerID(uint id, string name)
 	{
 		if (!IsNetBannedPlayerID(id))

@@ -128,11 +128,11 @@ public class LobbyTests : GameTest
 	}
 
 	// The other player hosts a game as the lobby does: name, settings, account id, bans.
-	NetSession OtherHosts(Networking net, bool quick)
+	NetSession OtherHosts(Networking net, bool quick, int map = 0)
 	{
 		NetCreateSessionParams p = new NetCreateSessionParams { localPlayerName = "Redbeard", localPlayerAccountUID = 202, registerOnMasterServer = true };
 		p.sessionInfo.maxPlayersCount = 2;
-		MultiplayerGameConfig c = new MultiplayerGameConfig { gameType = eMultiGameType.eMultiGameTypePvP, playersCount = 2, useMortars = true, localPlayerShip = new MultiplayerShipInfo() };
+		MultiplayerGameConfig c = new MultiplayerGameConfig { map = map, gameType = eMultiGameType.eMultiGameTypePvP, playersCount = 2, useMortars = true, localPlayerShip = new MultiplayerShipInfo() };
 		p.sessionInfo.customParams = new[] { "Redbeard", MultiplayerSession.GetSessionCustomParams(c, quick), "202", "" };
 		NetSession hosted = net.CreateSession(p);
 		Assert.True(Until(hosted.IsConnected));
@@ -354,13 +354,16 @@ public class LobbyTests : GameTest
 		s.startGameScreen.SendMessage("OnStartGame");
 		Assert.True(Until(() => s.GetCurrentSessionState() == SessionState.createdSession && s.GetNetSession().IsConnected()));
 		Assert.True(s.waitForQuickStartScreen.gameObject.activeSelf);
+		int map = (MultiplayerGame.instance.GetGameConfig().map + 1) % 7;
 
 		s.waitForQuickStartScreen.SendMessage("OnBack");
 		Assert.True(Until(() => !Networking.Instance));
-		NetSession hosted = OtherHosts(Other(), true);
+		NetSession hosted = OtherHosts(Other(), true, map);
 		s.startGameScreen.SendMessage("OnStartGame");
 		Assert.True(Until(() => log.Contains("playerJoined 1") && s.GetCurrentSessionState() == SessionState.joinedSession));
 		Assert.Equal("Blackbeard", hosted.GetPlayers()[1].name);
+		// The joiner sails on the host's map.
+		Assert.Equal(map, MultiplayerGame.instance.GetGameConfig().map);
 	}
 
 	[Fact]
@@ -495,13 +498,22 @@ public class LobbyTests : GameTest
 	}
 
 	[Fact]
-	public void AnInvitationIsAcceptedKeptAndTheClanLeft()
+	public void InvitationsAreAnsweredInTurnAndOneIsAcceptedKeptAndTheClanLeft()
 	{
 		LogIn("jack@sea.example" + web, "Calico Jack");
+		Web("change_name", "account_id", "303", "name", "Greybeard");
+		Web("set_clan", "account_id", "303", "tag", "RR", "name", "Rum Runners", "public_www", "", "private_www", "");
 		RedClan();
+		Assert.Equal("OK", Web("invite", "account_id", "303", "target", "calico jack"));
 		Assert.Equal("OK", Web("invite", "target", "calico jack"));
 		Lobby();
+		// The second invitation waits until the first is answered.
 		Assert.True(Until(() => s.messageBoxScreen.activeSelf));
+		Engine.RunFrames(3);
+		Assert.Equal("Greybeard invites you to join clan [RR]. Accept?", s.messageBoxText.text);
+		s.SendMessage("OnMessageBoxCancel");
+		Assert.True(Until(() => s.messageBoxScreen.activeSelf));
+		Assert.Contains("\t3\t" + CloudSave_UserSession.logged_account_id + "\tCalico Jack\t", Web("messages", "account_id", "303"));
 		Assert.Equal(new[] { "Redbeard invites you to join clan [RB]. Accept?", "Yes" }, new[] { s.messageBoxText.text, s.messageBoxTextOK.text });
 		s.SendMessage("OnMessageBoxOK");
 		ShowsBox("Done.");

@@ -434,6 +434,10 @@ public class MatchTests : GameTest
 		Assert.Equal(new[] { "0", "30", "0", "30", "0", "30", "0", "0" }, new[] { t[2], t[3], t[4], t[8], t[9], t[10], t[12], t[13] }.Select(x => x.text));
 		Assert.Equal(gold + 30, Player.GetGold());
 		Assert.Equal(chosen, ship.GetSaveString());
+		// Her ship is sunk for Bob too, who wins.
+		got.Clear();
+		Assert.True(Until(() => Got("SHIP") != null));
+		Assert.Equal("0", Got("SHIP")[6]);
 
 		ui.SendMessage("OnClickMultiplayerFinishMission");
 		Engine.Wait(1.1f);
@@ -441,6 +445,22 @@ public class MatchTests : GameTest
 		Assert.False(MultiplayerGame.instance);
 		Assert.False(Networking.Instance);
 		NoErrors();
+	}
+
+	[Fact]
+	public void WhoLeavesAStartedMatchIsRatedLowerAndMeetsTheLowRatedOnly()
+	{
+		// Any rating below a new player's is low.
+		SetConfig("MultiplayerFairnessRatingLowLimit", "10");
+		Start(Match(eMultiGameType.eMultiGameTypePvP, 1));
+		Assert.False(Player.IsLowLevelMultiplayerFairnessRating());
+		ui.SendMessage("OnClickMultiplayerFinishMission");
+		Engine.Wait(1.1f);
+		Assert.Equal(LoadingLevel.levelMultiplayer, Application.loadedLevelName);
+		Player.Load();
+		Assert.True(Player.IsLowLevelMultiplayerFairnessRating());
+		MultiplayerConfig.SetupHomeNetProtocolVersion();
+		Assert.Equal(0x4000, NetConfig.gameProtocolVersion & 0x4000);
 	}
 
 	[Fact]
