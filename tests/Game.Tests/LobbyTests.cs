@@ -512,7 +512,7 @@ public class LobbyTests : GameTest
 		Engine.RunFrames(3);
 		Assert.Equal("Greybeard invites you to join clan [RR]. Accept?", s.messageBoxText.text);
 		s.SendMessage("OnMessageBoxCancel");
-		Assert.True(Until(() => s.messageBoxScreen.activeSelf));
+		Assert.True(Until(() => s.messageBoxScreen.activeSelf && !s.infoBoxScreen.activeSelf));
 		Assert.Contains("\t3\t" + CloudSave_UserSession.logged_account_id + "\tCalico Jack\t", Web("messages", "account_id", "303"));
 		Assert.Equal(new[] { "Redbeard invites you to join clan [RB]. Accept?", "Yes" }, new[] { s.messageBoxText.text, s.messageBoxTextOK.text });
 		s.SendMessage("OnMessageBoxOK");
