@@ -869,6 +869,8 @@ public class MultiplayerGame : MonoBehaviour
 		if (finished || l == null)
 			return;
 		finished = true;
+		// The others learn at once that the fleet is sunk, before more of their shots count.
+		nextShipsSend = 0;
 		l.victory = victory;
 		l.draw = draw;
 		l.defeat = !victory && !draw;
