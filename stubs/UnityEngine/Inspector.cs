@@ -25,18 +25,18 @@ namespace UnityEngine
 			PropertyInfo p = f == null ? target.GetType().GetProperty(name, flags) : null;
 			if (f == null && p == null) throw new ArgumentException("no field " + name + " on " + target.GetType().Name);
 			Type type = f != null ? f.FieldType : p.PropertyType;
-			object v;
+			object v = rest == "" ? null : f != null ? f.GetValue(target) : p.GetValue(target);
 			if (rest == "") v = Parse(value, type, find);
 			else if (rest[0] == '.')
 			{
-				v = (f != null ? f.GetValue(target) : p.GetValue(target)) ?? New(type, 0);
+				v = v ?? New(type, 0);
 				Set(v, rest.Substring(1), value, find);
 			}
 			else
 			{
 				int close = rest.IndexOf(']'), i = int.Parse(rest.Substring(1, close - 1));
 				Type et = type.GetElementType();
-				Array a = (Array)(f != null ? f.GetValue(target) : p.GetValue(target)) ?? Array.CreateInstance(et, 0);
+				Array a = (Array)v ?? Array.CreateInstance(et, 0);
 				if (i >= a.Length)
 				{
 					Array grown = Array.CreateInstance(et, i + 1);

@@ -280,15 +280,21 @@ public class WorldTests : GameTest
 		Assert.False(map.buttonAttackTown.activeSelf || map.buttonNoAttackTown.activeSelf);
 	}
 
-	[Fact]
-	public void TheOpenWorldIsBuiltAroundTheFleetAndItsPortsDockedAt()
+	// With a treasure map to Havana's island, the fleet sails into the open world; its locations window.
+	Window_OpenWorldLocations OpenWorld()
 	{
 		StartAtSea();
 		Player.FoundNextTreasureMap_FromQuestReward(102);
 		map.SendMessage("StartOpenWorld");
 		Engine.Wait(1.2f);
 		map.closeButton.SendMessage("Click");
-		Window_OpenWorldLocations dock = Open<Window_OpenWorldLocations>();
+		return Open<Window_OpenWorldLocations>();
+	}
+
+	[Fact]
+	public void TheOpenWorldIsBuiltAroundTheFleetAndItsPortsDockedAt()
+	{
+		Window_OpenWorldLocations dock = OpenWorld();
 		// The home port's island, and the treasure island 2 east and 1.5 south of it on the map.
 		Vector3 isle = GameObject.Find("OpenWorldTreasureIsland(Clone)").transform.position;
 		Assert.Equal(-0.75f, isle.z / isle.x, 3);
@@ -317,12 +323,7 @@ public class WorldTests : GameTest
 	[Fact]
 	public void TheTreasureMapsIslandIsReachedInTheOpenWorldAndGivesItsTreasure()
 	{
-		StartAtSea();
-		Player.FoundNextTreasureMap_FromQuestReward(102);
-		map.SendMessage("StartOpenWorld");
-		Engine.Wait(1.2f);
-		map.closeButton.SendMessage("Click");
-		Window_OpenWorldLocations dock = Open<Window_OpenWorldLocations>();
+		Window_OpenWorldLocations dock = OpenWorld();
 		// The world follows the fleet 500 units short of the island; then she sails there.
 		Transform isle = GameObject.Find("OpenWorldTreasureIsland(Clone)").transform;
 		Ship ship = ShipControl.GetShip();
