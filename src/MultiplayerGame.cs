@@ -29,6 +29,7 @@ using UnityEngine;
 ///                 order of their numbers), the host's AI ships 100 and up
 ///   HIT id part damage x y z party   a hit on the receiver's ship (part 0 hull, 1 sails; x y z:
 ///                 where, in the ship's space; party: who fired, as eParty)
+///   DEALT part damage   the receiver's hit on the sender's ship, as she took it (part as in HIT)
 ///   REPAIR id kits wood sail cannon   the repairs used on the sender's ship so far
 ///   RACE laps checkpoint   racing progress; FIN: the sender crossed the finish line;
 ///   PLACE playerNum place   the host gives the finishing order
@@ -519,6 +520,9 @@ public class MultiplayerGame : MonoBehaviour
 			else
 				hit.HitSail(F(f[3]), (eParty)I(f[7]));
 			break;
+		case "DEALT":
+			OnDealt(f[1] == "0", F(f[2]));
+			break;
 		case "REPAIR":
 			Ship repaired = GetShip(I(f[1]));
 			if (repaired && GetShipOwner(I(f[1])) == from)
@@ -692,22 +696,12 @@ public class MultiplayerGame : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A ship of the match is hit (Ship.HitHull, HitSail): the local player's shots count as dealt
-	/// damage, the hits on his ship as received; a hit on a ship that another player owns goes to
-	/// him (true: she takes it there, not here).
+	/// A ship of the match is hit (Ship.HitHull, HitSail): a hit that her owner takes counts as dealt
+	/// damage for who fired it (another player hears of it), a hit on the local player's ship as
+	/// received; a hit on a ship that another player owns goes to him (true: she takes it there).
 	/// </summary>
 	public virtual bool OnShipHit(Ship s, bool hull, float damage, eParty from)
 	{
-		if (from == eParty.player)
-		{
-			if (hull)
-			{
-				dealtHull += damage;
-				dealtCrew += Mathf.RoundToInt(damage / 4);
-			}
-			else
-				dealtSail += damage;
-		}
 		int id = GetShipID(s);
 		if (id >= 0 && (s.multiplayerClient || s.multiplayerAI))
 		{
@@ -716,6 +710,11 @@ public class MultiplayerGame : MonoBehaviour
 				(int)(from == eParty.player && GetLocalPlayer() != null ? GetLocalPlayer().party : from));
 			return true;
 		}
+		MultiplayerPlayer shooter = FindPlayerByParty(from);
+		if (from == eParty.player)
+			OnDealt(hull, damage);
+		else if (shooter != null)
+			Send(shooter.networkNum, "DEALT", hull ? 0 : 1, damage);
 		if (s.party == eParty.player && from != eParty.player)
 		{
 			ReceivedMultiDamage r = receivedDamage.Find(x => x.byParty == from);
@@ -734,6 +733,18 @@ public class MultiplayerGame : MonoBehaviour
 				r.sail += damage;
 		}
 		return false;
+	}
+
+	// A hit that the ship's owner took counts as dealt by who fired it.
+	protected virtual void OnDealt(bool hull, float damage)
+	{
+		if (hull)
+		{
+			dealtHull += damage;
+			dealtCrew += Mathf.RoundToInt(damage / 4);
+		}
+		else
+			dealtSail += damage;
 	}
 
 	public virtual void OnUsedRepairKit(Ship s)

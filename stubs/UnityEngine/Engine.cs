@@ -245,9 +245,11 @@ namespace UnityEngine
 				Messages.Send(go, "OnLevelWasLoaded", 0, true, SendMessageOptions.DontRequireReceiver);
 		}
 
+		// The player sends OnApplicationQuit, then destroys the scene's objects.
 		internal static void Quit()
 		{
 			foreach (MonoBehaviour b in Behaviours()) if (b.awoken) Messages.Life(b, "OnApplicationQuit");
+			foreach (GameObject go in RootObjects()) DestroyNow(go);
 		}
 
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();

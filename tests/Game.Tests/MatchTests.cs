@@ -261,6 +261,7 @@ public class MatchTests : GameTest
 		string chosen = ship.GetSaveString();
 		CannonBall.hitPos = his.transform.position;
 		his.HitHull(40, eParty.player);
+		Bob("DEALT", 0, 40);
 		Bob("HIT", 0, 0, 20, 0, 0, 0, (int)game.GetPlayers()[1].party);
 		Assert.True(Until(() => game.GetTotalReceivedDamage_hull() > 0));
 		Sink(game);
@@ -416,6 +417,27 @@ public class MatchTests : GameTest
 		NoErrors();
 	}
 
+	// Issue 22: a hit counts as dealt when the ship's owner takes it, and a sunk ship takes no more.
+	[Fact]
+	public void AHitCountsAsDealtOnlyWhenTheShipsOwnerTakesIt()
+	{
+		MultiplayerGame game = Match(eMultiGameType.eMultiGameTypePvP, 1);
+		Ship mine = Start(game), his = game.GetShip(1);
+		CannonBall.hitPos = his.transform.position;
+		his.HitHull(12, eParty.player);
+		Assert.Equal(0, game.GetTotalDealtDamage_hull());
+		Bob("DEALT", 0, 12);
+		Assert.True(Until(() => game.GetTotalDealtDamage_hull() == 12));
+
+		int party = (int)game.GetPlayers()[1].party;
+		Bob("HIT", 0, 0, 10000, 0, 0, 0, party);
+		Bob("HIT", 0, 0, 20, 0, 0, 0, party);
+		Bob("PING", 1);
+		Assert.True(Until(() => Got("PONG") != null));
+		Assert.Equal(new[] { "DEALT", "0", "10000" }, got.Single(f => f[0] == "DEALT"));
+		Assert.Equal(10000, game.GetTotalReceivedDamage_hull());
+	}
+
 	[Fact]
 	public void ALostMatchBringsTheDamageGoldOnlyAndLeadsBackToTheLobby()
 	{
@@ -425,6 +447,7 @@ public class MatchTests : GameTest
 		int gold = Player.GetGold();
 		CannonBall.hitPos = his.transform.position;
 		his.HitSail(30, eParty.player);
+		Bob("DEALT", 1, 30);
 		Bob("HIT", 0, 0, 10000, 0, 0, 0, (int)game.GetPlayers()[1].party);
 		Assert.True(Until(() => game.IsFinished()));
 		TextMesh[] t = ui.MultiplayerFinishMissionTexts;
@@ -447,16 +470,24 @@ public class MatchTests : GameTest
 		NoErrors();
 	}
 
-	[Fact]
-	public void WhoLeavesAStartedMatchIsRatedLowerAndMeetsTheLowRatedOnly()
+	// Issue 22: closing the game is leaving too.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void WhoLeavesAStartedMatchIsRatedLowerAndMeetsTheLowRatedOnly(bool closingTheGame)
 	{
 		// Any rating below a new player's is low.
 		SetConfig("MultiplayerFairnessRatingLowLimit", "10");
 		Start(Match(eMultiGameType.eMultiGameTypePvP, 1));
 		Assert.False(Player.IsLowLevelMultiplayerFairnessRating());
-		ui.SendMessage("OnClickMultiplayerFinishMission");
-		Engine.Wait(1.1f);
-		Assert.Equal(LoadingLevel.levelMultiplayer, Application.loadedLevelName);
+		if (closingTheGame)
+			Application.Quit();
+		else
+		{
+			ui.SendMessage("OnClickMultiplayerFinishMission");
+			Engine.Wait(1.1f);
+			Assert.Equal(LoadingLevel.levelMultiplayer, Application.loadedLevelName);
+		}
 		Player.Load();
 		Assert.True(Player.IsLowLevelMultiplayerFairnessRating());
 		MultiplayerConfig.SetupHomeNetProtocolVersion();

@@ -8,12 +8,21 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-	static string RunExample(string script)
+	// The example's input; at its end, before the example quits and the scene is destroyed, it
+	// calls back.
+	class Script : StringReader
+	{
+		readonly Action atEnd;
+		public Script(string script, Action atEnd) : base(script) { this.atEnd = atEnd; }
+		public override string ReadLine() { string line = base.ReadLine(); if (line == null) atEnd?.Invoke(); return line; }
+	}
+
+	static string RunExample(string script, Action atEnd = null)
 	{
 		TextReader input = Console.In;
 		TextWriter output = Console.Out;
 		StringWriter written = new StringWriter();
-		Console.SetIn(new StringReader(script));
+		Console.SetIn(new Script(script, atEnd));
 		Console.SetOut(written);
 		try
 		{
@@ -47,18 +56,19 @@ public class StartTests : GameTest
 	[Fact]
 	public void SceneBehavioursLiveUnderTheEngine()
 	{
+		Vector3 flash = Vector3.zero;
 		string shown = RunExample(
 			"new Label TextMesh DeleteTimed\n" +
 			"set Label TextMesh.text Ahoy\n" +
 			"set Label DeleteTimed.time 0.5\n" +
 			"screen\nwait 0.4\nscreen\nwait 0.2\nscreen\n" +
-			"new Flash MeshRenderer GunFire\nframes 10\nsend Flash Reset\nquit\n");
+			"new Flash MeshRenderer GunFire\nframes 10\nsend Flash Reset\n", () => flash = GameObject.Find("Flash").transform.localScale);
 
 		string[] screens = shown.Split("level: ");
 		Assert.Contains("Label: Ahoy", screens[1]);
 		Assert.Contains("Label: Ahoy", screens[2]);
 		Assert.DoesNotContain("Label: Ahoy", screens[3]);
-		Assert.Equal(new Vector3(0.9f, 0.9f, 0.2f), GameObject.Find("Flash").transform.localScale);
+		Assert.Equal(new Vector3(0.9f, 0.9f, 0.2f), flash);
 	}
 
 	[Fact]
