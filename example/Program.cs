@@ -99,11 +99,16 @@ static class Program
 		return true;
 	}
 
+	// A transform's children; for null, the scene's root objects.
+	static IEnumerable<Transform> Children(Transform parent)
+	{
+		return parent == null ? Engine.RootObjects().Select(go => go.transform) : parent.Cast<Transform>();
+	}
+
 	// Of objects of the same name under one parent, the second is NAME#2, the third NAME#3...
 	static string PathOf(Transform t)
 	{
-		IEnumerable<Transform> siblings = t.parent == null ? Engine.RootObjects().Select(go => go.transform) : t.parent.Cast<Transform>();
-		int n = siblings.TakeWhile(s => s != t).Count(s => s.name == t.name);
+		int n = Children(t.parent).TakeWhile(s => s != t).Count(s => s.name == t.name);
 		return (t.parent == null ? "" : PathOf(t.parent) + "/") + t.name + (n > 0 ? "#" + (n + 1) : "");
 	}
 
@@ -119,8 +124,7 @@ static class Program
 		foreach (string part in path.Split('/'))
 		{
 			string[] p = part.Split('#');
-			IEnumerable<Transform> children = t == null ? Engine.RootObjects().Select(go => go.transform) : t.Cast<Transform>();
-			t = children.Where(c => c.name == p[0]).Skip(p.Length > 1 ? int.Parse(p[1]) - 1 : 0).FirstOrDefault();
+			t = Children(t).Where(c => c.name == p[0]).Skip(p.Length > 1 ? int.Parse(p[1]) - 1 : 0).FirstOrDefault();
 			if (t == null) return null;
 		}
 		return t.gameObject;

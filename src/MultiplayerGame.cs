@@ -880,7 +880,7 @@ public class MultiplayerGame : MonoBehaviour
 		if (finished || l == null)
 			return;
 		finished = true;
-		// The others learn at once that the fleet is sunk, before more of their shots count.
+		// The others learn at once that the fleet is sunk.
 		nextShipsSend = 0;
 		l.victory = victory;
 		l.draw = draw;

@@ -25,14 +25,13 @@ namespace UnityEngine
 			PropertyInfo p = f == null ? target.GetType().GetProperty(name, flags) : null;
 			if (f == null && p == null) throw new ArgumentException("no field " + name + " on " + target.GetType().Name);
 			Type type = f != null ? f.FieldType : p.PropertyType;
-			object v = rest == "" ? null : f != null ? f.GetValue(target) : p.GetValue(target);
-			if (rest == "") v = Parse(value, type, find);
-			else if (rest[0] == '.')
+			object v = rest == "" ? Parse(value, type, find) : f != null ? f.GetValue(target) : p.GetValue(target);
+			if (rest.StartsWith("."))
 			{
 				v = v ?? New(type, 0);
 				Set(v, rest.Substring(1), value, find);
 			}
-			else
+			else if (rest != "")
 			{
 				int close = rest.IndexOf(']'), i = int.Parse(rest.Substring(1, close - 1));
 				Type et = type.GetElementType();

@@ -91,12 +91,19 @@ public abstract class GameTest : IDisposable
 		TextMesh status = line ? line.GetComponent<TextMesh>() : MakeMainMenu();
 		status.text = "";
 		w.SendMessage(button, arg);
-		for (int i = 0; i < 1000 && status.text == ""; i++)
+		Until(() => status.text != "");
+		return status.text;
+	}
+
+	// Runs frames, with time for the network, until the condition holds.
+	protected static bool Until(Func<bool> done, int frames = 1000)
+	{
+		for (int i = 0; i < frames && !done(); i++)
 		{
 			System.Threading.Thread.Sleep(5);
 			Engine.RunFrame();
 		}
-		return status.text;
+		return done();
 	}
 
 	// A scene object carrying the given component, awake as in a loaded scene.

@@ -39,17 +39,6 @@ public class MatchTests : GameTest
 			ResetStatics(t);
 	}
 
-	// Runs frames, with time for the network, until the condition holds.
-	static bool Until(Func<bool> done, int frames = 1000)
-	{
-		for (int i = 0; i < frames && !done(); i++)
-		{
-			System.Threading.Thread.Sleep(5);
-			Engine.RunFrame();
-		}
-		return done();
-	}
-
 	void Bob(params object[] f)
 	{
 		bobSession.Send(-1, Encoding.UTF8.GetBytes(string.Join("\t", f.Select(x => Convert.ToString(x, System.Globalization.CultureInfo.InvariantCulture)))));

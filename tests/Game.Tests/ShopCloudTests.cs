@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -41,12 +40,7 @@ public class ShopCloudTests : GameTest
 		CloudScreen screen = Make<CloudScreen>();
 		UnityEngine.Object.DontDestroyOnLoad(screen.gameObject);
 		screen.StartCoroutine(Then(routine, () => done = true));
-		for (int i = 0; i < 1000 && !done; i++)
-		{
-			Thread.Sleep(5);
-			Engine.RunFrame();
-		}
-		Assert.True(done);
+		Assert.True(Until(() => done));
 	}
 
 	static IEnumerator Then(IEnumerator routine, Action after)
