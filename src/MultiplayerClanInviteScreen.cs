@@ -127,6 +127,8 @@ public class MultiplayerClanInviteScreen : MonoBehaviour
 	public virtual void SendInviteCallbackError(MultiplayerWWWErrorCode e)
 	{
 		request = null;
+		// The same target may be sent again.
+		lastSendEmail = string.Empty;
 		session.HideInfoBox(infoBoxId);
 		Debug.Log(RuntimeServices.op_Addition("SendInviteCallbackError: ", e));
 		session.ShowMessageBox(Trl.Get("tNetWWWRequestResultGenericError"), MultiMessageBoxButtons.Close, null);

@@ -270,9 +270,11 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
 
     public virtual void CallbackGetScoreLeaderboardError(MultiplayerWWWErrorCode e)
     {
-        // The request is cleared even on error so that switching works again.
+        // The request is cleared even on error so that switching works again; the rows of the board
+        // shown before are cleared as an empty result would.
         request = null;
         UnityEngine.Debug.Log("CallbackGetScoreLeaderboardError: " + e);
+        CallbackGetScoreLeaderboard(currLeaderboardType, null);
     }
 
     public virtual void Main()

@@ -76,7 +76,7 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour {
 
 		// check for 'no team' mode (2 players mode now)
 		noTeamsMode = false;
-		if(MultiplayerConfig.IsPlayersInOneTeamGameType(MultiplayerGame.instance.GetGameConfig().gameType)) 
+		if(MultiplayerGame.instance && MultiplayerConfig.IsPlayersInOneTeamGameType(MultiplayerGame.instance.GetGameConfig().gameType)) 
 			noTeamsMode = true;
 		
 		// Game info goes first; UpdatePlayers then builds currPlayers, which the once-a-second
@@ -226,7 +226,7 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour {
 		
 		buttonScrollPrev.SetActive(firstVisibleIndex>0);
 		// Next is shown only while players remain below the last visible row.
-		buttonScrollNext.SetActive(firstVisibleIndex+playersTexts.Length < currPlayers.Length);
+		buttonScrollNext.SetActive(currPlayers != null && firstVisibleIndex+playersTexts.Length < currPlayers.Length);
 	}
 	
 	public virtual void UpdatePlayersPing() {

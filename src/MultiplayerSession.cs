@@ -465,7 +465,7 @@ public class MultiplayerSession : MonoBehaviour
                 if (versionDiff > 0) {
                     SwitchToInfoScreen(UIState.failedInfoInvalidMasterServerVersion, Trl.Get("tNetErrorSessionClientMasterServerHaveNewerVersion"), SessionState.nothing);
                 } else {
-                    SwitchToInfoScreen(UIState.failedInfoInvalidMasterServerVersion, Trl.Get("tNetErrorSessionServerMasterServerHaveOlderVersion"), SessionState.nothing);
+                    SwitchToInfoScreen(UIState.failedInfoInvalidMasterServerVersion, Trl.Get("tNetErrorSessionClientMasterServerHaveOlderVersion"), SessionState.nothing);
                 }
             }
         }
@@ -1101,9 +1101,12 @@ public class MultiplayerSession : MonoBehaviour
                     ShowScreen(waitForQuickStartScreen);
                 } else {
                     // Leaves the session first, then shows the list again, so the start screen
-                    // only appears for a moment.
+                    // only appears for a moment; the list is kept through the network's stop.
+                    List<NetSessionInfo> preservedlistHostsFromMaster = listHostsFromMaster;
                     SwitchToStartScreen();
-                    ShowScreen(manualSessionsListScreen);
+                    listHostsFromMaster = preservedlistHostsFromMaster;
+                    isGettingHostsFromMaster = false;
+                    ShowScreen(manualSessionsListScreen, UIState.manualSessionsListScreen);
                 }
             }
         }

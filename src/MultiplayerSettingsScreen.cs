@@ -164,6 +164,8 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 	{
 		request = null;
 		Debug.Log("CallbackGetScoreLeaderboardError: " + e);
+		nameBeforeInfo = playerNameInput.text;
+		ShowInfoPlayerNameMessage(Trl.Get("tNetWWWRequestResultGenericError"));
 	}
 
 	/// <summary>

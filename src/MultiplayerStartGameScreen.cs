@@ -92,6 +92,7 @@ public class MultiplayerStartGameScreen : MonoBehaviour
 		{
 			clansOnlyGameCheckbox.gameObject.SetActive(value: true);
 			clansOnlyGameCheckboxText.text = Trl.Get("tNetClanOnlyGameSetting");
+			clansOnlyGameCheckbox.isChecked = lastClansOnlyGame;
 			gameConfig.clansOnlyGame = lastClansOnlyGame;
 		}
 		else if (gameConfig.gameType == eMultiGameType.eMultiGameTypeRacing)

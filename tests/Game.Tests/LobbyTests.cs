@@ -311,6 +311,10 @@ public class LobbyTests : GameTest
 		Player.ClearNetBannedPlayersIDs(false);
 		Player.Load();
 		Lobby();
+		// Shown before its game is made, the launch screen shows no game.
+		s.manualLaunchSessionScreen.gameObject.SetActive(true);
+		Assert.Equal("", s.manualLaunchSessionScreen.gameInfoText.text);
+		Assert.False(s.manualLaunchSessionScreen.buttonScrollNext.activeSelf);
 		s.startScreen.SendMessage("OnCreateSession");
 		s.startGameScreen.SendMessage("OnStartGame");
 		Assert.True(Until(() => s.GetNetSession() != null && s.GetNetSession().IsConnected()));
@@ -344,6 +348,33 @@ public class LobbyTests : GameTest
 		s.startScreen.SendMessage("OnJoinSession");
 		Assert.True(Until(() => s.manualSessionsListScreen.infoText.text == "No games found. Create one!"));
 		Assert.False(line.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void LeavingTheShipChoiceOfAListedGameListsTheGamesAgain()
+	{
+		JoinListed();
+		s.selectShipsScreen.SendMessage("OnBack");
+		Assert.True(Until(() => s.manualSessionsListScreen.lines[0].gameObject.activeInHierarchy));
+		Assert.Equal("Redbeard", s.manualSessionsListScreen.lines[0].line1.text);
+		Assert.True(Until(() => !Networking.Instance));
+		s.manualSessionsListScreen.SendMessage("OnSelectSession", (object)0);
+		Assert.True(Until(() => s.selectShipsScreen.gameObject.activeSelf && log.Contains("playerJoined 2")));
+	}
+
+	[Fact]
+	public void AClanMembersClanOnlyChoiceComesBackAfterQuickPlay()
+	{
+		CloudSave_UserSession.logged_clan_id = 7;
+		PlayerPrefs.SetInt("NetConfig_ClansOnlyGame", 1);
+		Lobby();
+		s.startScreen.SendMessage("OnQuickPlayGame");
+		Assert.False(s.startGameScreen.clansOnlyGameCheckbox.isChecked);
+		s.startGameScreen.SendMessage("OnBack");
+		s.startScreen.SendMessage("OnCreateSession");
+		Assert.True(s.startGameScreen.clansOnlyGameCheckbox.isChecked);
+		s.startGameScreen.SendMessage("OnStartGame");
+		Assert.True(Until(() => MultiplayerGame.instance && MultiplayerGame.instance.GetGameConfig().clansOnlyGame));
 	}
 
 	[Fact]
