@@ -322,7 +322,6 @@ public class BData : MonoBehaviour
 			int numProductionDay = (Player.day - m.b_day)/productionDays;
 			if(numProductionDay >= 1)
 			{
-				m.b_day += productionDays*numProductionDay;
 				int production = numProductionDay*Production(m);
 				Manifest warehouse = Player.GetWarehouseManifestInThisBase();
 				if(warehouse == null)
@@ -332,6 +331,8 @@ public class BData : MonoBehaviour
 				}
 				else
 				{
+					// The weeks are counted as paid only once a warehouse takes them.
+					m.b_day += productionDays*numProductionDay;
 					eCargo cargo = eCargo.num;
 					switch(m.typeID)
 					{

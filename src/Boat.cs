@@ -27,7 +27,8 @@ public class Boat : MonoBehaviour
 			// Bails out when the hull is gone, or when no hull is left and more than three crew
 			// remain; checked every 5 seconds.
 			if(ship.manifest.GetHull() < 1 || (ship.manifest.GetHullLeft() < 1 && ship.manifest.GetCrew() > 3)){
-				var people = Random.Range(2,5);
+				// No more than the crew left can row away.
+				var people = Mathf.Min(Random.Range(2,5), ship.manifest.GetCrew());
 				ship.manifest.crew = ship.manifest.GetCrew() - people;
 				Object obj = Resources.Load("FloatingBoat" + people );
 				var pos = ship.transform.position + ship.transform.right*10; //ignores Ycoord

@@ -64,17 +64,23 @@ public class Flag : MonoBehaviour
 
     public virtual IEnumerator UpdateFlags()
     {
+        // A new material loses its offset, so it is set again.
         if (@base) {
             Location loc = Map.GetLocation(Player.area);
             renderer.material = Party.GetFlagMaterial(loc.GetParty());
+            renderer.material.SetTextureOffset("_AlphaTex", new Vector2(0, -0.01f));
             yield break;
         }
         if (town) {
             renderer.material = Party.GetFlagMaterial(Map.GetLocation(Player.area).party);
+            renderer.material.SetTextureOffset("_AlphaTex", new Vector2(0, -0.01f));
             yield break;
         }
         if (!changeMaterial && !changeMaterial2) yield break;
-        if (Player.IsInTown()) renderer.material = Party.GetFlagMaterial(Player.homeParty);
+        if (Player.IsInTown()) {
+            renderer.material = Party.GetFlagMaterial(Player.homeParty);
+            lastState = -1;  // Update applies the sail state's offset again
+        }
         else party = eParty.num;
         yield return null;
         // Static and shared: cleared only after a frame, so every Flag sees the request in that
@@ -91,14 +97,14 @@ public class Flag : MonoBehaviour
         if (counter < 3) return;
         counter = 0;
 
-        // The flag turns by dot times 300 degrees per second, e.g. dot 0.5 over 0.02 s gives 3
-        // degrees; wind on the other side forces a full-speed turn.
+        // The flag turns by dot times 300 degrees per second, e.g. dot 0.5 over three frames of 0.02
+        // s gives 9 degrees; wind on the other side forces a full-speed turn.
         float dot = Vector3.Dot(transform.forward, Weather.windDir);
         float dot2 = Vector3.Dot(-transform.right, Weather.windDir);
         //rotate fluter towards wind
         if ((dot2 < 0) && (dot < 0)) dot = -1;
         else if ((dot2 < 0) && (dot >= 0)) dot = 1;
-        transform.Rotate(0, dot * Time.unscaledDeltaTime * 300, 0);
+        transform.Rotate(0, dot * Time.unscaledDeltaTime * 3 * 300, 0);
 
         if (ship) {
             float speed = ship.SailCondition();

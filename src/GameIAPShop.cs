@@ -671,7 +671,7 @@ public partial class GameIAPShop : MonoBehaviour
 				item.descriptionButton = item.group.transform.Find(itemPrefab.descriptionButton.gameObject.name).gameObject;
 				if (i < shopItems.Count)
 				{
-					lastNormalPosIdx = i;
+					lastNormalPosIdx = itemsObjects.Count - 1;
 				}
 			}
 			UpdateItem(item);
@@ -1786,7 +1786,7 @@ public partial class GameIAPShop : MonoBehaviour
 	
 	public virtual string GetReignRealPriceInfo(string sku)
 	{
-		if (Platform.noIAPshop)
+		if (Platform.noIAPshop || reignPriceInfos == null)
 		{
 			return string.Empty;
 		}

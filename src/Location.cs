@@ -345,6 +345,8 @@ public class Location : MonoBehaviour
 	
 	public virtual void PrepareDescription()
 	{
+		// Only a trip arriving at night offers the sail-optimal checkbox.
+		showOptimal = false;
 		// While choosing an extra base, only party, size and docked ships are shown, with no
 		// travel data.
 		if ( SideQuestsManager.IsSelectingExtraBaseAsReward() )

@@ -854,17 +854,16 @@ public class Map : MonoBehaviour
 				}
 			}
 		}
-		// This only checks the near list. When no sailable town lies within 500 miles, 101 is
-		// returned even if far towns exist.
-		if(num < 1)
+		// With no sailable town anywhere, 101 is returned.
+		if(num2 < 1)
 		{
 			Debug.LogError("Town not found!!!!");
 			return 101;
 		}
-		// When any sailable town exists anywhere, the pick is taken from all of them, so the
-		// under-500-mile list only serves as a fallback. Indexing by Player.day % count makes the
-		// choice the same for the whole day. For example, day 17 with 5 candidates picks index 2.
-		return num2 > 0 ? res2[Player.day % num2] : res[Player.day % num];
+		// A town within 500 miles is picked when there is one, else any sailable town. Indexing by
+		// Player.day % count makes the choice the same for the whole day. For example, day 17 with
+		// 5 candidates picks index 2.
+		return num > 0 ? res[Player.day % num] : res2[Player.day % num2];
 	}
 	
 	public static int GetJobAttackTown(int area)

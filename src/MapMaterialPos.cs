@@ -30,7 +30,7 @@ public class MapMaterialPos : MonoBehaviour
         renderer.sharedMaterial.mainTextureScale = scale * new Vector2(transform.localScale.x, transform.localScale.y);
 
         renderer.sharedMaterial.SetTextureScale("_MainTex2", 0.2f * new Vector2(transform.localScale.x, transform.localScale.y));
-        uv = pos + new Vector2(transform.position.x - transform.localScale.x, transform.position.y - transform.localScale.y) / 0.2f;
+        uv = pos + new Vector2(transform.position.x - transform.localScale.x, transform.position.y - transform.localScale.y) / 2 * 0.2f;
         // The remainder keeps the offset within one tile, e.g. 2.7 becomes 0.7 and -2.7 becomes
         // -0.7.
         uv.x = uv.x % 1;

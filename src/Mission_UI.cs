@@ -1384,13 +1384,17 @@ public Mission_UI()
         // before the capture. Capturing right after Hide would still include them.
         yield return null;
         yield return new WaitForEndOfFrame();
-        // Any exception from the capture is swallowed, so the hidden UI below is always restored.
+        // Any exception from the capture is caught, so the hidden UI below is always restored; the
+        // player is then not told the screenshot was saved.
+        bool saved = true;
         try
         {
             ((CaptureAndSave)captureAndSave.GetComponent(typeof(CaptureAndSave))).CaptureAndSaveToAlbum();
         }
-        catch(Exception)
+        catch(Exception e)
         {
+            saved = false;
+            OnScreenshotError(e.Message);
         }
         yield return new WaitForEndOfFrame();
         
@@ -1406,7 +1410,8 @@ public Mission_UI()
         if (customColorFXvisible)
 			windowSettingsCustomColorFX.SetActive(true);
 
-        Message.Show(Trl.Get("tScreenshotSaved"), 3.0f);
+        if (saved)
+            Message.Show(Trl.Get("tScreenshotSaved"), 3.0f);
 
         DevConsole.Log("Screenshot: end");
     }

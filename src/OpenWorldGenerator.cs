@@ -295,6 +295,7 @@ public class OpenWorldGenerator : MonoBehaviour
     {
         Ship[] shipArr = ShipControl.GetShips();
         Ship myShip = ShipControl.GetShip();
+        if (!myShip) return;
         Location nearestLoc = null;
         for (int i = 0; i < shipArr.Length; i++)
         {

@@ -134,7 +134,7 @@ public class ShipAudioAmbient : MonoBehaviour
             return;
         if (!seagullsAudio.isPlaying)
         {
-            transform.localPosition = new Vector3((float) UnityEngine.Random.Range(- 200, 200), 500f,
+            seagullsAudio.transform.localPosition = new Vector3((float) UnityEngine.Random.Range(- 200, 200), 500f,
                                                   (float) UnityEngine.Random.Range(- 200, 200));
             seagullsAudio.volume = MUI_data.GetFloat(eSlider.SeagullVolume) * 0.5f;
             seagullsAudio.pitch = UnityEngine.Random.Range(0.97f, 1.03f);

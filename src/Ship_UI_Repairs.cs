@@ -28,6 +28,7 @@ public class Ship_UI_Repairs: MonoBehaviour
 	private bool repair_hull = false;
 	private bool repair_sails = false;
 	private bool repair_guns = false;
+	private bool damaged = false;
 	private int discount = 0;
 	
 	
@@ -71,7 +72,9 @@ public class Ship_UI_Repairs: MonoBehaviour
 		int price = Cargo.hullRepairPrice;
 		statusHull.text = Trl.Get("tHull") + "  " + m.hull + "/" + m.hullLeft + "/" + ShipData.GetHull(m);
 		statusWood.text = string.Empty + price;
-		// A part can be repaired only when below 100% and the player can afford at least one unit.
+		// A part can be repaired only when below 100% and the player can afford at least one unit;
+		// the free repair for a video needs only the damage.
+		damaged = status < 100;
 		repair_hull = (status < 100 && price <= Player.GetGold());
 		buttonRepairHull.SendMessage("SetEnabled", repair_hull);
 		
@@ -80,6 +83,7 @@ public class Ship_UI_Repairs: MonoBehaviour
 		price = Cargo.sailRepairPrice;
 		statusSail.text = Trl.Get("tSail") + "  " + m.sail + "/" + m.sailBack + "/" + ShipData.GetSail(m);
 		statusSailcloth.text = string.Empty + price;
+		damaged = damaged || status < 100;
 		repair_sails = (status < 100 && price <= Player.GetGold());
 		buttonRepairSails.SendMessage("SetEnabled", repair_sails);
 		
@@ -90,6 +94,7 @@ public class Ship_UI_Repairs: MonoBehaviour
 		price = Cargo.cannonMountPrice;
 		statusGuns.text = Trl.Get("tGunsE") + "  " + gunsCount + "/" + gunsMax;
 		statusCannons.text = string.Empty + price;
+		damaged = damaged || status < 100;
 		repair_guns = (status < 100 && price <= Player.GetGold());
 		buttonRepairGuns.SendMessage("SetEnabled", repair_guns);
 		
@@ -241,6 +246,8 @@ public class Ship_UI_Repairs: MonoBehaviour
 		// cost equals the shown price minus the discount; only when that pays for the full repair.
 		int price = CalcGoldForFullRepair();
 		if(!forFree && Player.GetGold() + Discount(price) >= price) Player.AddGold(Discount(price));
+		// A free repair mends every part, whatever the player could pay for.
+		if(forFree) repair_hull = repair_sails = repair_guns = true;
 		while(tries > 0)
 		{
 			if(repair_hull) repair_hull = RepairHull(false, forFree);
@@ -262,7 +269,7 @@ public class Ship_UI_Repairs: MonoBehaviour
 		// left to repair; otherwise result is left as it was.
 		if(GameAdsController.IsWatchVideoRewardPossible(GameAdsController.eVideoAdRewardType.freeFullRepair))
 			if(GameAdsController.IsAvailableRewardVideoAd())
-				if(repair_hull || repair_sails || repair_guns)
+				if(damaged)
 					result.result = true;
 	}
 	

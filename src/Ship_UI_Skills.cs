@@ -75,10 +75,12 @@ public class Ship_UI_Skills : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes exactly one point, matching the price of 1 passed by Ship_UI_SkillButton.Click.
+    /// Takes exactly one point, matching the price of 1 passed by Ship_UI_SkillButton.Click; the
+    /// skill is then owned, so its button goes.
     /// </summary>
     public virtual void UpgradeNow()
     {
+        upgradeButton.SetActive(false);
         Player.AddSkillPoints(-1);
         Player.upgrade.Add(uid);
         Player.RaiseChangesCounter();

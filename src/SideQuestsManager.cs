@@ -744,6 +744,7 @@ public class SideQuestsManager : MonoBehaviour
 						currWindowQuestType = ShowWindowQuestType.takeDialogOnly;
 					else
 						currWindowQuestType = ShowWindowQuestType.takeQuestion;
+					currWindowQuest = quest;
 					WindowQuestResultCallback(true);
 					return;
 				}
@@ -826,7 +827,7 @@ public class SideQuestsManager : MonoBehaviour
 						
 						// Treasure quests use the closest treasure island to the target town, or
 						// to the current area when the target is negative. With no island the
-						// acceptance is dropped.
+						// acceptance is dropped and the start gold given back.
 						if(GetQuestType(activeQuest) == eQuestMissionType.findTreasure)
 						{
 							int country = activeQuest.IntValue(id_TargetTown);
@@ -836,6 +837,8 @@ public class SideQuestsManager : MonoBehaviour
 							PairTownTreasureIsland pt = Map.SelectClosestTreasureIsland(country);
 							if(pt == null)
 							{
+								if(activeQuest.HaveValue(id_StartTakeGold))
+									Player.AddGold(activeQuest.IntValue(id_StartTakeGold));
 								activeQuest = null;
 								return;
 							}

@@ -85,9 +85,15 @@ public class Window_ShipPlans : MonoBehaviour
 				ShipDataElement sd = ShipData.Get(sp[i]);
 				if(!sd)
 				{
-					// A missing ship type still uses up a row so the clone rows stay level with
-					// the other columns, although it adds no text line.
+					// A missing ship type still uses up a row, with an empty line in each text
+					// column, so the clone rows stay level with the other columns.
 					v.y += _spaceY;
+					nameText.text += "\n";
+					shipsText.text += "\n";
+					crewText.text += "\n";
+					hullText.text += "\n";
+					cannonText.text += "\n";
+					cargoText.text += "\n";
 					continue;
 				}
 				

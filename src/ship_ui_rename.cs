@@ -40,6 +40,7 @@ public class Ship_UI_Rename : MonoBehaviour
 		if (m == null)
 		{
 			inputName.text = string.Empty;
+			buttonRename.SendMessage("SetEnabled", false);
 			return;
 		}
 		ShipControl.SelectShip(m.ship);

@@ -262,6 +262,7 @@ public class PortTests : GameTest
 		skills.SendMessage("UpgradeNow");
 		Assert.True(Player.upgrade.Has(1));
 		Assert.Equal("0", skills.skillPoints.text);
+		Assert.False(skills.upgradeButton.activeSelf);
 		NoErrors();
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -87,6 +88,7 @@ public class QuestsTests : GameTest
 	public override void Dispose()
 	{
 		Map.locations = null;
+		Map.treasureIslands = null;
 		base.Dispose();
 	}
 
@@ -499,6 +501,38 @@ public class QuestsTests : GameTest
 		Assert.Equal(1, Player.GetSkillPoints());
 		Assert.False(Player.job.Has());
 		Assert.Equal(new[] { 56 }, manager.GetEnabledQuests().Select(q => q.uid));
+		NoErrors();
+	}
+
+	// A field of a quest as another quest project would give it.
+	static void SetQuestValue(int uid, string field, string value)
+	{
+		SideQuestsManager.Init();
+		HNGquest.Project project = (HNGquest.Project)typeof(SideQuestsManager).GetField("project", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		object values = typeof(HNGquest.ProjectItem).GetField("values", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(project.FindItemByUID(uid));
+		((Dictionary<string, string>)values)[field] = value;
+	}
+
+	[Fact]
+	public void AQuestWithoutStartDialogIsTakenAtOnceAndATreasureWithoutIslandCostsNothing()
+	{
+		SetQuestValue(55, "StartDialog", "");
+		SideQuestsManager manager = Scene(Town(0), Town(102));
+		Engine.RunFrames(2);
+		manager.questIngameIcons[0].SendMessage("Click");
+		Assert.Null(Shown());
+		Assert.Equal(Player.startGold + 200, Player.GetGold());
+		Assert.Equal(new[] { 56 }, manager.GetEnabledQuests().Select(q => q.uid));
+
+		// No treasure island lies on this map: the treasure is not taken and its deposit stays.
+		SetQuestValue(63, "StartTakeGold", "100");
+		SideQuestsManager.LoadFromString("1,59,0,2,62,0");
+		Map.treasureIslands = new Location[0];
+		manager.FillEnabledQuestsIcons();
+		manager.questIngameIcons[0].SendMessage("Click");
+		Dialog.buttonYes.SendMessage("Click");
+		Assert.Equal(Player.startGold + 200, Player.GetGold());
+		Assert.False(Player.job.Has());
 		NoErrors();
 	}
 

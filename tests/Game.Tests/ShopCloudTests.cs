@@ -271,6 +271,14 @@ public class ShopCloudTests : GameTest
 		PlayerPrefs.SetString("VideoRewardLastWatchTime_freeFullRepair", DateTime.Now.AddMinutes(-31).Ticks.ToString());
 		condition.UpdateShow(false);
 		Assert.True(offer.activeSelf);
+
+		// Without the gold for a single unit, the video still repairs the whole ship.
+		Player.SetGold(0);
+		repairs.UpdateStatus();
+		condition.UpdateShow(false);
+		Assert.True(offer.activeSelf);
+		repairs.OnResultFreeRepairForVideoAd(true);
+		Assert.Equal(ShipData.GetHull(m), m.hull);
 	}
 
 	static GameObject Child(GameObject parent, string name)
@@ -412,6 +420,19 @@ public class ShopCloudTests : GameTest
 		Assert.True(shop.description.group.activeSelf);
 		Assert.Equal("Big Pack", shop.description.name.text);
 		Assert.Equal(Trl.Get("tDescription_sku_pirates_big_pack_1") + "\n" + Trl.Get("tDescription_sku_pirates_big_pack_towns_info"), shop.description.descr.text);
+	}
+
+	[Fact]
+	public void AStoreThatNeverAnswersLeavesTheItemsThatNeedNoStore()
+	{
+		// The store was asked to start and gives no answer.
+		typeof(GameIAPShop).GetField("reignInitialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+		GameIAPShop shop = OpenShop();
+		Engine.Wait(16);
+		Assert.Null(Item(shop, "Starter Pack"));
+		Assert.Equal("Free", Price(Item(shop, "Free gold: 500"), "Button"));
+		Assert.Equal("2500", Price(Item(shop, "Repair Kits"), "ButtonDisabled"));
+		Assert.DoesNotContain(Debug.lines, l => l.Key == LogType.Exception);
 	}
 
 	[Fact]

@@ -192,6 +192,33 @@ public class WorldTests : GameTest
 		Assert.Equal(101, Player.area);
 		Assert.Equal(8, Player.hour);
 		Assert.Equal((int)eShipType.brig, ShipControl.GetShips().Single().manifest.typeID);
+
+		// On the multiplayer map a town shows its nation's icon, the last nation's too.
+		GameObject town = new GameObject("TownMulti", typeof(MeshRenderer), typeof(BoxCollider));
+		town.SetActive(false);
+		Location_MULTI multi = town.AddComponent<Location_MULTI>();
+		multi.type = eLoc.town;
+		multi.party = eParty.netherland;
+		Location_MULTI.icon = null;
+		town.SetActive(true);
+		Assert.Equal("UI_mapicon_town_dutch", town.renderer.sharedMaterial.name);
+	}
+
+	[Fact]
+	public void NeighbouringMapPartsLineUpTheirTextures()
+	{
+		// A part spans twice its scale: the second begins where the first ends, each texture's
+		// offset moving on by the first's tiling.
+		Material[] m = new Material[2];
+		for (int i = 0; i < 2; i++)
+		{
+			MapMaterialPos part = Make<MapMaterialPos>();
+			part.gameObject.AddComponent<MeshRenderer>().sharedMaterial = m[i] = new Material();
+			part.transform.position = new Vector3(i * 2, 0, 0);
+			part.UpdateMaterial();
+		}
+		foreach (string tex in new[] { "_MainTex", "_MainTex2" })
+			Assert.Equal(m[0].GetTextureScale(tex).x, m[1].GetTextureOffset(tex).x - m[0].GetTextureOffset(tex).x, 4);
 	}
 
 	int Number(string after)
@@ -404,6 +431,10 @@ public class WorldTests : GameTest
 		Assert.True(Player.attackingEnemyBase);
 		Assert.False(GameObject.Find("ShopButton"));
 		Assert.Equal(new[] { 451, 252, 253 }, Enemies().Select(s => s.manifest.typeID).ToArray());
+		// The tenth stronghold's fleet is whole too.
+		Mission tenth = new Mission();
+		tenth.Generate(10, eMission.fightForBase);
+		Assert.Equal(new[] { 1151, 1151, 1051, 1051 }, tenth.ships);
 		// Taken, it is the player's base, with a warehouse.
 		Sink(true);
 		Assert.True(ui.VictoryWindow.activeSelf);
