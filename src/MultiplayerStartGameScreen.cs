@@ -161,16 +161,16 @@ public class MultiplayerStartGameScreen : MonoBehaviour
 			gameConfig.map = UnityEngine.Random.Range(MultiplayerConfig.minMap, MultiplayerConfig.maxMap + 1);
 		}
 		InitGameConfigHour();
-		int num;
+		int index;
 		if (PlayerPrefs.HasKey("NetConfig_GameType"))
 		{
 			// A stored value no longer found in the allowed list falls back to the default, for
 			// example when a mode has been removed from gameTypes.
 			gameConfig.gameType = (eMultiGameType)PlayerPrefs.GetInt("NetConfig_GameType");
-			for (num = 0; num < MultiplayerConfig.gameTypes.Length && gameConfig.gameType != MultiplayerConfig.gameTypes[num]; num++)
+			for (index = 0; index < MultiplayerConfig.gameTypes.Length && gameConfig.gameType != MultiplayerConfig.gameTypes[index]; index++)
 			{
 			}
-			if (num >= MultiplayerConfig.gameTypes.Length)
+			if (index >= MultiplayerConfig.gameTypes.Length)
 			{
 				gameConfig.gameType = MultiplayerConfig.defaultGameType;
 			}
@@ -184,10 +184,10 @@ public class MultiplayerStartGameScreen : MonoBehaviour
 			gameConfig.playersCount = PlayerPrefs.GetInt("NetConfig_PlayersCount");
 			// The stored player count is checked against the counts for the loaded game type. That
 			// is why the game type must be loaded first.
-			for (num = 0; num < MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length && gameConfig.playersCount != MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[num]; num++)
+			for (index = 0; index < MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length && gameConfig.playersCount != MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[index]; index++)
 			{
 			}
-			if (num >= MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length)
+			if (index >= MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length)
 			{
 				gameConfig.playersCount = MultiplayerConfig.defaultPlayersCount;
 			}
@@ -199,10 +199,10 @@ public class MultiplayerStartGameScreen : MonoBehaviour
 		if (PlayerPrefs.HasKey("NetConfig_TimeLimit"))
 		{
 			gameConfig.timeLimit = PlayerPrefs.GetInt("NetConfig_TimeLimit");
-			for (num = 0; num < MultiplayerConfig.timeLimits.Length && gameConfig.timeLimit != MultiplayerConfig.timeLimits[num]; num++)
+			for (index = 0; index < MultiplayerConfig.timeLimits.Length && gameConfig.timeLimit != MultiplayerConfig.timeLimits[index]; index++)
 			{
 			}
-			if (num >= MultiplayerConfig.timeLimits.Length)
+			if (index >= MultiplayerConfig.timeLimits.Length)
 			{
 				gameConfig.timeLimit = MultiplayerConfig.defaultTimeLimit;
 			}
@@ -296,42 +296,42 @@ public class MultiplayerStartGameScreen : MonoBehaviour
 		gameConfig.localPlayerClanTag = CloudSave_UserSession.logged_clan_tag;
 		gameConfig.localPlayerShip = new MultiplayerShipInfo();
 		Manifest[] shipsManifestsAvailableForMultiplayer = Player.GetShipsManifestsAvailableForMultiplayer();
-		int num2 = -1;
-		int num3 = -1;
+		int storedShipUID = -1;
+		int shipIndex = -1;
 		if (PlayerPrefs.HasKey("NetConfig_SelectedShip"))
 		{
-			num2 = PlayerPrefs.GetInt("NetConfig_SelectedShip");
-			for (num = 0; num < shipsManifestsAvailableForMultiplayer.Length; num++)
+			storedShipUID = PlayerPrefs.GetInt("NetConfig_SelectedShip");
+			for (index = 0; index < shipsManifestsAvailableForMultiplayer.Length; index++)
 			{
-				if (shipsManifestsAvailableForMultiplayer[num].uid == num2)
+				if (shipsManifestsAvailableForMultiplayer[index].uid == storedShipUID)
 				{
-					num3 = num;
+					shipIndex = index;
 					break;
 				}
 			}
 		}
 		// With no stored ship found, the active ship is used, or else the first available one. The
 		// result stays -1 only when the list is empty.
-		if (num3 < 0)
+		if (shipIndex < 0)
 		{
-			for (num = 0; num < shipsManifestsAvailableForMultiplayer.Length; num++)
+			for (index = 0; index < shipsManifestsAvailableForMultiplayer.Length; index++)
 			{
-				if (num3 < 0)
+				if (shipIndex < 0)
 				{
-					num3 = num;
+					shipIndex = index;
 				}
-				if (shipsManifestsAvailableForMultiplayer[num].activeShip)
+				if (shipsManifestsAvailableForMultiplayer[index].activeShip)
 				{
-					num3 = num;
+					shipIndex = index;
 					break;
 				}
 			}
 		}
-		if (num3 >= 0)
+		if (shipIndex >= 0)
 		{
-			Manifest manifest = shipsManifestsAvailableForMultiplayer[num3];
+			Manifest manifest = shipsManifestsAvailableForMultiplayer[shipIndex];
 			gameConfig.localPlayerShip.id = manifest.typeID;
-			gameConfig.localPlayerShip.localIndex = num3;
+			gameConfig.localPlayerShip.localIndex = shipIndex;
 			gameConfig.localPlayerShip.uid = manifest.uid;
 			gameConfig.localPlayerShip.save = manifest.GetSaveString();
 			shipName = manifest.myName;
@@ -498,61 +498,61 @@ public class MultiplayerStartGameScreen : MonoBehaviour
 
 	public virtual void OnScrollPlayersCount(int dir)
 	{
-		int num;
+		int index;
 		// If the current value is not in the list, the index lands past the end. A forward step
 		// then wraps to 0, but a backward step also ends at 0 instead of the last entry.
-		for (num = 0; num < MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length && gameConfig.playersCount != MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[num]; num++)
+		for (index = 0; index < MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length && gameConfig.playersCount != MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[index]; index++)
 		{
 		}
-		num += dir;
-		if (num < 0)
+		index += dir;
+		if (index < 0)
 		{
-			num = MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length - 1;
+			index = MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length - 1;
 		}
-		if (num >= MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length)
+		if (index >= MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length)
 		{
-			num = 0;
+			index = 0;
 		}
-		gameConfig.playersCount = MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[num];
+		gameConfig.playersCount = MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[index];
 		UpdateItemsFromGameConfig();
 	}
 
 	public virtual void OnScrollGameType(int dir)
 	{
-		int num;
-		for (num = 0; num < MultiplayerConfig.gameTypes.Length && gameConfig.gameType != MultiplayerConfig.gameTypes[num]; num++)
+		int index;
+		for (index = 0; index < MultiplayerConfig.gameTypes.Length && gameConfig.gameType != MultiplayerConfig.gameTypes[index]; index++)
 		{
 		}
-		num += dir;
-		if (num < 0)
+		index += dir;
+		if (index < 0)
 		{
-			num = MultiplayerConfig.gameTypes.Length - 1;
+			index = MultiplayerConfig.gameTypes.Length - 1;
 		}
-		if (num >= MultiplayerConfig.gameTypes.Length)
+		if (index >= MultiplayerConfig.gameTypes.Length)
 		{
-			num = 0;
+			index = 0;
 		}
-		gameConfig.gameType = MultiplayerConfig.gameTypes[num];
-		int num2 = -1;
+		gameConfig.gameType = MultiplayerConfig.gameTypes[index];
+		int lowerPlayersCount = -1;
 		// After a game type change, the player count is kept if the new type allows it. Otherwise
 		// the largest allowed count below it is used, or the default if there is none. For
 		// example, 10 with allowed counts {2,4,8} becomes 8.
-		for (num = 0; num < MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length; num++)
+		for (index = 0; index < MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length; index++)
 		{
-			if (gameConfig.playersCount == MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[num])
+			if (gameConfig.playersCount == MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[index])
 			{
 				break;
 			}
-			if (gameConfig.playersCount > MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[num])
+			if (gameConfig.playersCount > MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[index])
 			{
-				num2 = MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[num];
+				lowerPlayersCount = MultiplayerConfig.GetPlayersCount(gameConfig.gameType)[index];
 			}
 		}
-		if (num >= MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length)
+		if (index >= MultiplayerConfig.GetPlayersCount(gameConfig.gameType).Length)
 		{
-			if (num2 > 0)
+			if (lowerPlayersCount > 0)
 			{
-				gameConfig.playersCount = num2;
+				gameConfig.playersCount = lowerPlayersCount;
 			}
 			else
 			{
@@ -597,20 +597,20 @@ public class MultiplayerStartGameScreen : MonoBehaviour
 		}
 		else
 		{
-			int num;
-			for (num = 0; num < MultiplayerConfig.timeLimits.Length && gameConfig.timeLimit != MultiplayerConfig.timeLimits[num]; num++)
+			int index;
+			for (index = 0; index < MultiplayerConfig.timeLimits.Length && gameConfig.timeLimit != MultiplayerConfig.timeLimits[index]; index++)
 			{
 			}
-			num += dir;
-			if (num < 0)
+			index += dir;
+			if (index < 0)
 			{
-				num = MultiplayerConfig.timeLimits.Length - 1;
+				index = MultiplayerConfig.timeLimits.Length - 1;
 			}
-			if (num >= MultiplayerConfig.timeLimits.Length)
+			if (index >= MultiplayerConfig.timeLimits.Length)
 			{
-				num = 0;
+				index = 0;
 			}
-			gameConfig.timeLimit = MultiplayerConfig.timeLimits[num];
+			gameConfig.timeLimit = MultiplayerConfig.timeLimits[index];
 		}
 		UpdateItemsFromGameConfig();
 	}
