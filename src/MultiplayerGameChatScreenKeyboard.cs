@@ -27,7 +27,7 @@ public class MultiplayerGameChatScreenKeyboard : ChatScreenKeyboard
         // The target choice is offered only in a PvP game whose local player has at least one
         // teammate; anywhere else chat always goes to all.
         if (
-            (bool)MultiplayerGame.instance &&
+            MultiplayerGame.instance &&
             MultiplayerGame.instance.GetLocalPlayer() != null &&
             MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypePvP &&
             MultiplayerGame.instance.CountPlayersInTeam(MultiplayerGame.instance.GetLocalPlayer().team) > 1
@@ -37,7 +37,7 @@ public class MultiplayerGameChatScreenKeyboard : ChatScreenKeyboard
         }
         else
         {
-            if ((bool)MultiplayerGame.instance)
+            if (MultiplayerGame.instance)
             {
                 MultiplayerGame.instance.SetChatSendToAll(true);
             }
@@ -51,7 +51,7 @@ public class MultiplayerGameChatScreenKeyboard : ChatScreenKeyboard
 
     public override void SendChat(string chatText)
     {
-        if ((bool)MultiplayerGame.instance)
+        if (MultiplayerGame.instance)
         {
             // The second argument is the opposite of send-to-all, so true means team only.
             MultiplayerGame.instance.SendChat(chatText, !MultiplayerGame.instance.GetChatSendToAll());
@@ -70,7 +70,7 @@ public class MultiplayerGameChatScreenKeyboard : ChatScreenKeyboard
 
     public override void CloseChat()
     {
-        if ((bool)MultiplayerSession.instance)
+        if (MultiplayerSession.instance)
             MultiplayerSession.instance.OnBackFromSessionChat();
     }
 
@@ -81,7 +81,7 @@ public class MultiplayerGameChatScreenKeyboard : ChatScreenKeyboard
 
     public override System.Collections.IEnumerator OnChatTargetAll()
     {
-        if ((bool)MultiplayerGame.instance)
+        if (MultiplayerGame.instance)
         {
             bool sendToAll = true;
 

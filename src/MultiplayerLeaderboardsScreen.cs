@@ -72,7 +72,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
     {
         // A pending request is cancelled so its callback does not fill rows after the screen is
         // closed.
-        if ((bool)request)
+        if (request)
         {
             request.CancelRequest();
             request = null;
@@ -95,7 +95,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
     public virtual void OnNextLeaderboard()
     {
         // Switching is blocked while a request is pending, so only one is ever in flight.
-        if ((bool)request)
+        if (request)
             return;
         currLeaderboardType++;
         // The index wraps around, for example from the max score type back to 0 (the total board).
@@ -116,7 +116,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
 
     public virtual void OnPrevLeaderboard()
     {
-        if ((bool)request)
+        if (request)
             return;
         currLeaderboardType--;
         if (currLeaderboardType < 0)
@@ -134,7 +134,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
 
     public virtual void OnSwitchPlayersClans()
     {
-        if ((bool)request)
+        if (request)
             return;
         currPlayersLeaderboard = !currPlayersLeaderboard;
         // When switching to clans while on the racing board, the view moves on to the next board
@@ -152,7 +152,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
 
     public virtual void OnClickScoreLine(int idx)
     {
-        if ((bool)request)
+        if (request)
             return;
         // Only clan rows open a screen. For clans, currAccountsIds holds clan ids.
         if (currPlayersLeaderboard)
@@ -161,7 +161,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
         // results.
         if (currAccountsIds == null || idx < 0 || idx >= currAccountsIds.Length)
             return;
-        session.ShowClanMainScreen(currAccountsIds[idx], (ClanInfo)null, UIState.leaderboardsScreen);
+        session.ShowClanMainScreen(currAccountsIds[idx], null, UIState.leaderboardsScreen);
     }
 
     public virtual void UpdateLeaderboardType()
@@ -179,7 +179,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
             leaderboardTypeText.text = Trl.GetFormat("tNetLeaderboardNameTierFormat", ShipData.GetTierName(currLeaderboardType));
         }
         leaderboardTypeText.gameObject.SendMessage("TextChanged");
-        if ((bool)leaderboardSwitchButtonText)
+        if (leaderboardSwitchButtonText)
         {
             if (currPlayersLeaderboard)
                 leaderboardSwitchButtonText.text = Trl.Get("tNetSwitchToClansLeaderboard");
@@ -187,7 +187,7 @@ public class MultiplayerLeaderboardsScreen : MonoBehaviour
                 leaderboardSwitchButtonText.text = Trl.Get("tNetSwitchToPlayersLeaderboard");
             leaderboardSwitchButtonText.gameObject.SendMessage("TextChanged");
         }
-        if ((bool)playerNameColumLabelText)
+        if (playerNameColumLabelText)
         {
             if (currPlayersLeaderboard)
                 playerNameColumLabelText.text = Trl.Get("tNetLabelPlayerName");

@@ -110,8 +110,8 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour {
 				mapName = Trl.GetFormat("tNetMapNameRacing_"+MultiplayerGame.instance.GetGameConfig().map, MultiplayerGame.instance.GetGameConfig().racingLaps.ToString());
 			else
 				mapName = Trl.GetFormat("tNetPlayerCountFormat",
-				                        ((int)(MultiplayerGame.instance.GetGameConfig().playersCount/2)).ToString(),
-				                        ((int)(MultiplayerGame.instance.GetGameConfig().playersCount/2)).ToString()); 
+				                        (MultiplayerGame.instance.GetGameConfig().playersCount/2).ToString(),
+				                        (MultiplayerGame.instance.GetGameConfig().playersCount/2).ToString()); 
 			gameInfoText.text = 
 				Trl.Get("tNetGameType_"+System.Enum.GetName(typeof(eMultiGameType), MultiplayerGame.instance.GetGameConfig().gameType))+
 				" - "+mapName+" - "+

@@ -756,16 +756,16 @@ public class MultiplayerSession : MonoBehaviour
         // clan id, 13 clan tag, 14 mortars, 15 speed2x, 16 laps, 17 ammo drops. Adding or
         // reordering fields shifts every later index, so new fields go at the end.
         return ""
-            + ((int)gameConfig.localPlayerShip.id) + ","
-            + ((int)gameConfig.map) + ","
-            + ((int)gameConfig.playersCount) + ","
+            + gameConfig.localPlayerShip.id + ","
+            + gameConfig.map + ","
+            + gameConfig.playersCount + ","
             + ((int)gameConfig.gameType) + ","
             + GetSessionTier(gameConfig.localPlayerShip.id) + ","
             + MultiplayerConfig.GetAllowedTiersDifference(gameConfig.gameType) + ","
             + Player.GetShipsTiersMasksAvailableForMultiplayer() + ","
             + (1) + ","
             + (quickStart ? 1 : 0) + ","
-            + ((int)gameConfig.timeLimit) + ","
+            + gameConfig.timeLimit + ","
             + (gameConfig.reservedGame ? 1 : 0) + ","
             + (gameConfig.clansOnlyGame ? 1 : 0) + ","
             + gameConfig.localPlayerClanId + ","
@@ -1014,21 +1014,21 @@ public class MultiplayerSession : MonoBehaviour
         selectShipsTierMax = -1;
         selectedShipInShipsScreen = false;
         selectShipsScreen.SetMultiplayerMatchingTiers(selectShipsTierMin, selectShipsTierMax);
-        ShowScreen(selectShipsScreen as MonoBehaviour);
+        ShowScreen(selectShipsScreen);
     }
 
     public virtual void OnSelectCargoShop(bool fromLaunchSession)
     {
-        ShowScreen(shopWindow as MonoBehaviour);
+        ShowScreen(shopWindow);
     }
 
     public virtual void OnBackFromCargoShop()
     {
         if (MultiplayerGame.instance) {
-            ShowScreen(manualLaunchSessionScreen as MonoBehaviour);
+            ShowScreen(manualLaunchSessionScreen);
             manualLaunchSessionScreen.OnBackFromCargoShop();
         } else {
-            ShowScreen(startGameScreen as MonoBehaviour);
+            ShowScreen(startGameScreen);
         }
     }
 
@@ -1087,7 +1087,7 @@ public class MultiplayerSession : MonoBehaviour
     public virtual void OnBackFromSelectShipsScreen()
     {
         if (selectShipsTierMin < 0) {
-            ShowScreen(startGameScreen as MonoBehaviour);
+            ShowScreen(startGameScreen);
         } else {
             if (selectedShipInShipsScreen) {
                 if (MultiplayerGame.instance) MultiplayerGame.instance.SetLocalPlayerSelectedShip(gameConfig.localPlayerShip.id, gameConfig.localPlayerShip.localIndex, gameConfig.localPlayerShip.uid, gameConfig.localPlayerShip.save);

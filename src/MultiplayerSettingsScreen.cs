@@ -38,7 +38,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 			playerNameInput.text = CloudSave_UserSession.logged_player_name;
 		}
 		// The reset button is only shown while at least one blocked player ID is stored.
-		if ((bool)resetBannedPlayersButton)
+		if (resetBannedPlayersButton)
 		{
 			if (Player.netBannedPlayersIDs != null && Player.netBannedPlayersIDs.Length > 0)
 			{
@@ -49,7 +49,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 				resetBannedPlayersButton.SetActive(value: false);
 			}
 		}
-		if ((bool)shipsFromAllPorts)
+		if (shipsFromAllPorts)
 		{
 			shipsFromAllPorts.isChecked = MUI_data.Get(eCheck.netAllShips);
 		}
@@ -59,7 +59,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 	{
 		// A pending name change is cancelled when the screen closes, so its callback does not run
 		// against a hidden screen.
-		if ((bool)request)
+		if (request)
 		{
 			request.CancelRequest();
 			request = null;
@@ -68,7 +68,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 
 	public virtual void OnBack()
 	{
-		if ((bool)session)
+		if (session)
 		{
 			// An empty saved name, or one holding either clan tag mark, is not a usable player
 			// name, so the session takes its no-name path instead of returning to the start
@@ -89,7 +89,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 
 	public virtual void ShowInfoPlayerNameMessage(string msg)
 	{
-		if ((bool)session)
+		if (session)
 		{
 			session.ShowInfoPlayerNameMessage(msg);
 			return;
@@ -107,7 +107,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 	{
 		// Only one name change request may be in flight, so repeated presses are ignored until it
 		// answers.
-		if ((bool)request)
+		if (request)
 		{
 			return;
 		}
@@ -188,7 +188,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 	public virtual void OnResetBannedPlayers()
 	{
 		Player.ClearNetBannedPlayersIDs(writeToPrefs: true);
-		if ((bool)resetBannedPlayersButton)
+		if (resetBannedPlayersButton)
 		{
 			resetBannedPlayersButton.SetActive(value: false);
 		}

@@ -212,13 +212,13 @@ public class MultiplayerTournamentsScreen : MultiplayerLeaderboardsScreen
 	public virtual string ParsePrizesInfo(string prize)
 	{
 		// place_min-place_max|*;objecttag=intparam;objecttag=intparam1-intparam2;...
-		string[] data = prize.Split(new char[] { (System.Char)("|"[0]) });
+		string[] data = prize.Split(new char[] { "|"[0] });
 		if (data.Length < 2)
 			return string.Empty;
 
 		// Both bounds are required even for a single place, for example "2-2", which prints as "2.
 		// ".
-		string[] places = data[0].Split(new char[] { (System.Char)("-"[0]) });
+		string[] places = data[0].Split(new char[] { "-"[0] });
 		if (places.Length < 2)
 			return string.Empty;
 
@@ -233,7 +233,7 @@ public class MultiplayerTournamentsScreen : MultiplayerLeaderboardsScreen
 		else
 			str = string.Empty + placeMin + "-" + placeMax + ". ";
 
-		string[] objectTags = data[1].Split(new char[] { (System.Char)(";"[0]) });
+		string[] objectTags = data[1].Split(new char[] { ";"[0] });
 		if (objectTags.Length == 0)
 			return string.Empty;
 
@@ -252,7 +252,7 @@ public class MultiplayerTournamentsScreen : MultiplayerLeaderboardsScreen
 			{
 				// Expects "plans=shipTag-count". int.Parse throws on non-numeric parts, unlike the
 				// TryParse used for rubies.
-				string[] shipParams = objectTag.Substring("plans=".Length).Split(new char[] { (System.Char)("-"[0]) });
+				string[] shipParams = objectTag.Substring("plans=".Length).Split(new char[] { "-"[0] });
 				if (shipParams.Length == 2)
 				{
 					int shipTag = int.Parse(shipParams[0]);
