@@ -53,28 +53,28 @@ public class MultiplayerClanInviteScreen : MonoBehaviour
     /// </summary>
     public virtual void OnSendInvitation()
     {
-        string text = emailInput.text;
-        if (text.Length == 0)
+        string target = emailInput.text;
+        if (target.Length == 0)
         {
             return;
         }
-        if (text.IndexOf("@") < 0)
+        if (target.IndexOf("@") < 0)
         {
             uint accountId = default(uint);
-            if (CloudSave_UserSession.GetAccountIDFromStringUID(text, ref accountId))
+            if (CloudSave_UserSession.GetAccountIDFromStringUID(target, ref accountId))
             {
-                text = accountId.ToString();
+                target = accountId.ToString();
             }
         }
         // Repeating the last sent target is ignored, which blocks double taps; the value resets
         // each time the screen is enabled.
-        if (text == lastSendEmail)
+        if (target == lastSendEmail)
         {
             return;
         }
-        lastSendEmail = text;
+        lastSendEmail = target;
         infoBoxId = session.ShowInfoBox(Trl.Get("tNetClanProcessingWWWRequest"));
-        request = MultiplayerWWW.SendInviteToClan(text, SendInviteCallbackResult, SendInviteCallbackError);
+        request = MultiplayerWWW.SendInviteToClan(target, SendInviteCallbackResult, SendInviteCallbackError);
     }
 
 	/// <summary>

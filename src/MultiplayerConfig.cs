@@ -108,20 +108,20 @@ public class MultiplayerConfig : MonoBehaviour {
                 // The chat field is "host:port,name,port,name…" with exactly one ':'. For example
                 // "host:5000,Main,5001,Trade" gives ports {5000, 5001} and names {"Main",
                 // "Trade"}.
-                string[] chatPort = ip[3].Split(':');
-                if (chatPort.Length == 2)
+                string[] chatHostAndRooms = ip[3].Split(':');
+                if (chatHostAndRooms.Length == 2)
                 {
-                    HomeNet.NetConfig.chatHost = chatPort[0];
-                    string[] names = chatPort[1].Split(',');
+                    HomeNet.NetConfig.chatHost = chatHostAndRooms[0];
+                    string[] roomPortsAndNames = chatHostAndRooms[1].Split(',');
                     // Integer division drops an unpaired trailing item, so the loop never reads
                     // past the end.
-                    HomeNet.NetConfig.chatRoomPorts = new int[names.Length / 2];
-                    HomeNet.NetConfig.chatRoomNames = new string[names.Length / 2];
-                    for (int i = 0; i + 1 < names.Length; i+=2)
+                    HomeNet.NetConfig.chatRoomPorts = new int[roomPortsAndNames.Length / 2];
+                    HomeNet.NetConfig.chatRoomNames = new string[roomPortsAndNames.Length / 2];
+                    for (int i = 0; i + 1 < roomPortsAndNames.Length; i+=2)
                     {
                         // A port that fails to parse is stored as 0.
-                        int.TryParse(names[i + 0], out HomeNet.NetConfig.chatRoomPorts[i / 2]);
-                        HomeNet.NetConfig.chatRoomNames[i / 2] = names[i + 1];
+                        int.TryParse(roomPortsAndNames[i + 0], out HomeNet.NetConfig.chatRoomPorts[i / 2]);
+                        HomeNet.NetConfig.chatRoomNames[i / 2] = roomPortsAndNames[i + 1];
                     }
                 }
             }

@@ -101,20 +101,20 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour {
 	// update description text with detailed game mode and player count info
 	public virtual void UpdateGameInfo() {
 		if(MultiplayerGame.instance) {
-			string mapName = null;
+			string playersOrMap = null;
 			if(MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypePvE)
-				mapName = Trl.GetFormat("tNetPlayerCountFormat",
+				playersOrMap = Trl.GetFormat("tNetPlayerCountFormat",
 				                        MultiplayerGame.instance.GetGameConfig().playersCount.ToString(),
 				                        PlayerMulti.GetAIShipsCountForPlayersCount(MultiplayerGame.instance.GetGameConfig().gameType, MultiplayerGame.instance.GetGameConfig().playersCount).ToString());
 			else if(MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypeRacing)
-				mapName = Trl.GetFormat("tNetMapNameRacing_"+MultiplayerGame.instance.GetGameConfig().map, MultiplayerGame.instance.GetGameConfig().racingLaps.ToString());
+				playersOrMap = Trl.GetFormat("tNetMapNameRacing_"+MultiplayerGame.instance.GetGameConfig().map, MultiplayerGame.instance.GetGameConfig().racingLaps.ToString());
 			else
-				mapName = Trl.GetFormat("tNetPlayerCountFormat",
+				playersOrMap = Trl.GetFormat("tNetPlayerCountFormat",
 				                        (MultiplayerGame.instance.GetGameConfig().playersCount/2).ToString(),
 				                        (MultiplayerGame.instance.GetGameConfig().playersCount/2).ToString()); 
 			gameInfoText.text = 
 				Trl.Get("tNetGameType_"+System.Enum.GetName(typeof(eMultiGameType), MultiplayerGame.instance.GetGameConfig().gameType))+
-				" - "+mapName+" - "+
+				" - "+playersOrMap+" - "+
 				Trl.Get("tNetPlayersCountLabel")+" "+MultiplayerGame.instance.GetPlayers().Count+"/"+
 				MultiplayerGame.instance.GetGameConfig().playersCount+" - "+
 				Trl.Get("tNetTimeLimitShortLabel")+" "+
@@ -401,19 +401,19 @@ public class MultiplayerManualLaunchSessionScreen : MonoBehaviour {
 				// Account-based banning needs a nonzero account UID; otherwise the player is only
 				// kicked.
 				if(currPlayers[i].accountUID!=0) {
-					string 	params2str 	= string.Empty;
+					string 	bannedPlayersList 	= string.Empty;
 					if(killPlayerBanCheckBox.isChecked) {
 						Player.AddNetBannedPlayerID(currPlayers[i].accountUID, currPlayers[i].name);
-						params2str = MultiplayerSession.GetBannedPlayersCustomParamsList();
+						bannedPlayersList = MultiplayerSession.GetBannedPlayersCustomParamsList();
 					} else {
-						params2str = MultiplayerSession.GetBannedPlayersCustomParamsList();
-						if(params2str.Length>0)
-							params2str = params2str + ";";
-						params2str = params2str + currPlayers[i].accountUID.ToString();
+						bannedPlayersList = MultiplayerSession.GetBannedPlayersCustomParamsList();
+						if(bannedPlayersList.Length>0)
+							bannedPlayersList = bannedPlayersList + ";";
+						bannedPlayersList = bannedPlayersList + currPlayers[i].accountUID.ToString();
 					}
 					if(session.GetNetSession()!=null)
 						session.GetNetSession().UpdateCustomParams(
-							3, params2str);
+							3, bannedPlayersList);
 				}
 				// find player in net game and kick it
 				MultiplayerGame.instance.RemovePlayerFromSessionByHost(killPlayerNetworkNum);

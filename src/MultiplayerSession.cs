@@ -1414,19 +1414,19 @@ public class MultiplayerSession : MonoBehaviour
         return !Crosstales.BadWord.MultiManager.Contains(playerName, ManagerMask.BadWord | ManagerMask.Punctuation, new string[0]);
     }
 
-    public static bool FilterBadWordClanTag(string playerName)
+    public static bool FilterBadWordClanTag(string clanTag)
     {
-        return !Crosstales.BadWord.MultiManager.Contains(playerName, ManagerMask.BadWord | ManagerMask.Punctuation, new string[0]);
+        return !Crosstales.BadWord.MultiManager.Contains(clanTag, ManagerMask.BadWord | ManagerMask.Punctuation, new string[0]);
     }
 
-    public static bool FilterBadWordClanName(string playerName)
+    public static bool FilterBadWordClanName(string clanName)
     {
-        return !Crosstales.BadWord.MultiManager.Contains(playerName, ManagerMask.BadWord | ManagerMask.Punctuation, new string[0]);
+        return !Crosstales.BadWord.MultiManager.Contains(clanName, ManagerMask.BadWord | ManagerMask.Punctuation, new string[0]);
     }
 	
-    public static bool FilterBadWordClanWWW(string playerName)
+    public static bool FilterBadWordClanWWW(string clanWWW)
     {
-        return !Crosstales.BadWord.MultiManager.Contains(playerName, ManagerMask.BadWord, new string[0]);
+        return !Crosstales.BadWord.MultiManager.Contains(clanWWW, ManagerMask.BadWord, new string[0]);
     }
 
     public static string FilterBadWordChat(string chat)

@@ -121,11 +121,11 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 		}
 		// The checks run in order, and only the first failing one is reported. Each failure keeps
 		// the typed text so OnEnable can restore it.
-		string text = CheckValidNameLetters(playerNameInput.text);
-		if (text.Length > 0)
+		string invalidLetters = CheckValidNameLetters(playerNameInput.text);
+		if (invalidLetters.Length > 0)
 		{
 			nameBeforeInfo = playerNameInput.text;
-			ShowInfoPlayerNameMessage(Trl.Get("tNetInvalidCharacterInPlayerNameMessage") + " " + text);
+			ShowInfoPlayerNameMessage(Trl.Get("tNetInvalidCharacterInPlayerNameMessage") + " " + invalidLetters);
 		}
 		else if (playerNameInput.text.Length < MultiplayerConfig.minNameLength)
 		{
@@ -174,15 +174,15 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 	/// </summary>
 	public virtual string CheckValidNameLetters(string name)
 	{
-		string text = string.Empty;
+		string invalidLetters = string.Empty;
 		for (int i = 0; i < name.Length; i++)
 		{
 			if ((name[i] < 'a' || name[i] > 'z') && (name[i] < 'A' || name[i] > 'Z') && (name[i] < '0' || name[i] > '9') && MultiplayerConfig.allowedCharactersInNames.IndexOf(name[i]) < 0)
 			{
-				text += name[i];
+				invalidLetters += name[i];
 			}
 		}
-		return text;
+		return invalidLetters;
 	}
 
 	public virtual void OnResetBannedPlayers()
