@@ -543,10 +543,10 @@ public class MultiplayerSession : MonoBehaviour
 
     public virtual bool IsSessionBannedFromJoin(NetSessionInfo sessionInfo)
     {
-        uint localPlayerID = 0;
+        uint hostAccountID = 0;
         // A short or unparsable customParams array is not treated as banned; every test is gated
         // by a Length check before indexing.
-        return (sessionInfo.customParams.Length>=3 && uint.TryParse(sessionInfo.customParams[2], out localPlayerID) && Player.IsNetBannedPlayerID(localPlayerID)) || (sessionInfo.customParams.Length>=4 && IsPlayerUIDOnBannedPlayersCustomParamsList(sessionInfo.customParams[3], CloudSave_UserSession.logged_account_id));
+        return (sessionInfo.customParams.Length>=3 && uint.TryParse(sessionInfo.customParams[2], out hostAccountID) && Player.IsNetBannedPlayerID(hostAccountID)) || (sessionInfo.customParams.Length>=4 && IsPlayerUIDOnBannedPlayersCustomParamsList(sessionInfo.customParams[3], CloudSave_UserSession.logged_account_id));
     }
 
     public virtual bool CanShipBeSelectedToMultiplayer()
