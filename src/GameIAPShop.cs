@@ -1071,7 +1071,7 @@ public partial class GameIAPShop : MonoBehaviour
 			return;
 		}
 		bool ship = false;
-		if (RuntimeServices.EqualityOperator(it.shopItem.purchaseItemCallback, new CompilerGenerated.oi(gameCallbacks.PurchaseShip)))
+		if (RuntimeServices.EqualityOperator(it.shopItem.purchaseItemCallback, new CompilerGenerated.ShopItemCallable(gameCallbacks.PurchaseShip)))
 		{
 			ship = true;
 		}

@@ -53,7 +53,7 @@ public class GameIAPShop_Callbacks : MonoBehaviour
 
 	protected virtual IAPShopItem Item(IAPItemType type, bool consumable, string sku, string price, Action<IAPShopItem> grant, int int1, int int2, string str1)
 	{
-		return new IAPShopItem(type, consumable, sku, price, GetIconForSku(sku), grant != null ? new CompilerGenerated.oi(grant) : null, int1, int2, str1, string.Empty);
+		return new IAPShopItem(type, consumable, sku, price, GetIconForSku(sku), grant != null ? new CompilerGenerated.ShopItemCallable(grant) : null, int1, int2, str1, string.Empty);
 	}
 
 	/// <summary>

@@ -117,7 +117,7 @@ public class MultiplayerClanMainScreen : MonoBehaviour
 		{
 			return;
 		}
-		session.ShowMessageBox(Trl.Get("tNetLeaveClanQuestion"), MultiMessageBoxButtons.Yes_No, new CompilerGenerated.og(LeaveClanConfirmResult));
+		session.ShowMessageBox(Trl.Get("tNetLeaveClanQuestion"), MultiMessageBoxButtons.Yes_No, new CompilerGenerated.BoolCallable(LeaveClanConfirmResult));
 	}
 
 	public virtual void LeaveClanConfirmResult(bool ret)

@@ -108,7 +108,7 @@ public class MultiplayerClanMembersScreen : MonoBehaviour
 		if (request || firstVisibleIndex + lineIdx >= members.Length)
 			return;
 		removeAccountId = members[firstVisibleIndex + lineIdx].account_id;
-		session.ShowMessageBox(Trl.GetFormat("tNetRemoveFromClanQuestion", members[firstVisibleIndex + lineIdx].playerName), MultiMessageBoxButtons.Yes_No, new CompilerGenerated.og(RemoveMemberConfirmResult));
+		session.ShowMessageBox(Trl.GetFormat("tNetRemoveFromClanQuestion", members[firstVisibleIndex + lineIdx].playerName), MultiMessageBoxButtons.Yes_No, new CompilerGenerated.BoolCallable(RemoveMemberConfirmResult));
 	}
 
 	public virtual void RemoveMemberConfirmResult(bool ret)

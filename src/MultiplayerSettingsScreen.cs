@@ -95,7 +95,7 @@ public class MultiplayerSettingsScreen : MonoBehaviour
 			return;
 		}
 		base.gameObject.SetActive(value: false);
-		Mission_UI.MessageBoxNoTranslate(msg, false, new CompilerGenerated.og(OnCloseIngameInfoPlayerNameMessage));
+		Mission_UI.MessageBoxNoTranslate(msg, false, new CompilerGenerated.BoolCallable(OnCloseIngameInfoPlayerNameMessage));
 	}
 
 	public virtual void OnCloseIngameInfoPlayerNameMessage(bool ret)

@@ -5,11 +5,11 @@ namespace CompilerGenerated
 	/// <summary>
 	/// A callback taking a bool, such as a message box's answer, callable as Boo.Lang.ICallable.
 	/// </summary>
-	public sealed class og : Boo.Lang.ICallable
+	public sealed class BoolCallable : Boo.Lang.ICallable
 	{
 		private readonly Action<bool> handler;
 
-		public og(Action<bool> handler)
+		public BoolCallable(Action<bool> handler)
 		{
 			this.handler = handler;
 		}

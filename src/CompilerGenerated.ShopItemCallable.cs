@@ -8,11 +8,11 @@ namespace CompilerGenerated
 	/// object, which is how the shop tells a ship from the other items.
 	/// </summary>
 	[System.Serializable]
-	public class oi : Boo.Lang.ICallable
+	public class ShopItemCallable : Boo.Lang.ICallable
 	{
 		private readonly Action<IAPShopItem> method;
 
-		public oi(Action<IAPShopItem> method)
+		public ShopItemCallable(Action<IAPShopItem> method)
 		{
 			this.method = method;
 		}
@@ -25,7 +25,7 @@ namespace CompilerGenerated
 
 		public override bool Equals(object other)
 		{
-			oi o = other as oi;
+			ShopItemCallable o = other as ShopItemCallable;
 			return o != null && o.method == method;
 		}
 
