@@ -171,28 +171,28 @@ public class CloudSave_Game : CloudSave_GameInterface
 	{
 		if (save.Length > 10)
 		{
-			string[] array = save.Split(";"[0]);
-			if (array.Length > 9)
+			string[] fields = save.Split(";"[0]);
+			if (fields.Length > 9)
 			{
-				int day = int.Parse(array[3]);
-				int hour = int.Parse(array[4]);
-				int gold = int.Parse(array[1]);
+				int day = int.Parse(fields[3]);
+				int hour = int.Parse(fields[4]);
+				int gold = int.Parse(fields[1]);
 				// The stored value is offset by one, so a stored -1 shows as 0; anything lower is
 				// clamped to 0.
-				int bases = int.Parse(array[6]) + 1;
-				int experience = int.Parse(array[9]);
+				int bases = int.Parse(fields[6]) + 1;
+				int experience = int.Parse(fields[9]);
 				if (bases < 0)
 				{
 					bases = 0;
 				}
 				int extraBases = 0;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < fields.Length; i++)
 				{
-					if (array[i] == Player.extraBasesTag)
+					if (fields[i] == Player.extraBasesTag)
 					{
-						if (i + 1 < array.Length)
+						if (i + 1 < fields.Length)
 						{
-							extraBases = int.Parse(array[i + 1]);
+							extraBases = int.Parse(fields[i + 1]);
 						}
 						break;
 					}
@@ -233,49 +233,49 @@ public class CloudSave_Game : CloudSave_GameInterface
 		{
 			return CompareSaveResult.Local;
 		}
-		string[] array = save1.Split(";"[0]);
-		int num = int.Parse(array[0]);
-		int num2 = int.Parse(array[3]);
-		int num3 = int.Parse(array[4]);
-		int num4 = int.Parse(array[5]);
+		string[] fields = save1.Split(";"[0]);
+		int changes1 = int.Parse(fields[0]);
+		int day1 = int.Parse(fields[3]);
+		int hour1 = int.Parse(fields[4]);
+		int task1 = int.Parse(fields[5]);
 		// Both saves must have at least 14 fields, or indexing throws.
-		string text = array[13];
-		array = save2.Split(";"[0]);
-		int num5 = int.Parse(array[0]);
-		int num6 = int.Parse(array[3]);
-		int num7 = int.Parse(array[4]);
-		int num8 = int.Parse(array[5]);
-		string text2 = array[13];
+		string netName1 = fields[13];
+		fields = save2.Split(";"[0]);
+		int changes2 = int.Parse(fields[0]);
+		int day2 = int.Parse(fields[3]);
+		int hour2 = int.Parse(fields[4]);
+		int task2 = int.Parse(fields[5]);
+		string netName2 = fields[13];
 		uint saveCloudUserId = Player.GetSaveCloudUserId(save1);
 		uint saveCloudUserId2 = Player.GetSaveCloudUserId(save2);
 		if (saveCloudUserId != 0 && saveCloudUserId2 != 0 && saveCloudUserId != saveCloudUserId2)
 		{
 			return CompareSaveResult.ErrorDifferentUserId;
 		}
-		if (Player.HaveSaveUIDInNetName(text) && Player.HaveSaveUIDInNetName(text2) && text != text2)
+		if (Player.HaveSaveUIDInNetName(netName1) && Player.HaveSaveUIDInNetName(netName2) && netName1 != netName2)
 		{
 			return CompareSaveResult.ErrorDifferentUserId;
 		}
 		// For example, day 3 hour 5 gives 77.
-		int num10 = num3 + num2 * 24;
-		int num11 = num7 + num6 * 24;
-		if (num < num5)
+		int hours1 = hour1 + day1 * 24;
+		int hours2 = hour2 + day2 * 24;
+		if (changes1 < changes2)
 		{
 			return CompareSaveResult.Cloud;
 		}
-		if (num5 < num)
+		if (changes2 < changes1)
 		{
 			return CompareSaveResult.Local;
 		}
-		if (num10 != num11)
+		if (hours1 != hours2)
 		{
-			return (num10 <= num11) ? CompareSaveResult.Cloud : CompareSaveResult.Local;
+			return (hours1 <= hours2) ? CompareSaveResult.Cloud : CompareSaveResult.Local;
 		}
-		if (num4 > num8)
+		if (task1 > task2)
 		{
 			return CompareSaveResult.Local;
 		}
-		if (num4 >= num8)
+		if (task1 >= task2)
 		{
 			return CompareSaveResult.Same;
 		}
