@@ -30,12 +30,12 @@ public class Location_GenerateBase : MonoBehaviour
 	{
 		// Both components are drawn from 1 to 100, so x stays positive; only the z flip below adds
 		// spread, giving a half circle on the +x side.
-		Vector3 vector = new Vector3(UnityEngine.Random.Range(1f, 100f), 0f, UnityEngine.Random.Range(1f, 100f)).normalized * radius;
+		Vector3 offset = new Vector3(UnityEngine.Random.Range(1f, 100f), 0f, UnityEngine.Random.Range(1f, 100f)).normalized * radius;
 		if (UnityEngine.Random.Range(0, 2) > 0)
 		{
-			vector.z = vector.z * -1f;
+			offset.z = offset.z * -1f;
 		}
-		return pos + vector;
+		return pos + offset;
 	}
 
 	/// <summary>
@@ -45,11 +45,11 @@ public class Location_GenerateBase : MonoBehaviour
 	public virtual Vector3 GetFreeRandomPointAround(Vector3 pos, float startRadius, float sphereRadius)
 	{
 		Vector3 end = pos;
-		float num = startRadius;
-		while (num < 1200f)
+		float radius = startRadius;
+		while (radius < 1200f)
 		{
 			RaycastHit hitInfo = default(RaycastHit);
-			Vector3 point = GetRandomPointAround(pos, num);
+			Vector3 point = GetRandomPointAround(pos, radius);
 			point.y = 300f;
 			// The cast length of 355 reaches 55 below the water plane, so any collider reaching
 			// that deep counts as blocked.
@@ -58,7 +58,7 @@ public class Location_GenerateBase : MonoBehaviour
 				point.y = 0f;
 				return point;
 			}
-			num += 50f;
+			radius += 50f;
 		}
 		return end;
 	}
@@ -76,9 +76,9 @@ public class Location_GenerateBase : MonoBehaviour
 		{
 			RaycastHit hitInfo = default(RaycastHit);
 			Vector3 point = GetRandomPointAround(pos, 1000f);
-			Vector3 vector = pos - point;
+			Vector3 direction = pos - point;
 			point.y = 0f;
-			if (Physics.SphereCast(point, 3.5f, vector.normalized, out hitInfo, 1000f))
+			if (Physics.SphereCast(point, 3.5f, direction.normalized, out hitInfo, 1000f))
 			{
 				end = hitInfo.point;
 				end.y = 0f;

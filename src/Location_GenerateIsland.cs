@@ -32,8 +32,8 @@ public class Location_GenerateIsland : MonoBehaviour
 		startPlayer.position = GetFreeRandomPointAround(startCargo.position, 200f, 100f);
 		if (Player.day > 10)
 		{
-			int num = reefNum[Player.area % reefNum.Length];
-			for (int i = 0; i < num; i++)
+			int reefCount = reefNum[Player.area % reefNum.Length];
+			for (int i = 0; i < reefCount; i++)
 			{
 				Vector3 freeRandomPointAround = GetFreeRandomPointAround(startPlayer.position, 300f, 50f);
 				// Vector3.zero is treated as a failed search and skipped, although a failed search
@@ -61,17 +61,16 @@ public class Location_GenerateIsland : MonoBehaviour
 	/// </summary>
 	public virtual Vector3 GetRandomPointAround(Vector3 pos, float radius)
 	{
-		Vector3 vector = new Vector3(UnityEngine.Random.Range(1f, 100f), 0f, UnityEngine.Random.Range(1f, 100f)).normalized * radius;
+		Vector3 offset = new Vector3(UnityEngine.Random.Range(1f, 100f), 0f, UnityEngine.Random.Range(1f, 100f)).normalized * radius;
 		if (UnityEngine.Random.Range(0, 2) > 0)
 		{
-			vector.x = vector.x * -1f;
+			offset.x = offset.x * -1f;
 		}
 		if (UnityEngine.Random.Range(0, 2) > 0)
 		{
-			vector.z = vector.z * -1f;
+			offset.z = offset.z * -1f;
 		}
-		Vector3 result = pos + vector;
-		return result;
+		return pos + offset;
 	}
 
 	public virtual Vector3 GetFreeRandomPointAround(Vector3 pos, float searchRadius, float sphereRadius)
@@ -81,43 +80,42 @@ public class Location_GenerateIsland : MonoBehaviour
 		// minus along each) on every ring before the radius grows by 50, up to 3000.
 		Vector3 v = GetRandomPointAround(Vector3.zero, 1f);
 		Vector3 v2 = new Vector3(v.z, 0f, 0f - v.x);
-		float num = searchRadius;
-		while (num < 3000f)
+		float distance = searchRadius;
+		while (distance < 3000f)
 		{
 			RaycastHit hitInfo = default(RaycastHit);
-			Vector3 origin = pos + num * v;
+			Vector3 origin = pos + distance * v;
 			origin.y = 300f;
 			if (!Physics.SphereCast(origin, sphereRadius, -Vector3.up, out hitInfo, 355f))
 			{
 				origin.y = 0f;
 				return origin;
 			}
-			origin = pos - num * v;
+			origin = pos - distance * v;
 			origin.y = 300f;
 			if (!Physics.SphereCast(origin, sphereRadius, -Vector3.up, out hitInfo, 355f))
 			{
 				origin.y = 0f;
 				return origin;
 			}
-			origin = pos + num * v2;
+			origin = pos + distance * v2;
 			origin.y = 300f;
 			if (!Physics.SphereCast(origin, sphereRadius, -Vector3.up, out hitInfo, 355f))
 			{
 				origin.y = 0f;
 				return origin;
 			}
-			origin = pos - num * v2;
+			origin = pos - distance * v2;
 			origin.y = 300f;
 			if (!Physics.SphereCast(origin, sphereRadius, -Vector3.up, out hitInfo, 355f))
 			{
 				origin.y = 0f;
 				return origin;
 			}
-			num += 50f;
+			distance += 50f;
 		}
 		Debug.LogError("Trafiony w wyspe");
-		Vector3 result = end;
-		return result;
+		return end;
 	}
 
 	/// <summary>
@@ -128,9 +126,9 @@ public class Location_GenerateIsland : MonoBehaviour
 		Vector3 end = pos;
 		RaycastHit hitInfo = default(RaycastHit);
 		Vector3 point = GetRandomPointAround(pos, 3000f);
-		Vector3 vector = pos - point;
+		Vector3 direction = pos - point;
 		point.y = 0f;
-		if (Physics.SphereCast(point, sphereR, vector.normalized, out hitInfo, 3000f))
+		if (Physics.SphereCast(point, sphereR, direction.normalized, out hitInfo, 3000f))
 		{
 			end = hitInfo.point;
 			end.y = 0f;

@@ -51,22 +51,21 @@ public class Location_GenerateTownIsland : MonoBehaviour
 		Vector3 end = pos;
 		// The z component is fixed at 1 and x falls in -2 to 2, so the search direction always has
 		// positive z and lies within about 63 degrees of +z.
-		Vector3 normalized = new Vector3(UnityEngine.Random.Range(-2f, 2f), 0f, 1f).normalized;
-		float num = searchRadius;
-		while (num < 3000f)
+		Vector3 direction = new Vector3(UnityEngine.Random.Range(-2f, 2f), 0f, 1f).normalized;
+		float distance = searchRadius;
+		while (distance < 3000f)
 		{
 			RaycastHit hitInfo = default(RaycastHit);
-			Vector3 point = pos + num * normalized;
+			Vector3 point = pos + distance * direction;
 			point.y = 300f;
 			if (!Physics.SphereCast(point, sphereRadius, -Vector3.up, out hitInfo, 355f))
 			{
 				point.y = 0f;
 				return point;
 			}
-			num += 20f;
+			distance += 20f;
 		}
 		Debug.LogError("Trafiony w wyspe");
-		Vector3 result2 = end;
-		return result2;
+		return end;
 	}
 }

@@ -60,12 +60,12 @@ public class Location_MULTI : MonoBehaviour
 			InitIconMaterial();
 		}
 		Show();
-		float num = 0.25f;
+		float scale = 0.25f;
 		if (type == eLoc.mission)
 		{
-			num = 0.3f;
+			scale = 0.3f;
 		}
-		transform.localScale = new Vector3(num, num, num);
+		transform.localScale = new Vector3(scale, scale, scale);
 	}
 
 	public virtual void InitIconMaterial()
@@ -104,10 +104,10 @@ public class Location_MULTI : MonoBehaviour
 		((BoxCollider)GetComponent(typeof(BoxCollider))).enabled = true;
 		if (type == eLoc.town)
 		{
-			int num = 12;
-			num += (int)party;
+			int iconIndex = 12;
+			iconIndex += (int)party;
 			// For example, a party value of 2 selects icon 14.
-			renderer.material = icon[num];
+			renderer.material = icon[iconIndex];
 		}
 		else if (type == eLoc.@base)
 		{
