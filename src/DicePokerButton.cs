@@ -23,14 +23,14 @@ public class DicePokerButton : MonoBehaviour
         // Polls once per second rather than every frame.
         if (time >= Time.time) return;
         time = Time.time + 1f;
-        var flag = Player.IsInTown();
-        if (flag)
+        var visible = Player.IsInTown();
+        if (visible)
         {
-            flag = Player.upgrade.Has(18);
+            visible = Player.upgrade.Has(18);
         }
 
-        renderer.enabled = flag;
-        box.enabled = flag;
+        renderer.enabled = visible;
+        box.enabled = visible;
     }
 
     public virtual void Main()

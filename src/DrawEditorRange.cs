@@ -22,11 +22,11 @@ public class DrawEditorRange : MonoBehaviour
     public virtual void OnDrawGizmos()
     {
         Gizmos.color = Color.yellow;
-        var num = range;
+        var radius = range;
         // With a target object set, the radius becomes the current distance to it and range is
         // ignored.
-        if (rangeToObject) num = (transform.position - rangeToObject.transform.position).magnitude;
-        Gizmos.DrawWireSphere(transform.position, num);
+        if (rangeToObject) radius = (transform.position - rangeToObject.transform.position).magnitude;
+        Gizmos.DrawWireSphere(transform.position, radius);
     }
 
     public virtual void Main()

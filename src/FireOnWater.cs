@@ -36,8 +36,8 @@ public class FireOnWater : MonoBehaviour
     {
         // Idle until the next scheduled check.
         if (time > Time.time) return;
-        var num = ShipsManager.FindNearestShip(transform.position, range);
-        if (!num)
+        var ship = ShipsManager.FindNearestShip(transform.position, range);
+        if (!ship)
         {
             // With no ship in range, it checks again after 2.12 seconds instead of 1.
             time = Time.time + 2.12f;
@@ -47,8 +47,8 @@ public class FireOnWater : MonoBehaviour
             time = Time.time + 1f;
             // Set before the hits so they register at this fire's position.
             CannonBall.hitPos = transform.position;
-            num.HitSail(sailDamage, party);
-            num.HitHull(hullDamage, party);
+            ship.HitSail(sailDamage, party);
+            ship.HitHull(hullDamage, party);
         }
     }
 

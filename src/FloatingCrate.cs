@@ -80,11 +80,11 @@ public class  FloatingCrate : MonoBehaviour {
 		
 		if (!ship)
 			return;
-		float magnitude = (ship.transform .position - transform .position).magnitude;
+		float distance = (ship.transform .position - transform .position).magnitude;
 		// Within 300 units the circle is shown; beyond it, hidden.
-		circle.SetActive(magnitude < 300);
+		circle.SetActive(distance < 300);
 		
-		if( magnitude < 300 ) {
+		if( distance < 300 ) {
 			if( MUI_data.Get(eCheck.mid_damage) )
 				if (sailors>0)					
 					Message.Show(Trl.Get("tStopToRescueSurvivor"), 5.0f);
@@ -98,7 +98,7 @@ public class  FloatingCrate : MonoBehaviour {
 			circle.renderer .enabled = MUI_data.Get(eCheck.mid_damage);
 		}	
 		// Looting needs the ship within 75 units and under 40 knots.
-		if (magnitude < 75 && ship.GetSpeedKN()<40)
+		if (distance < 75 && ship.GetSpeedKN()<40)
 			Loot();
 	}
 	
@@ -127,18 +127,18 @@ public class  FloatingCrate : MonoBehaviour {
 				}
 				Mission_UI.MessageBox(msg, false, null);				
 			} else {
-				var cargo3 = Cargo.GetRandomCivilCargo();
+				var cargo = Cargo.GetRandomCivilCargo();
 				// Two or three units, clamped to free hold space; the message still reports the
 				// full amount.
 				int amount = 2 + Random.Range(0,2);
-				int freeSpace = ship.manifest.hold.GetFreeSpaceFor(cargo3);
-				ship.manifest.hold.Add(cargo3, Mathf.Min(amount, freeSpace));
+				int freeSpace = ship.manifest.hold.GetFreeSpaceFor(cargo);
+				ship.manifest.hold.Add(cargo, Mathf.Min(amount, freeSpace));
 				ShipControl.UpdateUI();
 				
-				string msg3 = Trl.GetFormat("tCargoFound", ""+amount, Cargo.GetName(cargo3));
+				string msg = Trl.GetFormat("tCargoFound", ""+amount, Cargo.GetName(cargo));
 				if (freeSpace<1)
-					msg3+= "\n\n" + Trl.Get("tButWeHaveNoSpace");
-				Mission_UI.MessageBox(msg3, false, null);
+					msg+= "\n\n" + Trl.Get("tButWeHaveNoSpace");
+				Mission_UI.MessageBox(msg, false, null);
 			}
 			SoundManager.Play(eSoundFX.item_found);
 			// Destroying the crate also removes the detached circle via OnDestroy.
