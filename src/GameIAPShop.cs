@@ -323,7 +323,6 @@ public partial class GameIAPShop : MonoBehaviour
 	
 	public virtual void Update()
 	{
-		GameIAPShop f = this;
 		if (waitForReignCreate)
 		{
 			if (!reignCreated && !(Time.time - startCreateTime <= waitForInitializeTimeout))
@@ -340,7 +339,7 @@ public partial class GameIAPShop : MonoBehaviour
 					waitForReignPriceInfos = true;
 					if (reignPriceInfos == null)
 					{
-						f.ReignGetProductsInfo();
+						ReignGetProductsInfo();
 					}
 				}
 				else
@@ -366,7 +365,7 @@ public partial class GameIAPShop : MonoBehaviour
 				}
 				else
 				{
-					f.ReignRestore();
+					ReignRestore();
 				}
 			}
 		}
@@ -1267,8 +1266,7 @@ public partial class GameIAPShop : MonoBehaviour
 	
 	public virtual void OnManualRestore()
 	{
-		GameIAPShop f = this;
-		f.ReignRestore();
+		ReignRestore();
 		reignRestored = true;
 		if (manualRestoreButton)
 		{
