@@ -86,10 +86,10 @@ public class ChatScreenKeyboard : MUI_ScreenKeyboard
 	{
 		int lineIndex;
 		int partIndex;
-		string text = null;
+		string originalText = null;
 		wrappedLines.Clear();
 		wrappedLinesForTeamOnly.Clear();
-		text = textLB.text;
+		originalText = textLB.text;
 		lineIndex = chatLines.Count - 1;
 		for (; lineIndex >= 0 && wrappedLines.Count < maxLines; lineIndex--)
 		{
@@ -118,7 +118,7 @@ public class ChatScreenKeyboard : MUI_ScreenKeyboard
 				}
 			}
 		}
-		textLB.text = text;
+		textLB.text = originalText;
 		textLB.gameObject.SendMessage("TextChanged");
 	}
 

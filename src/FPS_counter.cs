@@ -72,27 +72,27 @@ public class FPS_counter : MonoBehaviour
                         tm.text = RuntimeServices.op_Addition("FPS ", frame);
                     if (MUI_data.Get(eCheck.Script))
                     {
-                        var number = MUI_data.GetFloat(eSlider.ScriptQuality);
-                        var number2 = MUI_data.GetFloat(eSlider.ScriptQuality2);
+                        var quality = MUI_data.GetFloat(eSlider.ScriptQuality);
+                        var quality2 = MUI_data.GetFloat(eSlider.ScriptQuality2);
                         // Below 20 FPS the primary quality drops first, by 0.2 down to 0.1; only
                         // then does the secondary fall toward 0.
                         if (frame < 20)
                         {
-                            if (number > 0.1f)
-                                number = Mathf.Max(0.1f, number - 0.2f);
+                            if (quality > 0.1f)
+                                quality = Mathf.Max(0.1f, quality - 0.2f);
                             else
-                                number2 = Mathf.Max(0f, number2 - 0.2f);
+                                quality2 = Mathf.Max(0f, quality2 - 0.2f);
                         }
                         else if (frame > 28)
                         {
-                            if (number2 < 1f)
-                                number2 = Mathf.Min(1f, number2 + 0.2f);
-                            if (number < 1f)
-                                number = Mathf.Min(1f, number + 0.2f);
+                            if (quality2 < 1f)
+                                quality2 = Mathf.Min(1f, quality2 + 0.2f);
+                            if (quality < 1f)
+                                quality = Mathf.Min(1f, quality + 0.2f);
                         }
-                        MUI_data.SetFloat(eSlider.ScriptQuality, number);
-                        MUI_data.SetFloat(eSlider.ScriptQuality2, number2);
-                        if (Player.IsInTown()) lastTownQuality = number;
+                        MUI_data.SetFloat(eSlider.ScriptQuality, quality);
+                        MUI_data.SetFloat(eSlider.ScriptQuality2, quality2);
+                        if (Player.IsInTown()) lastTownQuality = quality;
                     }
                     time = 0f;
                     frame = 0;
