@@ -147,9 +147,9 @@ public class Map : MonoBehaviour
 		text.text = GameDate.day + " " + monthText[GameDate.month - 1] + " " + GameDate.year + "\n" + Player.hour + ":00";
 
 		Location l = GetLocation(Player.area);
-		Location l2 = Player.job.Has() ? GetLocation(Player.job.GetArea()) : null;
+		Location jobLoc = Player.job.Has() ? GetLocation(Player.job.GetArea()) : null;
 		if(l)
-			StartCoroutine(ScrollInit(l, l2));
+			StartCoroutine(ScrollInit(l, jobLoc));
 
 		Location doneLoc = null;
 		
@@ -242,12 +242,12 @@ public class Map : MonoBehaviour
 			
 			if(Player.job != null && Player.job.GetArea() == loc.area && !SideQuestsManager.ActiveQuestJob_IsMissionFindTreasure())
 				text += string.Empty + Player.job.GetLocationText();
-			int num = Player.GetNumberOfShipsInArea(loc.area);
-			if(0 < num)
-				text += "\n"+Trl.Get("tShips")+": "+num;
+			int shipCount = Player.GetNumberOfShipsInArea(loc.area);
+			if(0 < shipCount)
+				text += "\n"+Trl.Get("tShips")+": "+shipCount;
 			(this.texts[i].GetComponent(typeof(TextMesh)) as TextMesh).text = text;
-			Vector3 vector = this.texts[i].renderer.bounds.size + new Vector3(0.2F, 0.1F, 0.1F) * scale;
-			GameObject gameObject = Instantiate(this.textLocationBkg, this.texts[i].transform.position + new Vector3(0, -vector.y / 2 + 0.05F * scale, 0.5F), Quaternion.identity) as GameObject;
+			Vector3 bkgSize = this.texts[i].renderer.bounds.size + new Vector3(0.2F, 0.1F, 0.1F) * scale;
+			GameObject bkg = Instantiate(this.textLocationBkg, this.texts[i].transform.position + new Vector3(0, -bkgSize.y / 2 + 0.05F * scale, 0.5F), Quaternion.identity) as GameObject;
 			// The byte values are divided by 255 to get Unity's 0..1 color range.
 			Color color = new Color(234F, 219F, 197F, 255F) / 255F;
 			
@@ -280,8 +280,8 @@ public class Map : MonoBehaviour
 				particleJobLocation = this.particles[i + locations.Length];
 			}
 			(this.texts[i].GetComponent(typeof(TextMesh)) as TextMesh).color = color;
-			gameObject.transform.localScale = vector;
-			gameObject.transform.parent = this.texts[i].transform;
+			bkg.transform.localScale = bkgSize;
+			bkg.transform.parent = this.texts[i].transform;
 			
 			if(loc.type != eLoc.town)
 				continue;
@@ -335,10 +335,10 @@ public class Map : MonoBehaviour
 						particleJobLocation.transform.position = treasureIslands[i].transform.position + new Vector3(0, 0, 0.5F);
 					}
 					
-					Vector3 vector = textTreasureIsland.renderer.bounds.size + new Vector3(0.2F, 0.1F, 0.1F) * scale;
-					GameObject gameObject = Instantiate(this.textLocationBkg, textTreasureIsland.transform.position + new Vector3(0, -vector.y / 2 + 0.05F * scale, 0.5F), Quaternion.identity) as GameObject;
-					gameObject.transform.localScale = vector;
-					gameObject.transform.parent = textTreasureIsland.transform;
+					Vector3 bkgSize = textTreasureIsland.renderer.bounds.size + new Vector3(0.2F, 0.1F, 0.1F) * scale;
+					GameObject bkg = Instantiate(this.textLocationBkg, textTreasureIsland.transform.position + new Vector3(0, -bkgSize.y / 2 + 0.05F * scale, 0.5F), Quaternion.identity) as GameObject;
+					bkg.transform.localScale = bkgSize;
+					bkg.transform.parent = textTreasureIsland.transform;
 				}
 				else
 				{
@@ -363,10 +363,10 @@ public class Map : MonoBehaviour
 					
 					(textTreasureIsland.GetComponent(typeof(TextMesh)) as TextMesh).text = Trl.Get("tLocNameTreasureIsland");
 					
-					Vector3 vector = textTreasureIsland.renderer.bounds.size + new Vector3(0.2F, 0.1F, 0.1F) * scale;
-					GameObject gameObject = Instantiate(this.textLocationBkg, textTreasureIsland.transform.position + new Vector3(0, -vector.y / 2 + 0.05F * scale, 0.5F), Quaternion.identity) as GameObject;
-					gameObject.transform.localScale = vector;
-					gameObject.transform.parent = textTreasureIsland.transform;
+					Vector3 bkgSize = textTreasureIsland.renderer.bounds.size + new Vector3(0.2F, 0.1F, 0.1F) * scale;
+					GameObject bkg = Instantiate(this.textLocationBkg, textTreasureIsland.transform.position + new Vector3(0, -bkgSize.y / 2 + 0.05F * scale, 0.5F), Quaternion.identity) as GameObject;
+					bkg.transform.localScale = bkgSize;
+					bkg.transform.parent = textTreasureIsland.transform;
 				}
 				else
 				{
@@ -401,7 +401,7 @@ public class Map : MonoBehaviour
 		instance.myShipIcon.localPosition = new Vector3(0, 0, -0.2F);
 		instance.myShipIcon.localPosition -= offset / l.transform.localScale.x;
 		instance.myShipIcon.gameObject.SetActive(true);
-		Vector3 vector = instance.myShipIcon.position;
+		Vector3 shipPos = instance.myShipIcon.position;
 		// This converts the range from miles into world units at the current zoom. For example,
 		// with mileMul 50.6 and scroll scale 1, 101.2 miles becomes 2 units. The range then
 		// shrinks to each closer hit, so the nearest location inside the range wins.
@@ -410,7 +410,7 @@ public class Map : MonoBehaviour
 		
 		foreach(Location i in locations)
 		{
-			float dist = (vector - i.transform.position).magnitude;
+			float dist = (shipPos - i.transform.position).magnitude;
 			if(rangeInMiles > dist)
 			{
 				rangeInMiles = dist;
@@ -429,13 +429,13 @@ public class Map : MonoBehaviour
 		instance.myShipIcon.localPosition = new Vector3(0, 0, -0.2F);
 		instance.myShipIcon.localPosition -= offset / l.transform.localScale.x;
 		instance.myShipIcon.gameObject.SetActive(true);
-		Vector3 vector = instance.myShipIcon.position;
+		Vector3 shipPos = instance.myShipIcon.position;
 		int maxdist = 1000;
 		Location res = null;
 		
 		foreach(Location i in locations)
 		{
-			float dist = (vector - i.transform.position).magnitude;
+			float dist = (shipPos - i.transform.position).magnitude;
 			if(maxdist > dist)
 			if(i.IsVisible())
 			if(i.type == eLoc.@base || i.type == eLoc.town)
@@ -478,7 +478,7 @@ public class Map : MonoBehaviour
 		scroll.ScrollTo(pos.x - scroll.transform.position.x, pos.y - scroll.transform.position.y);
 	}
 
-	public virtual IEnumerator ScrollInit(Location l, Location l2)
+	public virtual IEnumerator ScrollInit(Location l, Location jobLoc)
 	{
 		Vector3 pos = l.Pos();
 
@@ -495,8 +495,8 @@ public class Map : MonoBehaviour
 		
 		yield return null;
 		
-		if(l2)
-			pos = l2.Pos();
+		if(jobLoc)
+			pos = jobLoc.Pos();
 		scroll.ScrollTo(pos.x - transform.position.x, pos.y - transform.position.y);
 	}
 	
@@ -748,9 +748,9 @@ public class Map : MonoBehaviour
 		return string.Empty;
 	}
 	
-	public static Vector3 GetLocationPos(int a1)
+	public static Vector3 GetLocationPos(int area)
 	{
-		return GetLocationPos(GetLocation(a1));
+		return GetLocationPos(GetLocation(area));
 	}
 	
 	public static Vector3 GetLocationPos(Location loc1)
@@ -761,10 +761,10 @@ public class Map : MonoBehaviour
 		return Vector3.zero;
 	}
 	
-	public static int GetDistanceInMiles(int a1, int a2)
+	public static int GetDistanceInMiles(int area1, int area2)
 	{
-		Location l1 = GetLocation(a1);
-		Location l2 = GetLocation(a2);
+		Location l1 = GetLocation(area1);
+		Location l2 = GetLocation(area2);
 		return GetDistanceInMiles(l1, l2);
 	}
 	
@@ -791,45 +791,45 @@ public class Map : MonoBehaviour
 
 	public static int[] GetFreeMissionLocationAround(int area, int dist)
 	{
-		// The buffer is sized to the worst case, and the first num entries are copied out. When
+		// The buffer is sized to the worst case, and the first count entries are copied out. When
 		// nothing matches, null is returned instead of an empty array.
 		int[] res = new int[locations.Length];
-		int num = 0;
+		int count = 0;
 		foreach(Location location in locations)
 			if(location.type == eLoc.mission)
 			if(location.transform.parent.gameObject.activeSelf)			//filter by visibility
 			if(!Player.HasMissionInArea(location.area))
 			if(GetDistanceInMiles(area, location.area) < dist)
 			{
-				res[num] = location.area;
-				num++;
+				res[count] = location.area;
+				count++;
 			}
-		if(num < 1)
+		if(count < 1)
 			return null;
-		int[] array = new int[num];
-		for(int i = 0; i < num; i++)
-			array[i] = res[i];
-		return array;
+		int[] areas = new int[count];
+		for(int i = 0; i < count; i++)
+			areas[i] = res[i];
+		return areas;
 	}
 	
 	public static int[] GetMissionLocationAround(int area, int dist)
 	{
 		int[] res = new int[locations.Length];
-		int num = 0;
+		int count = 0;
 		foreach(Location location in locations)
 			if(location.type == eLoc.mission)
 			if(location.transform.parent.gameObject.activeSelf)			//filter by visibility
 			if(GetDistanceInMiles(area, location.area) < dist)
 			{
-				res[num] = location.area;
-				num++;
+				res[count] = location.area;
+				count++;
 			}
-		if(num < 1)
+		if(count < 1)
 			return null;
-		int[] array = new int[num];
-		for(int i = 0; i < num; i++)
-			array[i] = res[i];
-		return array;		
+		int[] areas = new int[count];
+		for(int i = 0; i < count; i++)
+			areas[i] = res[i];
+		return areas;		
 	}
 	
 	public static int GetJobTown(int area)
@@ -837,25 +837,25 @@ public class Map : MonoBehaviour
 		Location myLoc = GetLocation(Player.area);
 		int[] res = new int[locations.Length];
 		int[] res2 = new int[locations.Length];
-		int num = 0;
-		int num2 = 0;
+		int nearCount = 0;
+		int sailableCount = 0;
 		foreach(Location location in locations)
 		if(location.type == eLoc.town && location.transform.parent.gameObject.activeSelf && location.area != area && !location.hiddenTown && (!location.premium || Player.special.HasPremiumTowns()))
 		{
 			eParty p = location.party;
 			if(Player.CanSailTo(location.area, location.party))
 			{
-				res2[num2] = location.area;
-				num2++;
+				res2[sailableCount] = location.area;
+				sailableCount++;
 				if(GetDistanceInMiles(location, myLoc) < 500)
 				{
-					res[num] = location.area;
-					num++;
+					res[nearCount] = location.area;
+					nearCount++;
 				}
 			}
 		}
 		// With no sailable town anywhere, 101 is returned.
-		if(num2 < 1)
+		if(sailableCount < 1)
 		{
 			Debug.LogError("Town not found!!!!");
 			return 101;
@@ -863,41 +863,41 @@ public class Map : MonoBehaviour
 		// A town within 500 miles is picked when there is one, else any sailable town. Indexing by
 		// Player.day % count makes the choice the same for the whole day. For example, day 17 with
 		// 5 candidates picks index 2.
-		return num > 0 ? res[Player.day % num] : res2[Player.day % num2];
+		return nearCount > 0 ? res[Player.day % nearCount] : res2[Player.day % sailableCount];
 	}
 	
 	public static int GetJobAttackTown(int area)
 	{
 		Location myLoc = GetLocation(Player.area);
 		int[] res = new int[locations.Length];
-		int num = 0;
+		int count = 0;
 		foreach(Location location in locations)
 		if(location.type == eLoc.town && location.transform.parent.gameObject.activeSelf && location.area != area && location.party != Player.homeParty && Party.IsNation(location.party) && !location.hiddenTown && (!location.premium || Player.special.HasPremiumTowns()))
 		{
-			res[num] = location.area;
-			num++;
+			res[count] = location.area;
+			count++;
 		}
-		return num >= 1 ? res[Player.day % num] : -1;
+		return count >= 1 ? res[Player.day % count] : -1;
 	}
 	
 	public static int GetJobProtectTown(int area)
 	{
 		Location myLoc = GetLocation(Player.area);
 		int[] res = new int[locations.Length];
-		int num = 0;
+		int count = 0;
 		foreach(Location location in locations)
 		if(location.type == eLoc.town && location.transform.parent.gameObject.activeSelf && location.area != area && location.party == Player.homeParty && !location.hiddenTown && (!location.premium || Player.special.HasPremiumTowns()))
 		{
-			res[num] = location.area;
-			num++;
+			res[count] = location.area;
+			count++;
 		}
-		return num >= 1 ? res[Player.day % num] : -1;		
+		return count >= 1 ? res[Player.day % count] : -1;		
 	}
 	
 	public static int[] GetFreeMissionLocationBetween(int area1, int area2)
 	{
 		int[] res = new int[locations.Length];
-		int num = 0;
+		int count = 0;
 		Location l1 = GetLocation(area1);
 		if(!l1)
 			return null;
@@ -916,15 +916,15 @@ public class Map : MonoBehaviour
 			if(!Player.HasMissionInArea(location.area))
 			if((center - location.Pos()).magnitude < radius)
 			{
-				res[num] = location.area;
-				num++;
+				res[count] = location.area;
+				count++;
 			}
-		if(num < 1)
+		if(count < 1)
 			return null;
-		int[] array = new int[num];
-		for(int i = 0; i < num; i++)
-			array[i] = res[i];
-		return array;
+		int[] areas = new int[count];
+		for(int i = 0; i < count; i++)
+			areas[i] = res[i];
+		return areas;
 	}
 	
 	public virtual void UpdateDescription()
@@ -1181,15 +1181,15 @@ public class Map : MonoBehaviour
 		GameObject lastlobj = null;
 		bool lastIsReached = false;
 
-		int num = 0;
+		int row = 0;
 		for(int i = 0; i < currentShipsList.Count && !lastIsReached; i++)
 		{
 			bool showShipsFromThisPort = true;
 			if(showShipsFromPort.ContainsKey(currentShipsList[i].area))
 				showShipsFromThisPort = showShipsFromPort[currentShipsList[i].area];
-			// num counts both port rows and ship rows, so shipsListFirstVisibleIndex scrolls by
+			// row counts both port rows and ship rows, so shipsListFirstVisibleIndex scrolls by
 			// rows, not by ports.
-			if(num >= shipsListFirstVisibleIndex)
+			if(row >= shipsListFirstVisibleIndex)
 			{
 				if(lastlobj)
 				if(shipsListPortText.gameObject.transform.position.y + shift - lastlobj.renderer.bounds.size.y / 2 < anchorLowerLeft.transform.position.y)
@@ -1213,49 +1213,49 @@ public class Map : MonoBehaviour
 						continue;
 				}
 				
-				GameObject obj = Instantiate(shipsListPortText.gameObject, shipsListPortText.gameObject.transform.position + new Vector3(0, shift, 0), shipsListPortText.gameObject.transform.rotation) as GameObject;
-				shipsListItems.Add(obj);
+				GameObject portText = Instantiate(shipsListPortText.gameObject, shipsListPortText.gameObject.transform.position + new Vector3(0, shift, 0), shipsListPortText.gameObject.transform.rotation) as GameObject;
+				shipsListItems.Add(portText);
 				if(l)
-					(obj.GetComponent(typeof(TextMesh)) as TextMesh).text = l.lName;
+					(portText.GetComponent(typeof(TextMesh)) as TextMesh).text = l.lName;
 				else
 				if(currentShipsList[i].area == Player.areaShipOnIndependentMission)
-					(obj.GetComponent(typeof(TextMesh)) as TextMesh).text = Trl.Get("tShipsListIndependentMission");
+					(portText.GetComponent(typeof(TextMesh)) as TextMesh).text = Trl.Get("tShipsListIndependentMission");
 				else
-					(obj.GetComponent(typeof(TextMesh)) as TextMesh).text = Trl.Get("tOpenWorld");
-				obj.SetActive(true);
-				obj.transform.parent = shipsListMain.transform;
-				(obj.GetComponent(typeof(TextMesh)) as TextMesh).SendMessage("Calculate");
-				obj.SendMessage("MUI_SetParam", i);
+					(portText.GetComponent(typeof(TextMesh)) as TextMesh).text = Trl.Get("tOpenWorld");
+				portText.SetActive(true);
+				portText.transform.parent = shipsListMain.transform;
+				(portText.GetComponent(typeof(TextMesh)) as TextMesh).SendMessage("Calculate");
+				portText.SendMessage("MUI_SetParam", i);
 				
-				GameObject obj2 = Instantiate(shipsListPortSwitchShow.gameObject, shipsListPortSwitchShow.gameObject.transform.position + new Vector3(0, shift, 0), shipsListPortSwitchShow.gameObject.transform.rotation) as GameObject;
-				shipsListItems.Add(obj2);
-				obj2.SetActive(true);
-				obj2.transform.parent = shipsListMain.transform;
-				obj2.transform.localScale = shipsListPortSwitchShow.transform.localScale;
-				obj2.SendMessage("MUI_SetParam", i);
-				obj2.SetActive(!showShipsFromThisPort);
+				GameObject switchShow = Instantiate(shipsListPortSwitchShow.gameObject, shipsListPortSwitchShow.gameObject.transform.position + new Vector3(0, shift, 0), shipsListPortSwitchShow.gameObject.transform.rotation) as GameObject;
+				shipsListItems.Add(switchShow);
+				switchShow.SetActive(true);
+				switchShow.transform.parent = shipsListMain.transform;
+				switchShow.transform.localScale = shipsListPortSwitchShow.transform.localScale;
+				switchShow.SendMessage("MUI_SetParam", i);
+				switchShow.SetActive(!showShipsFromThisPort);
 				
-				GameObject obj3 = Instantiate(shipsListPortSwitchHide.gameObject, shipsListPortSwitchHide.gameObject.transform.position + new Vector3(0, shift, 0), shipsListPortSwitchHide.gameObject.transform.rotation) as GameObject;
-				shipsListItems.Add(obj3);
-				obj3.SetActive(true);
-				obj3.transform.parent = shipsListMain.transform;
-				obj3.transform.localScale = shipsListPortSwitchHide.transform.localScale;
-				obj3.SendMessage("MUI_SetParam", i);
-				obj3.SetActive(showShipsFromThisPort);
+				GameObject switchHide = Instantiate(shipsListPortSwitchHide.gameObject, shipsListPortSwitchHide.gameObject.transform.position + new Vector3(0, shift, 0), shipsListPortSwitchHide.gameObject.transform.rotation) as GameObject;
+				shipsListItems.Add(switchHide);
+				switchHide.SetActive(true);
+				switchHide.transform.parent = shipsListMain.transform;
+				switchHide.transform.localScale = shipsListPortSwitchHide.transform.localScale;
+				switchHide.SendMessage("MUI_SetParam", i);
+				switchHide.SetActive(showShipsFromThisPort);
 				
 				shift += step;
 				
 				if(firstobj == null)
-					firstobj = obj;
-				lastlobj = obj;
+					firstobj = portText;
+				lastlobj = portText;
 			}
-			num++;
+			row++;
 			if(!showShipsFromThisPort)
 				continue;
 			
 			for(int j = 0; j < currentShipsList[i].ships.Count; j++)
 			{
-				if(num >= shipsListFirstVisibleIndex)
+				if(row >= shipsListFirstVisibleIndex)
 				{
 					if(lastlobj)
 					if(shipsListPortText.gameObject.transform.position.y + shift - lastlobj.renderer.bounds.size.y / 2 < anchorLowerLeft.transform.position.y)
@@ -1281,7 +1281,7 @@ public class Map : MonoBehaviour
 						firstobj = shipText;
 					lastlobj = shipText;
 				}
-				num++;
+				row++;
 			}
 		}
 		

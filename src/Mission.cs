@@ -861,7 +861,7 @@ public class Mission
 			missionPrefab = (GameObject)Resources.Load("Area/Mission_Multiplayer");
 		}
 		// Mission types not listed above load no prefab, so for them only ships are spawned.
-		if ((bool)missionPrefab)
+		if (missionPrefab)
 		{
 			UnityEngine.Object.Instantiate(missionPrefab);
 		}

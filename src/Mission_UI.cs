@@ -156,7 +156,7 @@ public Mission_UI()
     {	
 		// Without a multiplayer game the chat lines are destroyed and the array is emptied, so the
 		// chat code sees zero lines and does nothing.
-		if (!(bool)MultiplayerGame.instance)
+		if (!MultiplayerGame.instance)
 		{
 			for(int i = 0; i < chatLines.Length; ++i)		            
 				UnityEngine.Object.Destroy(chatLines[i].gameObject);				
@@ -306,7 +306,7 @@ public Mission_UI()
         
 		bool multiplayer = false;
 		bool multiplayerQuickStart = false;
-		if ((bool)MultiplayerGame.instance)
+		if (MultiplayerGame.instance)
 		{
 			if (!MultiplayerGame.instance.IsRestartingRevenge())
 				Player.BackFromMulti(result, MultiplayerGame.instance.GetGameConfig().gameType);
@@ -362,13 +362,13 @@ public Mission_UI()
 
     public virtual void OnClickMultiplayerFinishRevenge()
     {
-        if ((bool)MultiplayerGame.instance)
+        if (MultiplayerGame.instance)
             MultiplayerGame.instance.RequestLocalPlayerRevenge();
     }
 
     public virtual void OnClickMultiplayerReadyRevenge()
     {
-        if ((bool)MultiplayerGame.instance)
+        if (MultiplayerGame.instance)
             MultiplayerGame.instance.SetReadyLocalPlayerRevenge();
     }
     public virtual void OnClickMultiplayerLostShips()
@@ -542,7 +542,7 @@ public Mission_UI()
             if (ui != null)
                 ui.SetActive(false);
         }
-        if ((bool)MultiplayerGame.instance)
+        if (MultiplayerGame.instance)
             ShowMultiplayerFinishMissionWindow(true, false);
         else
         {
@@ -716,7 +716,7 @@ public Mission_UI()
     
     public virtual void UpdateMultiplayerFinishWindow()
     {
-        if (!(bool)MultiplayerGame.instance)
+        if (!MultiplayerGame.instance)
             return;
             
         if (!MultiplayerFinishMissionWindow.activeInHierarchy)
@@ -851,7 +851,7 @@ public Mission_UI()
             if (ui != null)
                 ui.SetActive(false);
         }
-        if ((bool)MultiplayerGame.instance)
+        if (MultiplayerGame.instance)
 		{
 			ShowMultiplayerFinishMissionWindow(false, false);
 		}
@@ -884,7 +884,7 @@ public Mission_UI()
             if (ui != null)
                 ui.SetActive(false);
         }
-        if ((bool)MultiplayerGame.instance)
+        if (MultiplayerGame.instance)
             ShowMultiplayerFinishMissionWindow(false, true);
         else
         {
@@ -1228,7 +1228,7 @@ public Mission_UI()
 			bool visible = false;
 
 			for (int i = 0; i < MultiplayerFinishShowChatButtonItems.Length; ++i)
-				if ((bool)MultiplayerFinishShowChatButtonItems[i])
+				if (MultiplayerFinishShowChatButtonItems[i])
 				{
 					MultiplayerFinishShowChatButtonItems[i].renderer.enabled = !MultiplayerFinishShowChatButtonItems[i].renderer.enabled;
 					visible = MultiplayerFinishShowChatButtonItems[i].renderer.enabled;
@@ -1279,7 +1279,7 @@ public Mission_UI()
     
     public virtual void FillChatLines()
     {
-		if (!(bool)MultiplayerGame.instance)
+		if (!MultiplayerGame.instance)
 			return;
         if (chatLines.Length == 0)
             return;

@@ -37,24 +37,24 @@ public class NoMapInPort : MonoBehaviour
     
     public virtual void UpdateState()
     {
-        var num = Player.GetNumberOfShipsReadyToSail();
-        // Flag is 1 when no ship is ready or more ships are ready than the fleet limit allows; for
+        var readyCount = Player.GetNumberOfShipsReadyToSail();
+        // blocked is 1 when no ship is ready or more ships are ready than the fleet limit allows; for
         // example, 5 ready with a limit of 4 gives 1.
-        var num2 = ((num < 1) || (num > Player.GetMaxFleetSize())) ? 1 : 0;
+        var blocked = ((readyCount < 1) || (readyCount > Player.GetMaxFleetSize())) ? 1 : 0;
 
         renderer.enabled = false;
         // The collider stays on only while the notice applies, so clicks are caught only when
         // departure is blocked.
-        box.enabled = num2 != 0;
+        box.enabled = blocked != 0;
         var scriptClick = gameObject.GetComponent("MUI_click_ShowHideObjects") as MonoBehaviour;
         if (scriptClick)
-            scriptClick.SendMessage("DisableClick", num2 == 0);
+            scriptClick.SendMessage("DisableClick", blocked == 0);
 
         // Texts are filled only when blocked, so a valid fleet leaves the previous strings
         // untouched.
-        if (num2 == 0) return;
+        if (blocked == 0) return;
 
-        if (num < 1)
+        if (readyCount < 1)
         {
             text.text = Trl.Get("tNoShipReadyToSail2");
             text2.text = string.Empty;

@@ -260,42 +260,42 @@ public class Party : MonoBehaviour
 	{
 		// Relies on nations being contiguous in eParty from 1 with later nations in order, so the
 		// upper bound grows as each one becomes available.
-		int num = 1;
-		int num2 = 5;
+		int first = (int)eParty.british;
+		int last = (int)eParty.netherland;
 		if (Party.IsAvailable(eParty.dominican))
 		{
-			num2 = 13;
+			last = (int)eParty.dominican;
 		}
 		else if (Party.IsAvailable(eParty.panama))
 		{
-			num2 = 12;
+			last = (int)eParty.panama;
 		}
 		else if (Party.IsAvailable(eParty.mexico))
 		{
-			num2 = 11;
+			last = (int)eParty.mexico;
 		}
 		else if (Party.IsAvailable(eParty.colombia))
 		{
-			num2 = 10;
+			last = (int)eParty.colombia;
 		}
 		else if (Party.IsAvailable(eParty.venezuela))
 		{
-			num2 = 9;
+			last = (int)eParty.venezuela;
 		}
 		else if (Party.IsAvailable(eParty.haiti))
 		{
-			num2 = 8;
+			last = (int)eParty.haiti;
 		}
 		else if (Party.IsAvailable(eParty.usa))
 		{
-			num2 = 7;
+			last = (int)eParty.usa;
 		}
 		else if (Party.IsAvailable(eParty.portugal))
 		{
-			num2 = 6;
+			last = (int)eParty.portugal;
 		}
 		// Random.Range on ints excludes the max, hence the + 1.
-		return (eParty)UnityEngine.Random.Range(num, num2 + 1);
+		return (eParty)UnityEngine.Random.Range(first, last + 1);
 	}
 
 	public static eParty GetRandomEnemyParty()

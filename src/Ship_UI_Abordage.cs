@@ -81,28 +81,28 @@ using Boo.Lang.Runtime;
 
         public virtual bool CanCaptureShip()
         {
-            bool flag;
+            bool canCapture;
             if (ShipData.IsCargo(this.aShip.manifest.typeID))
             {
-                flag = false;
+                canCapture = false;
             }
             else if (this.aShip.party == eParty.player)
             {
-                flag = false;
+                canCapture = false;
             }
             else
             {
                 Manifest manifest = this.myShip.manifest;
                 Manifest manifest2 = this.aShip.manifest;
-                int num = manifest.GetCrew() - ShipData.GetMinCrew(manifest.typeID);
+                int spareCrew = manifest.GetCrew() - ShipData.GetMinCrew(manifest.typeID);
                 // How many crew the boarded ship lacks to reach its minimum; this goes negative
                 // when it is already crewed. The capture test then compares it with our spare crew
                 // above our own minimum, e.g. 30 crew with minimum 20 gives 10 spare, enough to
                 // fill a 12-minimum ship that has 4.
-                int num2 = ShipData.GetMinCrew(manifest2.typeID) - manifest2.GetCrew();
-                flag = num >= num2;
+                int missingCrew = ShipData.GetMinCrew(manifest2.typeID) - manifest2.GetCrew();
+                canCapture = spareCrew >= missingCrew;
             }
-            return flag;
+            return canCapture;
         }
 
         public virtual void AbordageCaptureShip()
@@ -112,11 +112,11 @@ using Boo.Lang.Runtime;
             // The same spare-versus-shortfall arithmetic as CanCaptureShip, repeated here because
             // the button can be pressed after crew counts changed. Exactly the shortfall (none when
             // she is manned) is sent, so MoveCrew sees the target reach its minimum and takes the ship.
-            int num = manifest.GetCrew() - ShipData.GetMinCrew(manifest.typeID);
-            int num2 = ShipData.GetMinCrew(manifest2.typeID) - manifest2.GetCrew();
-            if (num >= num2)
+            int spareCrew = manifest.GetCrew() - ShipData.GetMinCrew(manifest.typeID);
+            int missingCrew = ShipData.GetMinCrew(manifest2.typeID) - manifest2.GetCrew();
+            if (spareCrew >= missingCrew)
             {
-                this.MoveCrew(manifest, manifest2, Mathf.Max(num2, 0));
+                this.MoveCrew(manifest, manifest2, Mathf.Max(missingCrew, 0));
             }
             this.captureShipButton.SetActive(false);
             this.noCaptureShipButton.SetActive(false);
@@ -146,15 +146,15 @@ using Boo.Lang.Runtime;
                         // Boarding range is 1.2 times the longer of the two ships' z sizes; the
                         // ring is scaled by that range over 30, so a 25-unit ship gives a 30-unit
                         // range and scale 1.
-                        float num = Mathf.Max(this.aShip.sizeV.z, ship.sizeV.z) * 1.2f;
-                        float num2 = Vector3.Magnitude(this.aShip.transform.position - ship.transform.position);
+                        float range = Mathf.Max(this.aShip.sizeV.z, ship.sizeV.z) * 1.2f;
+                        float dist = Vector3.Magnitude(this.aShip.transform.position - ship.transform.position);
                         this.circle.gameObject.SetActive(MUI_data.Get(eCheck.circleAroundBoardingShip));
-                        float num3 = num / 30f;
+                        float ringScale = range / 30f;
                         this.circle.position = this.aShip.transform.position;
-                        this.circle.localScale = new Vector3(num3, 1f, num3);
+                        this.circle.localScale = new Vector3(ringScale, 1f, ringScale);
                         // The board button appears only when inside the range and moving slower
                         // than speed 3.
-                        if (!(num2 >= num) && !(ship.GetSpeed() >= 3))
+                        if (!(dist >= range) && !(ship.GetSpeed() >= 3))
                         {
                             Ship_UI_Abordage.buttonVisible = true;
                             this.floatingCargoButton.SetActive(true);
@@ -356,8 +356,8 @@ using Boo.Lang.Runtime;
             // The helper is started with one less than the real maximum, so it presumably takes a
             // zero-based top value; e.g. 7 spare crew and 4 free berths give 3. A negative result
             // is possible when either side is zero.
-            int num = Mathf.Min(this.from.GetCrew(), ShipData.GetCrew(this.to) - this.to.GetCrew()) - 1;
-            this.helper.StartHelper(num, 0, Trl.Get("tCrew"), (Material)Resources.Load("cargo/crew"), this.gameObject);
+            int maxAmount = Mathf.Min(this.from.GetCrew(), ShipData.GetCrew(this.to) - this.to.GetCrew()) - 1;
+            this.helper.StartHelper(maxAmount, 0, Trl.Get("tCrew"), (Material)Resources.Load("cargo/crew"), this.gameObject);
         }
 
         public virtual void MoveCrew(Manifest m1, Manifest m2, int amount)
@@ -425,8 +425,8 @@ using Boo.Lang.Runtime;
             this.cargoType = -2;
             // Cannons come off the source ship's mounted guns and land as cargo in the target
             // hold, so the limit is the target's free space for cannon weight.
-            int num = Mathf.Min(this.from.ship.GetGunsTotalCount(), this.to.hold.GetFreeSpaceFor(eCargo.cannon)) - 1;
-            this.helper.StartHelper(num, Cargo.GetWeight(eCargo.cannon, 1), Trl.Get("tCannon"), (Material)Resources.Load("cargo/cannon"), this.gameObject);
+            int maxAmount = Mathf.Min(this.from.ship.GetGunsTotalCount(), this.to.hold.GetFreeSpaceFor(eCargo.cannon)) - 1;
+            this.helper.StartHelper(maxAmount, Cargo.GetWeight(eCargo.cannon, 1), Trl.Get("tCannon"), (Material)Resources.Load("cargo/cannon"), this.gameObject);
         }
 
         public virtual void MoveCannon(Manifest m1, Manifest m2, int amount)
@@ -436,25 +436,25 @@ using Boo.Lang.Runtime;
                 m1.ship.RemoveOneCannon();
                 m2.hold.Add(eCargo.cannon, 1);
                 this.UpdateText();
-                GameObject gameObject = m1.hold.ResetButtons();
-                GameObject gameObject2 = m2.hold.ResetButtons();
+                GameObject fromHold = m1.hold.ResetButtons();
+                GameObject toHold = m2.hold.ResetButtons();
                 // The same manifest can be either ship's, so each new button object is matched
                 // back to whichever stored hold reference it belongs to.
                 if (this.myShip != null && RuntimeServices.EqualityOperator(m1, this.myShip.manifest))
                 {
-                    this.myShipHold = gameObject;
+                    this.myShipHold = fromHold;
                 }
                 if (this.aShip != null && RuntimeServices.EqualityOperator(m1, this.aShip.manifest))
                 {
-                    this.aShipHold = gameObject;
+                    this.aShipHold = fromHold;
                 }
                 if (this.myShip != null && RuntimeServices.EqualityOperator(m2, this.myShip.manifest))
                 {
-                    this.myShipHold = gameObject2;
+                    this.myShipHold = toHold;
                 }
                 if (this.aShip != null && RuntimeServices.EqualityOperator(m2, this.aShip.manifest))
                 {
-                    this.aShipHold = gameObject2;
+                    this.aShipHold = toHold;
                 }
             }
         }
@@ -535,8 +535,8 @@ using Boo.Lang.Runtime;
             }
             else
             {
-                int num = Mathf.Min(this.to.hold.GetFreeSpaceFor((eCargo)this.cargoType), this.from.hold.GetCount((eCargo)this.cargoType)) - 1;
-                this.helper.StartHelper(num, Cargo.GetWeight((eCargo)this.cargoType, 1), Cargo.GetName((eCargo)i), Cargo.GetIcon((eCargo)i), this.gameObject);
+                int maxAmount = Mathf.Min(this.to.hold.GetFreeSpaceFor((eCargo)this.cargoType), this.from.hold.GetCount((eCargo)this.cargoType)) - 1;
+                this.helper.StartHelper(maxAmount, Cargo.GetWeight((eCargo)this.cargoType, 1), Cargo.GetName((eCargo)i), Cargo.GetIcon((eCargo)i), this.gameObject);
             }
         }
 
@@ -544,23 +544,23 @@ using Boo.Lang.Runtime;
         {
             from.Add((eCargo)this.cargoType, -amount);
             to.Add((eCargo)this.cargoType, amount);
-            GameObject gameObject = from.ResetButtons();
-            GameObject gameObject2 = to.ResetButtons();
+            GameObject fromHold = from.ResetButtons();
+            GameObject toHold = to.ResetButtons();
             if (this.myShip != null && RuntimeServices.EqualityOperator(from, this.myShip.manifest.hold))
             {
-                this.myShipHold = gameObject;
+                this.myShipHold = fromHold;
             }
             if (this.aShip != null && RuntimeServices.EqualityOperator(from, this.aShip.manifest.hold))
             {
-                this.aShipHold = gameObject;
+                this.aShipHold = fromHold;
             }
             if (this.myShip != null && RuntimeServices.EqualityOperator(to, this.myShip.manifest.hold))
             {
-                this.myShipHold = gameObject2;
+                this.myShipHold = toHold;
             }
             if (this.aShip != null && RuntimeServices.EqualityOperator(to, this.aShip.manifest.hold))
             {
-                this.aShipHold = gameObject2;
+                this.aShipHold = toHold;
             }
             this.UpdateText();
         }

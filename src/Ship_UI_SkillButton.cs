@@ -19,21 +19,20 @@ public class Ship_UI_SkillButton : MonoBehaviour
 
     public virtual void OnEnable()
     {
-        title = (TextMesh) ((Component) ((Component) this).transform.Find("Text")).GetComponent(typeof(TextMesh));
-        int num = (int) id;
+        title = (TextMesh) transform.Find("Text").GetComponent(typeof(TextMesh));
         title.alignment = TextAlignment.Center;
-        title.text = Trl.Get(RuntimeServices.op_Addition("tSkill", num));
+        title.text = Trl.Get(RuntimeServices.op_Addition("tSkill", (int) id));
         if (!Player.upgrade.Has((int) id))
         {
             // Locked unless the prerequisite skill is owned and at least one skill point is left;
             // owned skills always show materialOK.
             if (!Player.upgrade.Has((int) previous) || (Player.GetSkillPoints() < 1))
-                ((Component) this).renderer.material = materialDisabled;
+                renderer.material = materialDisabled;
             else
-                ((Component) this).renderer.material = materialReady;
+                renderer.material = materialReady;
         }
         else
-            ((Component) this).renderer.material = materialOK;
+            renderer.material = materialOK;
     }
 
     /// <summary>
@@ -42,7 +41,7 @@ public class Ship_UI_SkillButton : MonoBehaviour
     /// </summary>
     public virtual void Click()
     {
-        ((Ship_UI_Skills) ((Component) ((Component) this).transform.parent.parent.parent.parent.parent).GetComponent(typeof(Ship_UI_Skills))).OpenDescripion((int) id, (int) previous, 1, ((Component) this).renderer.material);
+        ((Ship_UI_Skills) transform.parent.parent.parent.parent.parent.GetComponent(typeof(Ship_UI_Skills))).OpenDescripion((int) id, (int) previous, 1, renderer.material);
     }
 
     public virtual void Main()

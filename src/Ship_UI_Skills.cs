@@ -42,14 +42,14 @@ public class Ship_UI_Skills : MonoBehaviour
     /// </summary>
     public virtual void OpenDescripion(int i, int prev, int price, Material mat)
     {
-        int num = 0;
+        int index = 0;
         GameObject[] gameObjects = buySPButton;
-        int num2 = gameObjects.Length;
-        while (num < num2)
+        int count = gameObjects.Length;
+        while (index < count)
         {
-            GameObject ui = gameObjects[num];
+            GameObject ui = gameObjects[index];
             ui.SetActive(Player.GetSkillPoints() < 1 && Player.IsInBaseOrTown());
-            num++;
+            index++;
         }
         uid = i;
         uprice = price;
@@ -67,7 +67,7 @@ public class Ship_UI_Skills : MonoBehaviour
             else if (Player.GetSkillPoints() < 1)
                 descriptionText.text = RuntimeServices.op_Addition(descriptionText.text, Trl.Get("tNotEnoughSkillPoints"));
         }
-        ((Component) descriptionText).gameObject.SendMessage("BreakNow");
+        descriptionText.gameObject.SendMessage("BreakNow");
         // Uses the same conditions as the button's ready state, so only a ready skill can be
         // bought.
         upgradeButton.SetActive(!Player.upgrade.Has(i) && Player.upgrade.Has(prev) && Player.GetSkillPoints() > 0);

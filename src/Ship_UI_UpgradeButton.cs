@@ -18,9 +18,9 @@ public class Ship_UI_UpgradeButton : MonoBehaviour
     public virtual void OnEnable()
     {
         // The collider is looked up once and kept across later enables.
-        if (!(bool)box)
-            box = (BoxCollider) ((Component) this).GetComponent(typeof(BoxCollider));
-        title = (TextMesh) ((Component) ((Component) this).transform.Find("Text")).GetComponent(typeof(TextMesh));
+        if (!box)
+            box = (BoxCollider) GetComponent(typeof(BoxCollider));
+        title = (TextMesh) transform.Find("Text").GetComponent(typeof(TextMesh));
         m = ShipControl.GetShip().manifest;
         title.alignment = TextAlignment.Center;
         title.text = string.Empty;
@@ -28,32 +28,30 @@ public class Ship_UI_UpgradeButton : MonoBehaviour
         // locked.
         if (ShipData.Get(m.typeID).HasBlockedUpgrade(id))
         {
-            ((Component) this).renderer.enabled = false;
-            if ((bool)box)
+            renderer.enabled = false;
+            if (box)
                 box.enabled = false;
         }
         else
         {
-            ((Component) this).renderer.enabled = true;
-            if ((bool)box)
+            renderer.enabled = true;
+            if (box)
                 box.enabled = true;
             if (!m.upgrade.Has((int) id))
             {
                 title.alignment = TextAlignment.Center;
-                int num = (int) id;
-                title.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get(RuntimeServices.op_Addition("tUpgrade", num)), "\n"), Price());
+                title.text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(Trl.Get(RuntimeServices.op_Addition("tUpgrade", (int) id)), "\n"), Price());
                 // Ready needs the previous upgrade on this ship's manifest and enough gold for the
                 // discounted price.
                 if (!m.upgrade.Has((int) previous) || (Player.GetGold() < Price()))
-                    ((Component) this).renderer.material = materialDisabled;
+                    renderer.material = materialDisabled;
                 else
-                    ((Component) this).renderer.material = materialReady;
+                    renderer.material = materialReady;
             }
             else
             {
-                int num2 = (int) id;
-                title.text = Trl.Get(RuntimeServices.op_Addition("tUpgrade", num2));
-                ((Component) this).renderer.material = materialOK;
+                title.text = Trl.Get(RuntimeServices.op_Addition("tUpgrade", (int) id));
+                renderer.material = materialOK;
             }
         }
     }
@@ -64,10 +62,10 @@ public class Ship_UI_UpgradeButton : MonoBehaviour
     /// </summary>
     public virtual int Price()
     {
-        float num = 1f;
+        float priceMul = 1f;
         if (Player.upgrade.Has(22))
-            num = 0.8f;
-        return (int) (price * m.GetUpgradePriceMul() * num);
+            priceMul = 0.8f;
+        return (int) (price * m.GetUpgradePriceMul() * priceMul);
     }
 
     /// <summary>
@@ -75,7 +73,7 @@ public class Ship_UI_UpgradeButton : MonoBehaviour
     /// </summary>
     public virtual void Click()
     {
-        ((Ship_UI_Upgrades) ((Component) ((Component) this).transform.parent.parent.parent.parent).GetComponent(typeof(Ship_UI_Upgrades))).OpenDescripion((int) id, (int) previous, Price(), ((Component) this).renderer.material);
+        ((Ship_UI_Upgrades) transform.parent.parent.parent.parent.GetComponent(typeof(Ship_UI_Upgrades))).OpenDescripion((int) id, (int) previous, Price(), renderer.material);
     }
 
     public virtual void Main()

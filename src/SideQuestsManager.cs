@@ -143,7 +143,7 @@ public class SideQuestsManager : MonoBehaviour
 			Object.Destroy(testSettingsGroup);
 
 		for(int i = 0; i < questIngameIcons.Length; i++)
-			if((bool)questIngameIcons[i])
+			if(questIngameIcons[i])
 				questIngameIcons[i].SetActive(false);
 		
 		// On this path the coroutine repeats the icon and test-list steps. The replay-button and
@@ -319,7 +319,7 @@ public class SideQuestsManager : MonoBehaviour
 		solvedQuests.Clear();
 		replayedQuestsCount.Clear();
 		Player.job.Clear();
-		if((bool)instance)
+		if(instance)
 			instance.FillEnabledQuestsIcons();
 		
 		Player.RaiseChangesCounter();
@@ -329,7 +329,7 @@ public class SideQuestsManager : MonoBehaviour
 	
 	public static void TestSolveActiveSideQuest()
 	{
-		if((bool)instance)
+		if(instance)
 			instance.SolveActiveQuest();
 	}
 	
@@ -379,7 +379,7 @@ public class SideQuestsManager : MonoBehaviour
 				
 				TextMesh mesh = null;
 				mesh = (TextMesh)go.GetComponentInChildren(typeof(TextMesh));
-				if((bool)mesh)
+				if(mesh)
 					mesh.text = q.childs[j].name;
 				
 				itemCount = itemCount + 1;
@@ -637,7 +637,7 @@ public class SideQuestsManager : MonoBehaviour
 			
 			string quest_icon = "Quests/icon_small_" + enabledQuests[i].StringValue(id_GiverCharacter);
 			Material m = (Material)Resources.Load(quest_icon);
-			if((bool)m)
+			if(m)
 				questIngameIcons[i].renderer.material = m;
 			else
 				Debug.LogError(RuntimeServices.Coerce("Not found quest icon material " + quest_icon, typeof(System.String)));
@@ -752,7 +752,7 @@ public class SideQuestsManager : MonoBehaviour
 		}
 
 		currWindowQuest = quest;
-		if((bool)TreasureIsland.instance)
+		if(TreasureIsland.instance)
 			TreasureIsland.instance.windowQuest.ShowText(msg, options, Trl.Get("tQuestCharName_" + quest.StringValue(id_GiverCharacter)),
 				(Material)Resources.Load("Quests/icon_" + quest.StringValue(id_GiverCharacter)), showRefuseButton, checkTakeGold, callback);
 		else
@@ -775,7 +775,7 @@ public class SideQuestsManager : MonoBehaviour
 		if(idx < options.Length)
 		{
 			string msg = options[idx];
-			if((bool)TreasureIsland.instance)
+			if(TreasureIsland.instance)
 				TreasureIsland.instance.windowQuest.ShowText(msg, null, RuntimeServices.EqualityOperator(quest, null) ? string.Empty :
 							Trl.Get("tQuestCharName_" + quest.StringValue(id_GiverCharacter)),
 							(Material)(RuntimeServices.EqualityOperator(quest, null) ? null : Resources.Load("Quests/icon_" + quest.StringValue(id_GiverCharacter))),
@@ -857,7 +857,7 @@ public class SideQuestsManager : MonoBehaviour
 							if(Player.IsConqueredTown(activeQuest.IntValue(id_TargetTown)))
 							{
 								Player.RemoveTown(activeQuest.IntValue(id_TargetTown));
-								if((bool)loc)
+								if(loc)
 									loc.RestoreOriginalParty();
 							}
 							
@@ -887,7 +887,7 @@ public class SideQuestsManager : MonoBehaviour
 			{
 				msg = GetQuestTextWithParams(hasBriefingQuest, msg);
 				currWindowQuestType = ShowWindowQuestType.activeQuestBriefing;
-				if((bool)TreasureIsland.instance)
+				if(TreasureIsland.instance)
 					TreasureIsland.instance.windowQuest.ShowText(msg, Trl.Get("tQuestCharName_" + hasBriefingQuest.StringValue(id_GiverCharacter)),
 						(Material)Resources.Load("Quests/icon_" + hasBriefingQuest.StringValue(id_GiverCharacter)), false,
 						GetQuestType(hasBriefingQuest) != eQuestMissionType.dialogOnly && GetQuestType(hasBriefingQuest) != eQuestMissionType.dialogCustomChoices, new QuestWindowCallback<bool>(WindowQuestBriefiengCallback));
@@ -904,7 +904,7 @@ public class SideQuestsManager : MonoBehaviour
 			{
 				msg = GetQuestTextWithParams(hasRefusedDialogQuest, msg);
 				currWindowQuestType = ShowWindowQuestType.takeRefused;
-				if((bool)TreasureIsland.instance)
+				if(TreasureIsland.instance)
 					TreasureIsland.instance.windowQuest.ShowText(msg, Trl.Get("tQuestCharName_" + hasRefusedDialogQuest.StringValue(id_GiverCharacter)),
 						(Material)Resources.Load("Quests/icon_" + hasRefusedDialogQuest.StringValue(id_GiverCharacter)), false, false, null);
 				else
@@ -943,7 +943,7 @@ public class SideQuestsManager : MonoBehaviour
 			int giverTown = quest.IntValue(id_GiverTown);
 			// A negative town means the player's current area.
 			Location tmp = Map.GetLocation(giverTown < 0 ? Player.area : giverTown);
-			if((bool)tmp)
+			if(tmp)
 				giverCity = tmp.lName;
 		}
 		string targetCity = string.Empty;
@@ -951,7 +951,7 @@ public class SideQuestsManager : MonoBehaviour
 		{
 			int targetTown = quest.IntValue(id_TargetTown);
 			Location tmp = Map.GetLocation(targetTown < 0 ? Player.area : targetTown);
-			if((bool)tmp)
+			if(tmp)
 				targetCity = tmp.lName;
 		}
 		string nextCity = string.Empty;
@@ -964,7 +964,7 @@ public class SideQuestsManager : MonoBehaviour
 			if(giverTown >= 0)
 			{
 				Location tmp = Map.GetLocation(giverTown);
-				if((bool)tmp)
+				if(tmp)
 					nextCity = tmp.lName;
 				else if(targetCity.Length > 0)
 					nextCity = targetCity;
@@ -1176,7 +1176,7 @@ public class SideQuestsManager : MonoBehaviour
 			if(activeQuest.StringValue(id_FinishedDialog).Length > 0)
 			{
 				string msg = GetQuestTextWithParams(activeQuest, activeQuest.StringValue(id_FinishedDialog));
-				if((bool)TreasureIsland.instance)
+				if(TreasureIsland.instance)
 					TreasureIsland.instance.windowQuest.ShowText(msg, Trl.Get("tQuestCharName_" + activeQuest.StringValue(id_GiverCharacter)),
 						(Material)Resources.Load("Quests/icon_" + activeQuest.StringValue(id_GiverCharacter)), false, false, new QuestWindowCallback<bool>(SolveQuestMessageCallback));
 				else
@@ -1188,7 +1188,7 @@ public class SideQuestsManager : MonoBehaviour
 			
 			Player.job.Clear();
 			
-			if((bool)instance)
+			if(instance)
 				instance.FillEnabledQuestsIcons();
 
 			if(Player.IsInBaseOrTown())
@@ -1222,7 +1222,7 @@ public class SideQuestsManager : MonoBehaviour
 				if(failedDialog.Length > 0)
 				{
 					string msg = GetQuestTextWithParams(activeQuest, failedDialog);
-					if((bool)TreasureIsland.instance)
+					if(TreasureIsland.instance)
 						TreasureIsland.instance.windowQuest.ShowText(msg, Trl.Get("tQuestCharName_" + activeQuest.StringValue(id_GiverCharacter)),
 							(Material)Resources.Load("Quests/icon_" + activeQuest.StringValue(id_GiverCharacter)), false, false, !Player.IsInBaseOrTown() ? new QuestWindowCallback<bool>(WindowQuestRestartMissionCallback) : null);
 					else
@@ -1234,7 +1234,7 @@ public class SideQuestsManager : MonoBehaviour
 			}
 
 			Player.job.Clear();
-			if((bool)instance)
+			if(instance)
 				instance.FillEnabledQuestsIcons();
 		}
 	}
@@ -1245,7 +1245,7 @@ public class SideQuestsManager : MonoBehaviour
 	
 	public virtual IEnumerator RestartMission()
 	{
-		if(!(bool)TreasureIsland.instance)
+		if(!TreasureIsland.instance)
 			Mission_UI.Instance().RestartMission();
 
 		float fadeTime = 1.0f;
