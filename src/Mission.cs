@@ -27,7 +27,6 @@ public class Mission
 
 	public virtual void Generate(int a, eMission t)
 	{
-		Mission mission = this;
 		type = t;
 		area = a;
 		int count = 0;
@@ -178,7 +177,7 @@ public class Mission
 		if (type == eMission.fightForBase)
 		{
 			party = Party.GetRandomEnemyParty();
-			mission.GenerateFightForBase();
+			GenerateFightForBase();
 		}
 		if (type == eMission.siege)
 		{

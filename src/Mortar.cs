@@ -119,7 +119,7 @@ public class Mortar : MonoBehaviour
 		{
 			// timeShot is truncated to whole seconds, so progress can start above zero; at 10.7s
 			// with a 2s delay it is (10.7 - 10) / 2 = 0.35.
-			return Mathf.Min(((float) (Time.time - timeShot)) / shootDelay, 1f);
+			return Mathf.Min((Time.time - timeShot) / shootDelay, 1f);
 		}
 		return 1f;
 	}

@@ -331,20 +331,20 @@ public class OpenWorldGenerator : MonoBehaviour
         }
         else
         {
-            bool whalerFlag = false;
-            bool whalerFlag2 = false;
+            bool peaceful = false;
+            bool whaler = false;
             // This counts every spawn attempt, even one that later finds no free point. It resets
             // to 5..13, since integer Range excludes the max.
             whalerCounter--;
             if (whalerCounter < 1)
             {
-                whalerCounter = UnityEngine.Random.Range(5, 14); whalerFlag = true; whalerFlag2 = true;
+                whalerCounter = UnityEngine.Random.Range(5, 14); peaceful = true; whaler = true;
             }
             int shipId = 0;
             eParty party2;
             eAI ai;
             eSoundFX soundFX = 0;
-            if (whalerFlag)
+            if (peaceful)
             {
                 shipId = ShipData.GetWhalerShip();
                 party2 = Party.GetRandomParty();
@@ -353,9 +353,9 @@ public class OpenWorldGenerator : MonoBehaviour
             }
             else if (UnityEngine.Random.Range(0, 10) > 3)
             {
-                // Civil ships set whalerFlag too. Only whalerFlag2 marks a real whaler, and the
+                // Civil ships are peaceful too. Only whaler marks a real whaler, and the
                 // ghost-ship branch below takes civil ships only.
-                whalerFlag = true;
+                peaceful = true;
                 shipId = ShipData.GetCivilShip(Player.maxMap);
                 party2 = Party.GetRandomParty();
                 ai = eAI.escape;
@@ -384,8 +384,8 @@ public class OpenWorldGenerator : MonoBehaviour
             // If the counter runs out on a military or whaler spawn, it stays at zero or below, so
             // the next civil ship becomes the ghost ship.
             if (ghostShipCounter < 1)
-                if (whalerFlag)
-                    if (!whalerFlag2)
+                if (peaceful)
+                    if (!whaler)
                     {
                         // The ghost ship gets hull 2..7, no sails and no crew. Its first two gun
                         // decks keep fewer than a fifth of their guns, and Range(0, 0) gives 0

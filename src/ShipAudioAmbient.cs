@@ -75,23 +75,23 @@ public class ShipAudioAmbient : MonoBehaviour
     {
         if (MUI_data.Get(eCheck.Sound))
         {
-            // a is either 0 or 1, so wind and storm swap fully. For example, with the slider at 1,
-            // b is 0.2: calm weather gives wind 0.2 and storm 0.
-            float a = !Weather.storm
+            // stormShare is either 0 or 1, so wind and storm swap fully. For example, with the slider at 1,
+            // volume is 0.2: calm weather gives wind 0.2 and storm 0.
+            float stormShare = !Weather.storm
                 ? 0
                 : 1f;
-            float b = MUI_data.GetFloat(eSlider.SoundVolume) * 0.2f;
-            if (windAudio.volume != b * (1f - a))
-                windAudio.volume = b * (1f - a);
-            // Sources start only above 0.1 and stop below it. Since b is 0.2 times the slider, a
+            float volume = MUI_data.GetFloat(eSlider.SoundVolume) * 0.2f;
+            if (windAudio.volume != volume * (1f - stormShare))
+                windAudio.volume = volume * (1f - stormShare);
+            // Sources start only above 0.1 and stop below it. Since volume is 0.2 times the slider, a
             // slider at or below 0.5 keeps both wind and storm silent.
             if (!windAudio.isPlaying && !(windAudio.volume <= 0.1f))
                 windAudio.Play();
                         else
             if (windAudio.isPlaying && !(windAudio.volume >= 0.1f))
                 windAudio.Stop();
-            if (stormAudio.volume != b * a)
-                stormAudio.volume = b * a;
+            if (stormAudio.volume != volume * stormShare)
+                stormAudio.volume = volume * stormShare;
             if (!stormAudio.isPlaying && !(stormAudio.volume <= 0.1f))
                 stormAudio.Play();
                         else
@@ -115,9 +115,9 @@ public class ShipAudioAmbient : MonoBehaviour
         wTime = Time.unscaledTime + 1.1f;
         if (MUI_data.Get(eCheck.Sound) && ship && !(ship.GetSpeed() <= 2))
         {
-            float a = MUI_data.GetFloat(eSlider.SoundVolume);
-            if (waterAudio.volume != a)
-                waterAudio.volume = a;
+            float volume = MUI_data.GetFloat(eSlider.SoundVolume);
+            if (waterAudio.volume != volume)
+                waterAudio.volume = volume;
             if (!waterAudio.isPlaying)
                 waterAudio.Play();
         }

@@ -56,13 +56,13 @@ public class Ship_UI_Repairs: MonoBehaviour
 	{
 		if(m == null || !m.ship) return;
 		ShipDataElement sdata = ShipData.Get(m.typeID);
-		bool special1 = m.upgrade.Has(UpgradeType.Ship_CameraObscuraShip);
-		bool special2 = m.upgrade.Has(UpgradeType.Ship_CrowsNestShip);
+		bool bowGuns = m.upgrade.Has(UpgradeType.Ship_CameraObscuraShip);
+		bool sternGuns = m.upgrade.Has(UpgradeType.Ship_CrowsNestShip);
 		// This overall percentage is overwritten by the hull section below before it is read.
 		int status = (m.GetHull() + m.GetHullLeft() 
 			+ m.GetSail() + m.GetSailBack() 
 			+ m.GetTotalGunsCount()) * 100
-			/ (sdata.hull + sdata.hull + sdata.sail + sdata.sail + sdata.GetTotalGunsCount(special1, special2));
+			/ (sdata.hull + sdata.hull + sdata.sail + sdata.sail + sdata.GetTotalGunsCount(bowGuns, sternGuns));
 		
 		// name
 		shipName.text = ShipData.GetTypeName(m.typeID) + " " + m.myName;
@@ -89,7 +89,7 @@ public class Ship_UI_Repairs: MonoBehaviour
 		
 		// guns
 		int gunsCount = m.GetTotalGunsCount();
-		int gunsMax = sdata.GetTotalGunsCount(special1, special2);
+		int gunsMax = sdata.GetTotalGunsCount(bowGuns, sternGuns);
 		status = gunsCount * 100 / gunsMax;
 		price = Cargo.cannonMountPrice;
 		statusGuns.text = Trl.Get("tGunsE") + "  " + gunsCount + "/" + gunsMax;
@@ -185,10 +185,10 @@ public class Ship_UI_Repairs: MonoBehaviour
 	public virtual bool RepairGuns (bool updateS, bool forFree)
 	{
 		if(!m.ship) return false;
-		bool special1 = m.upgrade.Has(UpgradeType.Ship_CameraObscuraShip);
-		bool special2 = m.upgrade.Has(UpgradeType.Ship_CrowsNestShip);
+		bool bowGuns = m.upgrade.Has(UpgradeType.Ship_CameraObscuraShip);
+		bool sternGuns = m.upgrade.Has(UpgradeType.Ship_CrowsNestShip);
 		ShipDataElement sdata = ShipData.Get(m.typeID);
-		if(m.GetTotalGunsCount() >= sdata.GetTotalGunsCount(special1, special2)) return false; // repaired fully before
+		if(m.GetTotalGunsCount() >= sdata.GetTotalGunsCount(bowGuns, sternGuns)) return false; // repaired fully before
 		if(!forFree)
 		{ // check price
 			int price = Cargo.cannonMountPrice;
@@ -206,27 +206,27 @@ public class Ship_UI_Repairs: MonoBehaviour
 	public virtual int CalcGoldForFullRepair ()
 	{
 		int price = 0;
-		int zabit;
+		int missing;
 		
 		if(repair_hull)
 		{
 			// Missing units on both hull sides; each side is rounded up so a fractional shortfall
 			// still costs a whole unit.
-			zabit = (int)(Mathf.Ceil(ShipData.GetHull(m) - m.GetHull()) + Mathf.Ceil(ShipData.GetHull(m) - m.GetHullLeft()));
-			if(zabit > 0) price += Cargo.hullRepairPrice * zabit;
+			missing = (int)(Mathf.Ceil(ShipData.GetHull(m) - m.GetHull()) + Mathf.Ceil(ShipData.GetHull(m) - m.GetHullLeft()));
+			if(missing > 0) price += Cargo.hullRepairPrice * missing;
 		}
 		if(repair_sails)
 		{
-			zabit = (int)(Mathf.Ceil(ShipData.GetSail(m) - m.GetSail()) + Mathf.Ceil(ShipData.GetSail(m) - m.GetSailBack()));
-			if(zabit > 0) price += Cargo.sailRepairPrice * zabit;
+			missing = (int)(Mathf.Ceil(ShipData.GetSail(m) - m.GetSail()) + Mathf.Ceil(ShipData.GetSail(m) - m.GetSailBack()));
+			if(missing > 0) price += Cargo.sailRepairPrice * missing;
 		}
 		if(repair_guns)
 		{
-			bool special1 = m.upgrade.Has(UpgradeType.Ship_CameraObscuraShip);
-			bool special2 = m.upgrade.Has(UpgradeType.Ship_CrowsNestShip);
+			bool bowGuns = m.upgrade.Has(UpgradeType.Ship_CameraObscuraShip);
+			bool sternGuns = m.upgrade.Has(UpgradeType.Ship_CrowsNestShip);
 			ShipDataElement sdata = ShipData.Get(m.typeID);
-			zabit = (int)Mathf.Ceil(sdata.GetTotalGunsCount(special1, special2) - m.GetTotalGunsCount());
-			if(zabit > 0) price += Cargo.cannonMountPrice * zabit;
+			missing = (int)Mathf.Ceil(sdata.GetTotalGunsCount(bowGuns, sternGuns) - m.GetTotalGunsCount());
+			if(missing > 0) price += Cargo.cannonMountPrice * missing;
 		}
 		
 		return price;

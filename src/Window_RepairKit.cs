@@ -81,13 +81,13 @@ public class Window_RepairKit : MonoBehaviour
 		ship.RepairSail(true , 1000);
 		ship.RepairSail(false , 1000);
 		ShipDataElement data = ShipData.Get(m.typeID);
-		bool f = m.upgrade.Has(26);
-		bool g = m.upgrade.Has(27);
-		int gunscount1 = m.GetTotalGunsCount();
-		int gunscount2 = data.GetTotalGunsCount(f,g);
+		bool bowGuns = m.upgrade.Has(UpgradeType.Ship_CameraObscuraShip);
+		bool sternGuns = m.upgrade.Has(UpgradeType.Ship_CrowsNestShip);
+		int gunsCount = m.GetTotalGunsCount();
+		int fullGunsCount = data.GetTotalGunsCount(bowGuns,sternGuns);
 		// Mounts one cannon per missing gun; if the manifest already holds the full count, the
 		// loop does not run.
-		for(int i = gunscount2 - gunscount1 ; i > 0 ; i --)
+		for(int i = fullGunsCount - gunsCount ; i > 0 ; i --)
 			ship.RepairCannons(value1.getValue());
 		ShowText();
 	}
@@ -165,13 +165,13 @@ public class Window_RepairKit : MonoBehaviour
 		if (ship.manifest.GetHull() < 1 || ship.manifest.GetHullLeft() < 1) return;
 		if(MultiplayerGame.instance && ship.usedCannonRepair >= MultiplayerConfig.maxUsedCannonRepair) return;
 		ShipDataElement data = ShipData.Get(m.typeID);
-		bool f = m.upgrade.Has(26);
-		bool g = m.upgrade.Has(27);
-		int gunscount1 = m.GetTotalGunsCount();
-		int gunscount2 = data.GetTotalGunsCount(f,g);
+		bool bowGuns = m.upgrade.Has(UpgradeType.Ship_CameraObscuraShip);
+		bool sternGuns = m.upgrade.Has(UpgradeType.Ship_CrowsNestShip);
+		int gunsCount = m.GetTotalGunsCount();
+		int fullGunsCount = data.GetTotalGunsCount(bowGuns,sternGuns);
 		// A cannon is only mounted and taken from the hold while the ship is below its full gun
 		// count for its type and upgrades 26 and 27.
-		if(gunscount1 < gunscount2) 
+		if(gunsCount < fullGunsCount) 
 		{
 			ship.usedCannonRepair ++;
 			if(MultiplayerGame.instance) MultiplayerGame.instance.OnUsedRepairCannon(ship);
