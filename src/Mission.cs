@@ -166,7 +166,7 @@ public class Mission
 			party = Player.homeParty;
 			// When the home party is freelancer or a value above 14, a random party is used for
 			// the merchant instead.
-			if (party == eParty.freelancer || (int)party > 14)
+			if (party == eParty.freelancer || party > eParty.freelancer)
 			{
 				party = Party.GetRandomParty();
 			}

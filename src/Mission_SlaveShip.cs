@@ -18,7 +18,7 @@ public class Mission_SlaveShip : MonoBehaviour
 
 	public virtual IEnumerator Idle()
 	{
-		yield return new WaitForSeconds((float) 1);
+		yield return new WaitForSeconds(1);
 		Mission_UI.MessageBox("tMeetSlaveShip", false, null);
 		while (true)
 		{

@@ -152,7 +152,7 @@ public IEnumerator SmugglersShip()
 
 	
 	// Empties cargo slots from chainball up to index 13 so the smuggler has room to buy.
-	for(eCargo f=eCargo.chainball;(int)f<14;f++) manifest.hold.ClearCargo(f);
+	for(eCargo f=eCargo.chainball;f<eCargo.num;f++) manifest.hold.ClearCargo(f);
 		
 	
 	circle.SetActive(true);

@@ -401,8 +401,8 @@ public class OpenWorldGenerator : MonoBehaviour
                         manifest.SetGuns(2, 0);
                         manifest.SetGuns(3, 0);
                         manifest.hold.Clear();
-                        manifest.hold.Add((eCargo)UnityEngine.Random.Range(0, 14), UnityEngine.Random.Range(0, 3));
-                        manifest.hold.Add((eCargo)UnityEngine.Random.Range(0, 14), UnityEngine.Random.Range(0, 3));
+                        manifest.hold.Add((eCargo)UnityEngine.Random.Range(0, (int)eCargo.num), UnityEngine.Random.Range(0, 3));
+                        manifest.hold.Add((eCargo)UnityEngine.Random.Range(0, (int)eCargo.num), UnityEngine.Random.Range(0, 3));
                         ai = eAI.escape;
                         party2 = Party.GetRandomEnemyParty();
                         Mission_UI.MessageBox("tGhostShipOnHorizon", false, null);

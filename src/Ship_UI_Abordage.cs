@@ -66,7 +66,7 @@ using Boo.Lang.Runtime;
         {
             // Walks every cargo type index 0 to 13 and copies its full count into our hold before
             // the source hold is cleared.
-            for (int i = 0; i < 14; i++)
+            for (int i = 0; i < (int)eCargo.num; i++)
             {
                 this.myShip.manifest.hold.Add((eCargo)i, this.aShip.manifest.hold.GetCount((eCargo)i));
             }
