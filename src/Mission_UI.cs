@@ -341,9 +341,9 @@ public Mission_UI()
 
         // In racing, finishing while another player is still racing turns the local player into an
         // observer instead of leaving. The score panel is switched back on if it was hidden.
-        if ((bool)MultiplayerGame.instance &&
+        if (MultiplayerGame.instance &&
             MultiplayerGame.instance.GetGameConfig().gameType == eMultiGameType.eMultiGameTypeRacing &&
-            (bool)Mission_Multiplayer.instance &&
+            Mission_Multiplayer.instance &&
             Mission_Multiplayer.instance.GetOtherPlayerNotFinishedRacing(false) != null)
         {
             Mission_Multiplayer.instance.SwitchFinishedPlayerToObserver();
@@ -1140,10 +1140,10 @@ public Mission_UI()
         {
             inst.IngameMessageWindow.SetActive(true);
 
-            GameObject obj  = inst.IngameMessageWindow.transform.Find("Anchor Upper_Center/Text").gameObject;
+            GameObject textObj  = inst.IngameMessageWindow.transform.Find("Anchor Upper_Center/Text").gameObject;
 
-            ((TextMesh)obj.GetComponent(typeof(TextMesh))).text = text;
-            obj.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
+            ((TextMesh)textObj.GetComponent(typeof(TextMesh))).text = text;
+            textObj.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
 
             inst.messageInfoHideTime = showtime <= 0 ? 0 : Time.time + showtime;
             inst.ingameMessageCanBeSkipped = canBeSkipped;
@@ -1369,7 +1369,7 @@ public Mission_UI()
 		if (windowSettingsCustomColorFX && windowSettingsCustomColorFX.activeSelf)
 			customColorFXvisible = true;
 		
-        if (!(bool)captureAndSave || !(CaptureAndSave)captureAndSave.GetComponent(typeof(CaptureAndSave)))
+        if (!captureAndSave || !(CaptureAndSave)captureAndSave.GetComponent(typeof(CaptureAndSave)))
         {
             Debug.Log("Screenshot: CaptureAndSave not found");
 			yield break;

@@ -139,7 +139,7 @@ public class SideQuestsManager : MonoBehaviour
 		
 		DumpXmlItems();
 		
-		if(!testSettings && (bool)testSettingsGroup)
+		if(!testSettings && testSettingsGroup)
 			Object.Destroy(testSettingsGroup);
 
 		for(int i = 0; i < questIngameIcons.Length; i++)
@@ -159,10 +159,10 @@ public class SideQuestsManager : MonoBehaviour
 		// The remaining steps run one frame after Init.
 		yield return null;
 		
-		if((bool)settingsReplaySideQuests1Button && !CanReplaySideQuests(quests1LastQuestUID))
+		if(settingsReplaySideQuests1Button && !CanReplaySideQuests(quests1LastQuestUID))
 			settingsReplaySideQuests1Button.SetActive(false);
 		
-		if(testSettings && (bool)testSettingsFirstQuestItem)
+		if(testSettings && testSettingsFirstQuestItem)
 			FillTestSetSolvedQuests();
 		
 		FillEnabledQuestsIcons();
@@ -251,7 +251,7 @@ public class SideQuestsManager : MonoBehaviour
 		
 		FillEnabledQuestsIcons();
 		
-		if(testSettings && (bool)testSettingsFirstQuestItem)
+		if(testSettings && testSettingsFirstQuestItem)
 			FillTestSetSolvedQuests();
 	}
 	public static string GetSaveString()
@@ -503,7 +503,7 @@ public class SideQuestsManager : MonoBehaviour
 		if(!CanReplaySideQuests(quests1LastQuestUID))
 			return;
 		
-		if((bool)settingsReplaySideQuests1Button)
+		if(settingsReplaySideQuests1Button)
 			settingsReplaySideQuests1Button.SetActive(false);
 		
 		// Bumps the replay count, then drops the line's solved entry, so GetEnabledQuests starts
@@ -582,7 +582,7 @@ public class SideQuestsManager : MonoBehaviour
 				if(nextQuest.StringValue(id_OtherTownRecall).Length == 0)
 					continue;
 				Location otherTown = Map.GetLocation(giverTown);
-				if(!(bool)otherTown || !otherTown.IsVisible())
+				if(!otherTown || !otherTown.IsVisible())
 					continue;
 			}
 			
@@ -592,7 +592,7 @@ public class SideQuestsManager : MonoBehaviour
 				if(targetTown >= 0)
 				{
 					Location otherTown = Map.GetLocation(targetTown);
-					if(!(bool)otherTown || !otherTown.IsVisible())
+					if(!otherTown || !otherTown.IsVisible())
 						continue;
 				}
 			}
@@ -861,7 +861,7 @@ public class SideQuestsManager : MonoBehaviour
 									loc.RestoreOriginalParty();
 							}
 							
-							if((bool)loc && loc.party == Player.homeParty)
+							if(loc && loc.party == Player.homeParty)
 								Player.SetHomeParty(eParty.freelancer);
 						}
 						
@@ -1076,7 +1076,7 @@ public class SideQuestsManager : MonoBehaviour
 			Player.FoundNextTreasureMap_FromQuestReward(quest.IntValue(id_RewardTreasureMap));
 		if(quest.HaveValue(id_RewardExtraBase))
 			addExtraBaseAsReward = true;
-		if(quest.HaveValue(id_RewardFillCrew) && (bool)ShipControl.Instance() && (bool)ShipControl.GetShip())
+		if(quest.HaveValue(id_RewardFillCrew) && ShipControl.Instance() && ShipControl.GetShip())
 			ShipControl.GetShip().RepairCrew((float)quest.IntValue(id_RewardFillCrew));
 		int[] blueprints = quest.IntValues(id_RewardBlueprint);
 		for(int i = 0; i < blueprints.Length; i++)

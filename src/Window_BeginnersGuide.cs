@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
-public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
+public class Window_BeginnersGuide : MonoBehaviour
 {
-	public global::UnityEngine.GameObject bkg;
+	public GameObject bkg;
 	
 	public MUI_Scroll scroller;
-	public global::UnityEngine.TextMesh textPrefab;
-	public global::UnityEngine.TextMesh textPrefabLast;
+	public TextMesh textPrefab;
+	public TextMesh textPrefabLast;
 	
 	public UnityEngine.GameObject showButtonPrefab;
 	public UnityEngine.GameObject hideButtonPrefab;
@@ -19,8 +19,8 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 	
 	private float initBkgTextSize = -1f;
 	private float initTextLineSize;
-	private global::UnityEngine.Vector3 initBkgPos;
-	private global::UnityEngine.Vector3 initBkgScale = new global::UnityEngine.Vector3(-1,-1,-1);
+	private Vector3 initBkgPos;
+	private Vector3 initBkgScale = new Vector3(-1,-1,-1);
 	
 	private float currFillDy;
 	
@@ -174,7 +174,7 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 			// Grows the background by the distance the last line reaches below the prefab's last
 			// line, plus three lines of margin, converted into the background's grandparent's
 			// scale.
-			float bkgDH = this.initBkgScale.y + global::UnityEngine.Mathf.Max((this.textPrefabLast.transform.localPosition.y - (this.currLastTextItem.transform.localPosition.y - this.currLastTextItem.renderer.bounds.size.y)) + initTextLineSize * 3,0) / this.bkg.transform.parent.parent.localScale.y;
+			float bkgDH = this.initBkgScale.y + Mathf.Max((this.textPrefabLast.transform.localPosition.y - (this.currLastTextItem.transform.localPosition.y - this.currLastTextItem.renderer.bounds.size.y)) + initTextLineSize * 3,0) / this.bkg.transform.parent.parent.localScale.y;
 			
 			Vector3 newBkgScale = this.bkg.transform.localScale;
 			newBkgScale.y = bkgDH;
@@ -204,7 +204,7 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 		
 		// Reads currLastTextItem even on the branch above where it may be null, so this assumes at
 		// least one line was filled.
-		tmpSize.y = global::UnityEngine.Mathf.Max((this.textPrefabLast.transform.localPosition.y - (this.currLastTextItem.transform.localPosition.y - this.currLastTextItem.renderer.bounds.size.y)),0) / this.bkg.transform.parent.transform.localScale.y;
+		tmpSize.y = Mathf.Max((this.textPrefabLast.transform.localPosition.y - (this.currLastTextItem.transform.localPosition.y - this.currLastTextItem.renderer.bounds.size.y)),0) / this.bkg.transform.parent.transform.localScale.y;
 		
 		this.scroller.SetSize(tmpSize * 2);
 		
@@ -230,7 +230,7 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 			// Indent is one and a half bullet widths per depth level.
 			float dx = item.depth * this.bulletOnTextPrefab.renderer.bounds.size.x * 1.5f;
 			
-			TextMesh textLine = (global::UnityEngine.TextMesh)((global::UnityEngine.GameObject)global::UnityEngine.Object.Instantiate(this.textPrefab.gameObject, this.textPrefab.gameObject.transform.position + new Vector3(dx,this.currFillDy,0), this.textPrefab.gameObject.transform.rotation)).GetComponent(typeof(global::UnityEngine.TextMesh));
+			TextMesh textLine = (TextMesh)((GameObject)Object.Instantiate(this.textPrefab.gameObject, this.textPrefab.gameObject.transform.position + new Vector3(dx,this.currFillDy,0), this.textPrefab.gameObject.transform.rotation)).GetComponent(typeof(TextMesh));
 			
 			this.createdObjects.Add(textLine.gameObject);
 			
@@ -242,7 +242,7 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 			
 			textLine.transform.localScale = this.textPrefab.transform.localScale;
 			
-			((global::MUI_setup_LineBreak)textLine.GetComponent(typeof(global::MUI_setup_LineBreak))).wantedWidth = ((global::MUI_setup_LineBreak)textLine.GetComponent(typeof(global::MUI_setup_LineBreak))).wantedWidth - dx / this.scroller.gameObject.transform.localScale.x;
+			((MUI_setup_LineBreak)textLine.GetComponent(typeof(MUI_setup_LineBreak))).wantedWidth = ((MUI_setup_LineBreak)textLine.GetComponent(typeof(MUI_setup_LineBreak))).wantedWidth - dx / this.scroller.gameObject.transform.localScale.x;
 			
 			// Each line and button carries its index into currItems, which the click handlers use
 			// to find the entry.
@@ -256,7 +256,7 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 			float roundSizeX = this.scroller.gameObject.transform.localScale.x * textLine.gameObject.transform.localScale.x;
 			float roundSizeY = this.scroller.gameObject.transform.localScale.y * textLine.gameObject.transform.localScale.y;
 			
-			BoxCollider cBC = (global::UnityEngine.BoxCollider) textLine.gameObject.GetComponent(typeof(BoxCollider));
+			BoxCollider cBC = (BoxCollider) textLine.gameObject.GetComponent(typeof(BoxCollider));
 			
 			// The collider is narrowed by the indent, converted from world units to local through
 			// both scales.
@@ -297,7 +297,7 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 			
 			if (item.childs != null)
 			{
-				GameObject showButton = (global::UnityEngine.GameObject)global::UnityEngine.Object.Instantiate(this.showButtonPrefab, this.showButtonPrefab.transform.position + new Vector3(dx,this.currFillDy,0), this.showButtonPrefab.transform.rotation);
+				GameObject showButton = (GameObject)Object.Instantiate(this.showButtonPrefab, this.showButtonPrefab.transform.position + new Vector3(dx,this.currFillDy,0), this.showButtonPrefab.transform.rotation);
 				this.createdObjects.Add(showButton);
 				showButton.SetActive(true);
 				showButton.transform.parent = this.showButtonPrefab.transform.parent;
@@ -308,7 +308,7 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 				// childsOpen.
 				showButton.SetActive(!item.childsOpen);
 				
-				GameObject hideButton = (global::UnityEngine.GameObject)global::UnityEngine.Object.Instantiate(this.hideButtonPrefab, this.hideButtonPrefab.transform.position + new Vector3(dx,this.currFillDy,0), this.hideButtonPrefab.transform.rotation);
+				GameObject hideButton = (GameObject)Object.Instantiate(this.hideButtonPrefab, this.hideButtonPrefab.transform.position + new Vector3(dx,this.currFillDy,0), this.hideButtonPrefab.transform.rotation);
 				this.createdObjects.Add(hideButton);
 				hideButton.SetActive(true);
 				hideButton.transform.parent = this.hideButtonPrefab.transform.parent;
@@ -322,7 +322,7 @@ public class Window_BeginnersGuide : global::UnityEngine.MonoBehaviour
 				// A cut leaf gets the off bullet, a fully shown leaf the on bullet.
 				GameObject bulletText = item.currCutText? this.bulletOffTextPrefab : this.bulletOnTextPrefab;
 				
-				GameObject currBulletText = (global::UnityEngine.GameObject)global::UnityEngine.Object.Instantiate(bulletText, bulletText.transform.position + new Vector3(dx,this.currFillDy,0), bulletText.transform.rotation);
+				GameObject currBulletText = (GameObject)Object.Instantiate(bulletText, bulletText.transform.position + new Vector3(dx,this.currFillDy,0), bulletText.transform.rotation);
 				this.createdObjects.Add(currBulletText);
 				currBulletText.SetActive(true);
 				currBulletText.transform.parent = bulletText.transform.parent;

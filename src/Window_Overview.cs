@@ -21,7 +21,7 @@ public class Window_Overview : MonoBehaviour
 	{
 		// The four columns and every prod entry get the same number of lines per row so they stay
 		// aligned; each header ends with three newlines.
-		Manifest[] list = Player.manifest;
+		Manifest[] manifests = Player.manifest;
 		text.text = Trl.Get("tBaseName")+"\n\n\n";
 		text2.text = Trl.Get("tProductionPerWeek")+"\n\n\n";
 		text3.text = Trl.Get("tShips")+"\n\n\n";
@@ -53,10 +53,10 @@ public class Window_Overview : MonoBehaviour
 				int buildingCounter = 0; 
 				int shipCounter = 0;
 				for (int j = 0; j<6; j++) counter1[j] = 0;
-				for (int j = 0; j<list.Length; j++)
-				if (list[j] != null && list[j].area == id)
+				for (int j = 0; j<manifests.Length; j++)
+				if (manifests[j] != null && manifests[j].area == id)
 				{
-					if (list[j].IsShip())
+					if (manifests[j].IsShip())
 					{
 						shipCounter++;
 						totalShips++;
@@ -67,7 +67,7 @@ public class Window_Overview : MonoBehaviour
 						totalBuildings++;
 						// Only buildings add production; ships are counted but never produce.
 						for (int k = 0; k<6; k++)
-							counter1[k] += BData.ProdAmountOfType(list[j], (int)prodCargo[k]);
+							counter1[k] += BData.ProdAmountOfType(manifests[j], (int)prodCargo[k]);
 					}
 				}
 				for (int j = 0; j<6; j++)

@@ -10,7 +10,7 @@ public class Window_TreasureMap : MonoBehaviour
 	public virtual float GetDir(float y, float x)
 	{
 		// The factor turns radians into degrees.
-		float d = Mathf.Atan2(y, x) * 57.2957795f;
+		float d = Mathf.Atan2(y, x) * Mathf.Rad2Deg;
 		if(d < 0) d += 360;
 		// Turns the angle so that 0 is the +y axis; the result stays in 0 to 360 and grows
 		// counterclockwise.

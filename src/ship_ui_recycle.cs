@@ -52,7 +52,7 @@ public class Ship_UI_Recycle : MonoBehaviour
 		guns = 0;
 		if (m != null)
 		{
-			if ((bool)m.ship)
+			if (m.ship)
 			{
 				baseWood = wood = m.ship.GetWoodsCountForRecycle();
 				baseSailcloth = sailcloth = m.ship.GetSailClothCountForRecycle();
