@@ -266,7 +266,7 @@ public enum eUpgrade
 	upgrade20, upgrade21, upgrade22, upgrade23, upgrade24, upgrade25, upgrade26, upgrade27
 }
 
-// Ship upgrade ids; Window_RepairKit tests the same upgrades as Has(26) and Has(27).
+// Ship upgrade ids: the two that arm a ship's bow and stern.
 public enum UpgradeType
 {
 	Ship_CameraObscuraShip = 26,

@@ -453,7 +453,7 @@ public class Ship : MonoBehaviour
 	public virtual void RepairCannons(int n)
 	{
 		ShipDataElement d = ShipData.Get(manifest.typeID);
-		int[] max = { d.gunsSide, d.gunsSide, manifest.upgrade.Has(26) ? d.gunsFront : 0, manifest.upgrade.Has(27) ? d.gunsBack : 0 };
+		int[] max = { d.gunsSide, d.gunsSide, manifest.upgrade.Has(UpgradeType.Ship_CameraObscuraShip) ? d.gunsFront : 0, manifest.upgrade.Has(UpgradeType.Ship_CrowsNestShip) ? d.gunsBack : 0 };
 		for (; n > 0; n--)
 		{
 			int p = 0;
