@@ -57,11 +57,9 @@ public class Party : MonoBehaviour
 		// the array exists.
 		player = new bool[51];
 		int i = 0;
-		bool[] array = player;
-		int length = array.Length;
-		for (; i < length; i++)
+		for (; i < player.Length; i++)
 		{
-			array[i] = false;
+			player[i] = false;
 		}
 		// Friends are built only the first time, so pairings set through SetFriend survive a
 		// reload of this component.
