@@ -5,7 +5,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
-// Issue 15: building in a base, the warehouse, map parts, independent missions, the daily reward.
+// Building in a base, the warehouse, map parts, independent missions, the daily reward.
 public class BaseTests : GameTest
 {
 	public BaseTests()

@@ -7,7 +7,7 @@ using HomeNet;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: the multiplayer match against the game server stand-in. The game plays Alice, who
+// The multiplayer match against the game server stand-in. The game plays Alice, who
 // hosts the session or joins Bob's; Bob is a raw HomeNet networking component that speaks the
 // match's messages (see the top of MultiplayerGame.cs).
 public class MatchTests : GameTest
@@ -277,7 +277,7 @@ public class MatchTests : GameTest
 		NoErrors();
 	}
 
-	// Issue 16: the captain signs in at the main menu; the map's multiplayer window lets him in.
+	// The captain signs in at the main menu; the map's multiplayer window lets him in.
 	[Fact]
 	public void ASignedInCaptainEntersAndHisWonMatchsPointsShowOnTheLeaderboard()
 	{
@@ -406,7 +406,7 @@ public class MatchTests : GameTest
 		NoErrors();
 	}
 
-	// Issue 22: a hit counts as dealt when the ship's owner takes it, and a sunk ship takes no more.
+	// A hit counts as dealt when the ship's owner takes it, and a sunk ship takes no more.
 	[Fact]
 	public void AHitCountsAsDealtOnlyWhenTheShipsOwnerTakesIt()
 	{
@@ -459,7 +459,7 @@ public class MatchTests : GameTest
 		NoErrors();
 	}
 
-	// Issue 22: closing the game is leaving too.
+	// Closing the game is leaving too.
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]

@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the premium shop over the billing stand-in, the reward videos, the cloud save against the
+// The premium shop over the billing stand-in, the reward videos, the cloud save against the
 // game server stand-in and the deletion of the save.
 public class ShopCloudTests : GameTest
 {
@@ -143,7 +143,7 @@ public class ShopCloudTests : GameTest
 		Assert.Equal(Player.startGold + 20, Player.GetGold());
 	}
 
-	// Issue 16: the sign-in window.
+	// The sign-in window.
 	[Fact]
 	public void ANewAccountTakesTheChangedGameAndItsLaterChanges()
 	{

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Issue 6: the sea map, trips, missions, towns, the open world, tasks, treasure map and overview.
+// The sea map, trips, missions, towns, the open world, tasks, treasure map and overview.
 public class WorldTests : GameTest
 {
 	Map map;
