@@ -17,21 +17,10 @@ namespace Boo.Lang.Runtime
 {
 	public static class RuntimeServices
 	{
-		// Boo's +: text when either side is text, otherwise numeric addition.
+		// Boo's + with text on either side.
 		public static string op_Addition(string lhs, string rhs) { return lhs + rhs; }
 		public static string op_Addition(string lhs, object rhs) { return lhs + ToText(rhs); }
 		public static string op_Addition(object lhs, string rhs) { return ToText(lhs) + rhs; }
-		public static object op_Addition(object lhs, object rhs)
-		{
-			if (lhs is string || rhs is string) return ToText(lhs) + ToText(rhs);
-			if (lhs is IConvertible && rhs is IConvertible)
-			{
-				if (lhs is double || rhs is double || lhs is float || rhs is float)
-					return Convert.ToDouble(lhs, CultureInfo.InvariantCulture) + Convert.ToDouble(rhs, CultureInfo.InvariantCulture);
-				return Convert.ToInt64(lhs, CultureInfo.InvariantCulture) + Convert.ToInt64(rhs, CultureInfo.InvariantCulture);
-			}
-			throw new InvalidOperationException("Operator + cannot be used with " + lhs?.GetType() + " and " + rhs?.GetType());
-		}
 
 		static string ToText(object o) { return o == null ? "" : Convert.ToString(o, CultureInfo.InvariantCulture); }
 

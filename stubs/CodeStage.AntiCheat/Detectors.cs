@@ -10,9 +10,7 @@ namespace CodeStage.AntiCheat.Detectors
 	public static class ObscuredCheatingDetector
 	{
 		static Action detected;
-		public static bool isRunning { get { return detected != null; } }
 		public static void StartDetection(Action callback) { detected = callback; }
-		public static void StopDetection() { detected = null; }
 		internal static void Report() { detected?.Invoke(); }
 	}
 

@@ -15,12 +15,10 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal bool done;
-		internal Coroutines.Routine routine;
 	}
 
 	public class AsyncOperation : YieldInstruction
@@ -28,8 +26,6 @@ namespace UnityEngine
 		bool m_Done;
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
-		public int priority;
 		internal void Done() { m_Done = true; }
 	}
 
@@ -42,7 +38,6 @@ namespace UnityEngine
 			public object wait;
 			public float until;
 			public int frame;
-			public string method;
 			public Coroutine handle;
 		}
 
@@ -50,7 +45,7 @@ namespace UnityEngine
 
 		internal static void Clear() { running.Clear(); }
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator e, string method = null)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator e)
 		{
 			if (e == null) return null;
 			if (!owner.gameObject.activeInHierarchy)
@@ -58,8 +53,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Routine r = new Routine { owner = owner, method = method, handle = new Coroutine() };
-			r.handle.routine = r;
+			Routine r = new Routine { owner = owner, handle = new Coroutine() };
 			r.stack.Push(e);
 			running.Add(r);
 			Resume(r);
@@ -124,9 +118,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Stop(MonoBehaviour owner, string method) { running.RemoveAll(r => r.owner == (object)owner && r.method == method); }
-		internal static void Stop(MonoBehaviour owner, IEnumerator e) { running.RemoveAll(r => r.owner == (object)owner && r.stack.Contains(e)); }
-		internal static void Stop(MonoBehaviour owner, Coroutine c) { if (c != null) running.Remove(c.routine); }
 		internal static void StopAll(MonoBehaviour owner) { running.RemoveAll(r => r.owner == (object)owner); }
 	}
 }

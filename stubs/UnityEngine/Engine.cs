@@ -1,6 +1,6 @@
 // Engine stand-in: the part of the Unity player that runs the scene. It keeps the scene's objects,
 // runs the life cycle (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy), steps
-// coroutines and Invoke, destroys at the end of the frame and loads levels. The example program
+// coroutines, destroys at the end of the frame and loads levels. The example program
 // and the tests drive it with RunFrame/RunFrames/Wait.
 using System;
 using System.Collections.Generic;
@@ -35,7 +35,6 @@ namespace UnityEngine
 			pendingLevel = null;
 			pendingOperation = null;
 			Coroutines.Clear();
-			Invokes.Clear();
 			Physics.Clear();
 			Time.Reset();
 			Input.Reset();
@@ -69,7 +68,6 @@ namespace UnityEngine
 				foreach (MonoBehaviour b in Behaviours())
 					if (b.started && b.isActiveAndEnabled && !b.destroyed) Messages.Life(b, "Update");
 				Coroutines.Step(false);
-				Invokes.Step();
 				foreach (MonoBehaviour b in Behaviours())
 					if (b.started && b.isActiveAndEnabled && !b.destroyed) Messages.Life(b, "LateUpdate");
 				foreach (MonoBehaviour b in Behaviours())
@@ -132,7 +130,6 @@ namespace UnityEngine
 			{
 				if (b.onEnableCalled) { b.onEnableCalled = false; Messages.Life(b, "OnDisable"); }
 				Coroutines.StopAll(b);
-				Invokes.Cancel(b, null);
 				if (b.awoken) Messages.Life(b, "OnDestroy");
 			}
 			c.destroyed = true;
@@ -238,7 +235,6 @@ namespace UnityEngine
 			foreach (GameObject go in RootObjects())
 				if (!go.dontDestroyOnLoad) DestroyNow(go);
 			Application.loadedLevelName = name;
-			Time.LevelLoaded();
 			if (op != null) op.Done();
 			LevelLoaded?.Invoke(name);
 			foreach (GameObject go in SceneObjects())

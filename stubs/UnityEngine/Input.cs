@@ -15,60 +15,19 @@ namespace UnityEngine
 		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
 	}
 
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
-
-	public struct Touch
-	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
-	}
-
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; private set; }
 		public static string inputString { get; private set; } = "";
 		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
-		public static bool multiTouchEnabled = false;
-		public static bool touchSupported { get { return false; } }
-		public static bool mousePresent { get { return true; } }
-		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(Parse(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static float GetAxis(string axis) { return 0f; }
-		public static float GetAxisRaw(string axis) { return 0f; }
-		public static bool GetButton(string name) { return false; }
-		public static bool GetButtonDown(string name) { return false; }
-		public static bool GetButtonUp(string name) { return false; }
-
-		static KeyCode Parse(string name)
-		{
-			switch (name)
-			{
-				case "escape": return KeyCode.Escape;
-				case "space": return KeyCode.Space;
-				case "return": case "enter": return KeyCode.Return;
-				case "left": return KeyCode.LeftArrow;
-				case "right": return KeyCode.RightArrow;
-				case "up": return KeyCode.UpArrow;
-				case "down": return KeyCode.DownArrow;
-			}
-			return System.Enum.TryParse(name, true, out KeyCode k) ? k : KeyCode.None;
-		}
 
 		// What the example and the tests feed.
 		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
@@ -78,7 +37,6 @@ namespace UnityEngine
 			if (!pressed && held.Remove(key)) up.Add(key);
 		}
 		public static void SetMouseButton(int button, bool pressed) { SetKey(KeyCode.Mouse0 + button, pressed); }
-		public static void SetInputString(string text) { inputString = text; }
 
 		// A press or release is seen as "down" or "up" until the end of the next frame.
 		internal static void EndFrame()
@@ -96,6 +54,5 @@ namespace UnityEngine
 	public static class TouchScreenKeyboard
 	{
 		public static bool isSupported { get { return false; } }
-		public static bool hideInput;
 	}
 }

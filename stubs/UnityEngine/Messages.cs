@@ -1,5 +1,5 @@
-// Engine stand-in: calling a behaviour's methods by name, for the life cycle and for SendMessage,
-// StartCoroutine(string) and Invoke. An exception in a called method is logged, as the engine does.
+// Engine stand-in: calling a behaviour's methods by name, for the life cycle and for SendMessage.
+// An exception in a called method is logged, as the engine does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,31 +92,6 @@ namespace UnityEngine
 			if (!any && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + name + " has no receiver!");
 			return any;
-		}
-	}
-
-	internal static class Invokes
-	{
-		class Entry { public MonoBehaviour owner; public string name; public float due, repeat; }
-		static readonly List<Entry> entries = new List<Entry>();
-
-		internal static void Clear() { entries.Clear(); }
-		internal static void Add(MonoBehaviour b, string name, float time, float repeat)
-		{
-			entries.Add(new Entry { owner = b, name = name, due = Time.time + time, repeat = repeat });
-		}
-		internal static void Cancel(MonoBehaviour b, string name) { entries.RemoveAll(e => e.owner == (object)b && (name == null || e.name == name)); }
-		internal static bool IsInvoking(MonoBehaviour b, string name) { return entries.Any(e => e.owner == (object)b && (name == null || e.name == name)); }
-		internal static void Step()
-		{
-			foreach (Entry e in entries.ToArray())
-			{
-				if (e.due > Time.time + 1E-5f || !entries.Contains(e)) continue;
-				if (e.repeat >= 0f) e.due += Mathf.Max(e.repeat, Time.deltaTime); else entries.Remove(e);
-				if (!e.owner) { entries.Remove(e); continue; }
-				if (!e.owner.gameObject.activeInHierarchy) continue;
-				Messages.Call(e.owner, e.name, null, false);
-			}
 		}
 	}
 }

@@ -6,8 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
-
 	public class Object
 	{
 		[NonSerialized] internal bool destroyed;
@@ -15,10 +13,8 @@ namespace UnityEngine
 		[NonSerialized] static int lastInstanceID;
 		[NonSerialized] int instanceID = ++lastInstanceID;
 		[NonSerialized] string m_Name = "";
-		[NonSerialized] public HideFlags hideFlags;
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
-		public int GetInstanceID() { return instanceID; }
 		internal virtual Object CloneAsset()
 		{
 			Object o = (Object)MemberwiseClone();
@@ -50,7 +46,6 @@ namespace UnityEngine
 			Engine.ScheduleDestroy(obj, t);
 		}
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -125,12 +120,6 @@ namespace UnityEngine
 			m_Active = value;
 			Engine.RefreshActive(this);
 		}
-		[Obsolete] public void SetActiveRecursively(bool state)
-		{
-			foreach (GameObject go in Tree(true)) go.m_Active = state;
-			Engine.RefreshActive(this);
-		}
-		public bool CompareTag(string t) { return tag == t; }
 		internal void SetActiveRaw(bool value) { m_Active = value; }
 
 		public Component AddComponent(Type type)
@@ -145,7 +134,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -158,8 +146,6 @@ namespace UnityEngine
 			foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c;
 			return null;
 		}
-		public Component[] GetComponents(Type type) { return Typed(components.Where(c => type.IsInstanceOfType(c) && !c.destroyed), type); }
-		public T[] GetComponents<T>() { return (T[])(object)GetComponents(typeof(T)); }
 		// Depth first, this object first; inactive objects only when asked for.
 		IEnumerable<GameObject> Tree(bool includeInactive)
 		{
@@ -197,7 +183,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) { Messages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Messages.Send(this, methodName, null, false, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Messages.Send(this, methodName, value, true, options); }
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
@@ -207,8 +192,6 @@ namespace UnityEngine
 				any |= Messages.Send(go, methodName, parameter, parameter != null, SendMessageOptions.DontRequireReceiver);
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
 		{
@@ -221,10 +204,7 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		// "A/B" finds B under a root A; a plain name finds any active object of that name.
 		public static GameObject Find(string name)

@@ -1,5 +1,5 @@
 // Engine stand-in: physics without a simulation. Colliders take their bounds from their transform
-// and size or radius; Raycast, SphereCast and OverlapSphere test those bounds; a trigger sends
+// and size or radius; Raycast and SphereCast test those bounds; a trigger sends
 // OnTriggerEnter/OnTriggerExit when it starts or stops overlapping another collider; a rigidbody
 // moves by its velocity each frame (and falls, when it uses gravity and is not kinematic). As in
 // Unity, a cast does not see a collider that it starts inside.
@@ -14,7 +14,6 @@ namespace UnityEngine
 		[NonSerialized] bool m_Enabled = true;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public bool isTrigger;
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		internal bool Live { get { return m_Enabled && !destroyed && gameObject != null && gameObject.activeInHierarchy; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		// The distance along the ray to this collider grown by radius, or false.
@@ -25,13 +24,6 @@ namespace UnityEngine
 			return b.IntersectRay(ray, out distance);
 		}
 		internal virtual bool Overlaps(Collider other) { return bounds.Intersects(other.bounds); }
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = new RaycastHit();
-			if (!Cast(ray, 0f, out float d) || d > maxDistance) return false;
-			hitInfo = Physics.Hit(this, ray, d);
-			return true;
-		}
 	}
 
 	public class BoxCollider : Collider
@@ -90,51 +82,13 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh;
-		public bool convex;
-		// A unit box under the transform: the mesh itself is art that is not here.
-		public override Bounds bounds
-		{
-			get { Vector3 s = transform.lossyScale; return new Bounds(transform.position, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z))); }
-		}
-	}
-
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
-
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
-		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic;
-		public bool detectCollisions = true;
-		public RigidbodyConstraints constraints;
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			if (isKinematic) return;
-			switch (mode)
-			{
-				case ForceMode.Force: velocity += force / mass * Time.deltaTime; break;
-				case ForceMode.Acceleration: velocity += force * Time.deltaTime; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
-		}
-		public void AddTorque(Vector3 torque) { if (!isKinematic) angularVelocity += torque / mass * Time.deltaTime; }
-		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-		public void WakeUp() { }
-		public bool IsSleeping() { return velocity == Vector3.zero && angularVelocity == Vector3.zero; }
 
 		internal void Step()
 		{
@@ -150,8 +104,6 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~4;
-		public const int AllLayers = -1;
-		public const int IgnoreRaycastLayer = 4;
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
@@ -215,8 +167,6 @@ namespace UnityEngine
 					hits.Add(Hit(c, ray, d));
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return SphereCastAll(ray, 0f, maxDistance, layerMask); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return RaycastAll(new Ray(origin, direction), maxDistance, layerMask); }
 
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -228,29 +178,13 @@ namespace UnityEngine
 		{
 			return SphereCast(new Ray(origin, direction), radius, out hitInfo, maxDistance, layerMask);
 		}
-		public static bool SphereCast(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return SphereCast(ray, radius, out RaycastHit h, maxDistance, layerMask);
-		}
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return SphereCast(ray, 0f, out hitInfo, maxDistance, layerMask);
 		}
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return SphereCast(ray, 0f, out RaycastHit h, maxDistance, layerMask);
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-		{
-			return SphereCast(new Ray(origin, direction), 0f, out hitInfo, maxDistance, layerMask);
-		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 		{
 			return SphereCast(new Ray(origin, direction), 0f, out RaycastHit h, maxDistance, layerMask);
-		}
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-		{
-			return Colliders().Where(c => InMask(c, layerMask) && c.bounds.SqrDistance(position) <= radius * radius).ToArray();
 		}
 	}
 }

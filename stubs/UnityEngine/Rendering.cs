@@ -10,11 +10,7 @@ namespace UnityEngine
 {
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static void SetGlobalColor(string propertyName, Color color) { globals[propertyName] = color; }
-		public static void SetGlobalFloat(string propertyName, float value) { globals[propertyName] = value; }
-		internal static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
-		public int renderQueue = 2000;
+		public static void SetGlobalColor(string propertyName, Color color) { }
 	}
 
 	public class Material : Object
@@ -24,7 +20,6 @@ namespace UnityEngine
 		[NonSerialized] Dictionary<string, object> values = new Dictionary<string, object>();
 
 		public Material() { }
-		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source)
 		{
 			shader = source.shader;
@@ -37,28 +32,20 @@ namespace UnityEngine
 		T Get<T>(string key, T fallback) { return values.TryGetValue(key, out object v) && v is T t ? t : fallback; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-		public bool HasProperty(string name) { return values.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }
 		public void SetColor(string name, Color value) { values[name] = value; }
 		public Color GetColor(string name) { return Get(name, Color.white); }
 		public void SetFloat(string name, float value) { values[name] = value; }
 		public float GetFloat(string name) { return Get(name, 0f); }
-		public void SetInt(string name, int value) { values[name] = (float)value; }
-		public int GetInt(string name) { return (int)Get(name, 0f); }
-		public void SetVector(string name, Vector4 value) { values[name] = value; }
-		public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
 		public void SetTexture(string name, Texture value) { values[name] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
 		public void SetTextureOffset(string name, Vector2 value) { values[name + "_ST_offset"] = value; }
 		public Vector2 GetTextureOffset(string name) { return Get(name + "_ST_offset", Vector2.zero); }
 		public void SetTextureScale(string name, Vector2 value) { values[name + "_ST_scale"] = value; }
 		public Vector2 GetTextureScale(string name) { return Get(name + "_ST_scale", Vector2.one); }
-		public void CopyPropertiesFromMaterial(Material m) { values = new Dictionary<string, object>(m.values); }
 	}
 
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
 
@@ -67,8 +54,6 @@ namespace UnityEngine
 		public virtual int width { get; set; } = 1;
 		public virtual int height { get; set; } = 1;
 		public FilterMode filterMode = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode;
-		public int anisoLevel = 1;
 	}
 
 	public class Texture2D : Texture
@@ -82,24 +67,16 @@ namespace UnityEngine
 			pixels = new Color[width * height];
 		}
 		internal Texture2D() : this(1, 1) { }
-		public static Texture2D whiteTexture { get { Texture2D t = new Texture2D(1, 1); t.SetPixel(0, 0, Color.white); return t; } }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
 		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void ReadPixels(Rect source, int destX, int destY) { }
-		public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
 	}
 
 	public class RenderTexture : Texture
 	{
 		public int depth;
 		public RenderTextureFormat format;
-		bool created;
-		public static RenderTexture active;
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
@@ -108,10 +85,7 @@ namespace UnityEngine
 			this.depth = depth;
 			this.format = format;
 		}
-		public bool Create() { created = true; return true; }
-		public void Release() { created = false; }
-		public bool IsCreated() { return created; }
-		public void DiscardContents() { }
+		public void Release() { }
 	}
 
 	public class Mesh : Object
@@ -122,23 +96,8 @@ namespace UnityEngine
 		public Vector2[] uv2 = new Vector2[0];
 		public Vector3[] normals = new Vector3[0];
 		public Color[] colors = new Color[0];
-		public Vector4[] tangents = new Vector4[0];
-		public int vertexCount { get { return vertices.Length; } }
-		public Bounds bounds
-		{
-			get
-			{
-				if (vertices.Length == 0) return new Bounds();
-				Bounds b = new Bounds(vertices[0], Vector3.zero);
-				foreach (Vector3 v in vertices) b.Encapsulate(v);
-				return b;
-			}
-			set { }
-		}
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; uv2 = new Vector2[0]; normals = new Vector3[0]; colors = new Color[0]; }
 		public void RecalculateNormals() { normals = vertices.Select(v => Vector3.up).ToArray(); }
-		public void RecalculateBounds() { }
-		public void Optimize() { }
 		internal override Object CloneAsset()
 		{
 			Mesh m = (Mesh)base.CloneAsset();
@@ -172,10 +131,6 @@ namespace UnityEngine
 		[NonSerialized] bool materialOwned;
 		public bool enabled = true;
 		public Material[] sharedMaterials = new Material[0];
-		public bool castShadows = true;
-		public bool receiveShadows = true;
-		public int sortingOrder;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Material sharedMaterial
 		{
 			get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
@@ -194,11 +149,6 @@ namespace UnityEngine
 			}
 			set { sharedMaterial = value; materialOwned = true; }
 		}
-		public Material[] materials
-		{
-			get { if (sharedMaterials.Length == 0) { Material m = material; } return sharedMaterials; }
-			set { sharedMaterials = value; materialOwned = true; }
-		}
 		// A unit box under the transform: the mesh is art that is not here.
 		public Bounds bounds
 		{
@@ -207,15 +157,6 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
-	public class LineRenderer : Renderer
-	{
-		public void SetPosition(int index, Vector3 position) { }
-		public void SetVertexCount(int count) { }
-		public void SetWidth(float start, float end) { }
-		public void SetColors(Color start, Color end) { }
-		public bool useWorldSpace = true;
-	}
 
 	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
@@ -224,26 +165,19 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 		public float depth;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = Color.black;
 		public RenderTexture targetTexture;
-		public Rect rect = new Rect(0f, 0f, 1f, 1f);
-		public bool hdr;
 		public float aspect { get { return (float)pixelWidth / pixelHeight; } set { } }
 		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 
-		public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
-		public static Camera current { get { return main; } }
 		public static Camera[] allCameras
 		{
 			get { return ((Camera[])FindObjectsOfType(typeof(Camera))).OrderByDescending(c => c.depth).ToArray(); }
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		// -1..1 across the view, and the ray through that point.
 		public Ray ViewportPointToRay(Vector3 p)
@@ -277,29 +211,16 @@ namespace UnityEngine
 			return r.GetPoint(orthographic ? p.z : p.z / Vector3.Dot(r.direction, transform.forward));
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z)); }
-		public void Render() { }
 	}
-
-	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
-	public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
 
 	public class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
 		public Color color = Color.white;
 		public float intensity = 1f;
-		public float range = 10f;
-		public float spotAngle = 30f;
-		public LightShadows shadows;
 	}
-
-	public class Skybox : Behaviour { public Material material; }
 
 	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
 	public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
-	public enum TextAnchor { UpperLeft = 0, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
-	public class Font : Object { public Material material; }
 
 	[RequireComponent(typeof(MeshRenderer))]
 	public class TextMesh : Component
@@ -308,32 +229,17 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public FontStyle fontStyle;
 		public TextAlignment alignment;
-		public TextAnchor anchor;
 		public float characterSize = 1f;
-		public int fontSize;
-		public float lineSpacing = 1f;
-		public float offsetZ;
-		public float tabSize = 4f;
-		public bool richText = true;
-		public Font font;
 	}
 
 	public static class GUI
 	{
-		public static Color color = Color.white;
-		public static int depth;
-		public static bool enabled = true;
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static void Label(Rect position, string text) { }
 	}
 
 	public static class Gizmos
 	{
 		public static Color color = Color.white;
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
 	}
 }

@@ -61,13 +61,11 @@ namespace UnityEngine
 			Object o = Load(path);
 			return o != null && type.IsInstanceOfType(o) ? o : null;
 		}
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object[] LoadAll(string path, Type type)
 		{
 			Entry(path);
 			return list.Keys.Where(k => !k.EndsWith("*") && k.StartsWith(path)).Select(k => Load(k, type)).Where(o => o != null).ToArray();
 		}
-		public static void UnloadUnusedAssets() { }
 
 		static Object Make(string path, string[] e)
 		{
