@@ -34,11 +34,11 @@ static class Program
 		{
 			line = line.Trim();
 			if (line.Length == 0 || line.StartsWith("#")) continue;
-			string[] w = Regex.Matches(line, "\"([^\"]*)\"|\\S+").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
-			if (w[0] != "new" && w[0] != "set") Engine.Release();
+			string[] words = Regex.Matches(line, "\"([^\"]*)\"|\\S+").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+			if (words[0] != "new" && words[0] != "set") Engine.Release();
 			try
 			{
-				if (!Run(w, line)) break;
+				if (!Run(words)) break;
 			}
 			catch (Exception e)
 			{
@@ -50,13 +50,13 @@ static class Program
 		PlayerPrefs.Save();
 	}
 
-	static bool Run(string[] w, string line)
+	static bool Run(string[] words)
 	{
-		switch (w[0])
+		switch (words[0])
 		{
 			case "new":
-				GameObject go = Make(w[1]);
-				foreach (string c in w.Skip(2))
+				GameObject go = Make(words[1]);
+				foreach (string c in words.Skip(2))
 				{
 					Type t = Engine.FindType(c);
 					if (t == null) Console.WriteLine("error: no component " + c);
@@ -64,28 +64,28 @@ static class Program
 				}
 				break;
 			case "set":
-				Set(Find(w[1]), w[2], string.Join(" ", w.Skip(3)));
+				Set(Find(words[1]), words[2], string.Join(" ", words.Skip(3)));
 				break;
 			case "send":
-				GameObject target = Find(w[1]);
-				if (w.Length > 3) target.SendMessage(w[2], Parse(string.Join(" ", w.Skip(3))));
-				else target.SendMessage(w[2]);
+				GameObject target = Find(words[1]);
+				if (words.Length > 3) target.SendMessage(words[2], Parse(string.Join(" ", words.Skip(3))));
+				else target.SendMessage(words[2]);
 				break;
 			case "click":
-				Click(Find(w[1]));
+				Click(Find(words[1]));
 				break;
 			case "key":
-				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
 				Input.SetKey(key, true);
 				Engine.RunFrame();
 				Input.SetKey(key, false);
 				Engine.RunFrame();
 				break;
 			case "frames":
-				Engine.RunFrames(int.Parse(w[1]));
+				Engine.RunFrames(int.Parse(words[1]));
 				break;
 			case "wait":
-				Engine.Wait(float.Parse(w[1], CultureInfo.InvariantCulture));
+				Engine.Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
 				break;
 			case "screen":
 				Screen();
@@ -93,7 +93,7 @@ static class Program
 			case "quit":
 				return false;
 			default:
-				Console.WriteLine("error: unknown command " + w[0]);
+				Console.WriteLine("error: unknown command " + words[0]);
 				break;
 		}
 		return true;

@@ -23,11 +23,6 @@ public static class GameServer
 	static readonly List<TcpListener> listeners = new List<TcpListener>();
 	static readonly List<TcpClient> clients = new List<TcpClient>();
 
-	public static void Start()
-	{
-		Start(defaultWebPort, defaultMasterPort, defaultChatPort);
-	}
-
 	/// <summary>
 	/// Starts from empty data. Without chat ports, one room listens on defaultChatPort.
 	/// </summary>

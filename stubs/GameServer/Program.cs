@@ -8,8 +8,8 @@ static class Program
 {
 	static void Main(string[] args)
 	{
-		int[] p = args.Select(int.Parse).ToArray();
-		GameServer.Start(p.Length > 0 ? p[0] : GameServer.defaultWebPort, p.Length > 1 ? p[1] : GameServer.defaultMasterPort, p.Skip(2).ToArray());
+		int[] ports = args.Select(int.Parse).ToArray();
+		GameServer.Start(ports.Length > 0 ? ports[0] : GameServer.defaultWebPort, ports.Length > 1 ? ports[1] : GameServer.defaultMasterPort, ports.Skip(2).ToArray());
 		WebRoutes.Load();
 		Console.WriteLine("Game server on 127.0.0.1: web " + GameServer.webPort + ", sessions " + GameServer.masterPort + ", chat " + string.Join(",", GameServer.chatPorts));
 		Thread.Sleep(Timeout.Infinite);
