@@ -122,7 +122,10 @@ public static class GameServer
 
 	static void Serve(TcpClient c, Action<Peer, string[]> handle, Action<Peer> leave)
 	{
-		Peer p = new Peer(c);
+		Peer p;
+		// Stop may close the connection before it is served.
+		try { p = new Peer(c); }
+		catch (Exception) { return; }
 		try
 		{
 			StreamReader r = new StreamReader(c.GetStream());
