@@ -38,7 +38,7 @@ public class LobbyTests : GameTest
 		GameServer.Stop();
 	}
 
-	static new bool Until(Func<bool> done)
+	static bool Until(Func<bool> done)
 	{
 		for (DateTime end = DateTime.Now.AddSeconds(5); !done() && DateTime.Now < end; System.Threading.Thread.Sleep(2))
 			Engine.RunFrame();
